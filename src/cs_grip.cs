@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class cs_grip : MonoBehaviour {
+	float lerp_time;
+	float target_x;
+    float current_x;
+
+    void Start() {
+        target_x = 3.0f;
+    }
+    
+	/// <summary>
+	/// Sways z rotation between +3 and -3 degrees. lerp_time grows each step, so the easing speeds
+	/// up until it is within 0.2, then the target flips.
+	/// </summary>
+	void FixedUpdate() {
+		if (Mathf.Abs(target_x - current_x) > 0.2f) {
+			lerp_time += Time.deltaTime / 12.0f;
+			current_x = Mathf.Lerp(current_x, target_x, lerp_time);
+	         transform.localRotation = Quaternion.Euler(new Vector3(0, 0, current_x));
+		} else {
+			lerp_time = 0;
+			if (target_x == 3.0f) {
+				target_x = -3.0f;
+			} else {
+				target_x = 3.0f;
+			}
+		}
+	}
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.IO;
+
+/// <summary>
+/// Shows the saved drawing in this object's RawImage, or deletes the file.
+/// </summary>
+public class cs_img_load : MonoBehaviour
+{
+
+    void Start()
+    {
+        
+    }
+
+    public void f_load()
+    {
+        // The file name must match the one the drawing is saved under.
+        string tmp_path = Path.Combine(Application.persistentDataPath, "sc3d_draw.png");
+
+        if (File.Exists(tmp_path))
+        {          
+            byte[] bytes = File.ReadAllBytes(tmp_path);
+
+            // LoadImage resizes the texture to the image, so 512x512 is only a starting size.
+            Texture2D texture = new Texture2D(512, 512, TextureFormat.ARGB32, true);
+            texture.LoadImage(bytes);
+
+            this.GetComponent<RawImage>().texture = texture;
+
+
+        }
+    }
+
+    public void f_delete()
+    {
+        string tmp_path = Path.Combine(Application.persistentDataPath, "sc3d_draw.png");
+        if (File.Exists(tmp_path))
+        {
+            File.Delete(tmp_path);
+        }
+    }
+}

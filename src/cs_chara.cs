@@ -1528,9 +1528,9 @@ public class cs_chara : MonoBehaviour
                 if (behavior == "eat" && held_object == null) {
                     int cafe_need = 0;
                     int array_id = -1;
-                    // Served dinner comes from rack slot [2,0], or from the café array when seated
+                    // Served dinner comes from rack 2, slot 0, or from the café array when seated
                     // at a two-person desk whose top has a spawner.
-                    equip_check = cs_main.storage.racks[2,0].ToString();
+                    equip_check = cs_main.storage.racks[2].items[0].ToString();
                     if (cs_main.bench_spot != null && cs_main.bench_spot.name == "trigger_2desk") {
                         Transform spawn_top = cs_main.bench_spot.transform.parent.Find("obj_spawn_top");
                         if (spawn_top != null) {
@@ -1559,7 +1559,7 @@ public class cs_chara : MonoBehaviour
                                 cs_cafe.cafe_array[array_id] = equip_check.Substring(0,5) + "/" + food_uses.ToString() + "/" + food_count.ToString();
                             }
                             else {
-                                cs_main.storage.racks[2,0] = equip_check.Substring(0,5) + "/" + food_uses.ToString() + "/" + food_count.ToString();
+                                cs_main.storage.racks[2].items[0] = equip_check.Substring(0,5) + "/" + food_uses.ToString() + "/" + food_count.ToString();
                             }
                             idle_counter = UnityEngine.Random.Range(200,220);
                             if (idle_state != 0) {

@@ -30,7 +30,7 @@ public class cs_kiss_dot : MonoBehaviour {
         gui_kiss = cs_main.gui_ref.GetComponent<cs_main>().gui_kiss;
         gui_piano = cs_main.gui_ref.GetComponent<cs_main>().gui_piano;
 
-        Color tmp_col = GetComponent<UnityEngine.UI.Image>().color;
+        tmp_col = GetComponent<UnityEngine.UI.Image>().color;
         tmp_col.a = alpha;
         GetComponent<UnityEngine.UI.Image>().color = tmp_col;
 	}

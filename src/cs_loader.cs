@@ -509,7 +509,7 @@ public class cs_loader : MonoBehaviour
 		}
 
 		// Lock the camera.
-		Camera.main.GetComponent<cs_camera>().f_camera_lock(14);
+		Camera.main.GetComponent<cs_camera>().f_camera_lock(14, null);
 	}
 
 	// This function starts rain at random time.
@@ -1062,7 +1062,7 @@ public class cs_loader : MonoBehaviour
 		}
 
 		// End sleeping cutscene.
-		Camera.main.GetComponent<cs_camera>().f_camera_lock(0);
+		Camera.main.GetComponent<cs_camera>().f_camera_lock(0, null);
 
 		gui_main.GetComponent<cs_main>().f_close_all();
 		cs_main.gui_state = "none";

@@ -54,14 +54,14 @@ public class cs_body : MonoBehaviour
 		animator_comp.Play("metarig|AAAIdle", 0);
 	}
 
-	public void f_enable_kinematic ()
+	private void f_enable_kinematic ()
 	{
 		rb_comp.collisionDetectionMode = CollisionDetectionMode.ContinuousSpeculative;
 		rb_comp.isKinematic = true;
 		rb_comp.interpolation = RigidbodyInterpolation.None;
 	}
 
-	public void f_disable_kinematic ()
+	private void f_disable_kinematic ()
 	{
 		rb_comp.isKinematic = false;
 		rb_comp.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;

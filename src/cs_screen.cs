@@ -25,7 +25,7 @@ public class cs_screen : MonoBehaviour
         {
             if (customer_ref.GetComponent<cs_npc>())
             {
-                customer_ref.GetComponent<cs_npc>().f_bench_up();
+                StartCoroutine(customer_ref.GetComponent<cs_npc>().f_bench_up());
             }
             if (cs_main.vr == 5 && customer_ref.GetComponent<cs_npc>())
             {

@@ -5,8 +5,33 @@ using UnityEngine.SceneManagement;
 
 public static partial class Scenes
 {
+	// The title: the player's preview on obj_base, the partner's on obj_base1 (an NPC body dressed as
+	// the custom partner, girls[9]) and the pillow.
+	public static void scene_start()
+	{
+		Chara.player(Build.obj("obj_base", null), Vector3.zero);
+		GameObject obj_base1 = Build.obj("obj_base1", null, new Vector3(3, 0, 0));
+		GameObject npc_girl = Chara.npc(obj_base1, obj_base1.transform.position, false, true);
+		npc_girl.name = "npc_girl";
+		npc_girl.GetComponent<cs_ref>().ref_id = 9;
+		Build.obj("npc_pillow", obj_base1);
+	}
+
+	// The home: the player and the partner, the music, the house places, the bed and the night camera.
+	public static void scene_apart()
+	{
+		Chara.player(null, Vector3.zero);
+		Chara.partner(null, new Vector3(1, 0, 0), cs_main.player.gfref);
+		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip("bgm_home");
+		GameObject house_array = Build.obj("house_array", null);
+		for(int i = 0; i < cs_main.storage.house.Length; i++) Build.obj("obj_spawn_top" + i, house_array, typeof(cs_spawn_top)).GetComponent<cs_spawn_top>().array_id = i;
+		Build.obj("trigger_nspot", Build.obj("trigger_bed", null, new Vector3(-3, 0, 2)));
+		GameObject obj_cam_night = Build.obj("obj_cam_night", null, new Vector3(0, 2, -3), typeof(BoxCollider), typeof(cs_cam_ctrl));
+		Build.obj("cam_pos", obj_cam_night, new Vector3(0, 2.5f, -4));
+	}
+
 	// Seven rail blocks 138.799 apart in the order the recycling expects (block0 nearest, then 6 ... 1),
-	// the announcer, the hand grips and the carriage.
+	// the announcer, the hand grips, the carriage and the player in it.
 	public static void scene_intro()
 	{
 		GameObject rails = Build.obj("rails", null);
@@ -32,5 +57,6 @@ public static partial class Scenes
 		intro.sfx0 = Build.clip("sfx_announce0");
 		intro.sfx1 = Build.clip("sfx_announce1");
 		intro.sfx2 = Build.clip("sfx_announce2");
+		Chara.player(train, new Vector3(0, 0, 3));
 	}
 }

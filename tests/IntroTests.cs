@@ -8,7 +8,7 @@ public class IntroTests : GameTest
 	[Fact]
 	public void rails_recycle_ahead_announcements_play_in_turn_and_the_train_sways()
 	{
-		Scenes.scene_intro();
+		Rig.start("scene_intro");
 		Transform block0 = GameObject.Find("obj_rail_block0").transform, block1 = GameObject.Find("obj_rail_block1").transform;
 		Transform grip = GameObject.Find("obj_grip0").transform, train = GameObject.Find("obj_train").transform;
 		AudioSource audio = GameObject.Find("obj_intro").GetComponent<AudioSource>();

@@ -38,7 +38,6 @@ public class StartTests : GameTest
 	[Fact]
 	public void the_title_menu_shows_its_texts_and_achievements_and_quit_asks_to_quit()
 	{
-		cs_main.sett = new cs_main.class_sett();
 		cs_gui_title menu = title();
 		Assert.Equal("New game", text(menu.gui_main_menu, "btn_new_game/gui_text"));
 		Assert.Equal("Load game", text(menu.gui_main_menu, "btn_load_game/gui_text"));
@@ -51,7 +50,6 @@ public class StartTests : GameTest
 		Assert.Equal("Ending with saki", text(menu.gui_achievements, "gui_cell_big2/gui_legend/gui_text"));
 		Assert.Equal("90201", menu.gui_achievements.transform.Find("gui_cell_big2/pf_inv_cell").GetComponent<cs_inv_cell>().cell_value);
 		Assert.Equal("0", menu.gui_achievements.transform.Find("gui_cell_big1/pf_inv_cell").GetComponent<cs_inv_cell>().cell_value);
-		cs_main.sett = new cs_main.class_sett();
 
 		menu.f_quit_btn();
 		Assert.True(Application.quit_requested);

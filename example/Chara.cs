@@ -73,6 +73,8 @@ public static class Chara
 		setup(go, "Untagged", 14);
 		cs_npc npc = go.GetComponent<cs_npc>();
 		npc.obj_h_dummy = Build.obj("obj_h_dummy", go, typeof(cs_action));
+		// The player meets her there: a talk starts with a click (cs_main.f_action).
+		Build.trigger(npc.obj_h_dummy, Vector3.one).gameObject.tag = "tag_action";
 		Build.obj("obj_obstacle", go, typeof(NavMeshObstacle));
 		npc.audio_src = go.AddComponent<AudioSource>();
 		npc.audio_fsteps = go.AddComponent<AudioSource>();

@@ -1,12 +1,16 @@
 // The start: does what the engine's player would do. It builds the first scene's rig, runs frames
 // and prints what the game shows whenever that changes. The player's input, one command a line,
 // comes from the arguments or from standard input:
-//   click <object path> <method> [arg]   a button's OnClick: the public handler on that object
+//   click <object path> <method> [arg]   a button's OnClick: the public handler on that object (or SetActive)
 //   type <object path> <text>            the text typed into an input field
 //   key <name>                           a key pressed for a frame
+//   enter <object path>                  the player walks into that trigger
+//   touch <object path>                  the player bumps into that body
+//   load <scene>                         the player takes a way to another map (scene_park)
+//   drag <slot> <place> <slot> <place>   an item dragged between two cells of the open panel (slot 0 is the bag)
 //   frames <n>                           n more frames
 //   print                                what the game shows, now
-// After a click, a key or a text the frames run on until a scene change or a night has ended.
+// After a click, a key, a trigger or a text the frames run on until a scene change or a night has ended.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,9 +35,13 @@ public static class Program
 			if(word[0] == "click") click(part[0], part[1], part.Length > 2 ? part[2] : null);
 			else if(word[0] == "type") type(part[0], rest.Split(' ', 2)[1]);
 			else if(word[0] == "key") { Input.SetKey(rest, true); Engine.Frame(); Input.SetKey(rest, false); }
+			else if(word[0] == "enter") Engine.Send(GameObject.Find("obj_player"), "OnTriggerEnter", find(rest).GetComponent<Collider>());
+			else if(word[0] == "touch") touch(find(rest));
+			else if(word[0] == "load") { cs_loader.level_to_load = rest; cs_loader.load_kind = "level"; }
+			else if(word[0] == "drag") { string[] w = rest.Split(' '); drag(cell(w[0], int.Parse(w[1])), cell(w[2], int.Parse(w[3]))); }
 			else if(word[0] == "frames") { for(int i = int.Parse(rest); i > 0; i--) { Engine.Frame(); show(false); } }
 			else if(word[0] == "print") show(true);
-			if(word[0] == "click" || word[0] == "type" || word[0] == "key") settle();
+			if(word[0] == "click" || word[0] == "type" || word[0] == "key" || word[0] == "enter" || word[0] == "touch" || word[0] == "load" || word[0] == "drag") settle();
 			if(Application.quit_requested) { Console.WriteLine("quit"); break; }
 		}
 		return 0;
@@ -63,7 +71,7 @@ public static class Program
 
 	public static void click(string path, string name, string arg)
 	{
-		foreach(Component c in find(path).components)
+		foreach(object c in find(path).components.Append<object>(find(path)))
 		{
 			MethodInfo method = c.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance);
 			if(method == null) continue;
@@ -71,6 +79,31 @@ public static class Program
 			return;
 		}
 		throw new ArgumentException("no handler " + name + " on " + path);
+	}
+
+	// The player bumps into a body, as the engine reports a contact.
+	public static void touch(GameObject body)
+	{
+		Engine.Send(GameObject.Find("obj_player"), "OnCollisionEnter", new Collision(body.transform, Vector3.zero));
+	}
+
+	// A cell of the open panel, by its slot and place (cell_ref).
+	public static GameObject cell(string slot, int place)
+	{
+		return cs_main.gui_ref.GetComponentsInChildren<cs_inv_cell>().First(c => c.gameObject.activeInHierarchy && c.cell_slot[0] == slot && c.cell_ref == place).gameObject;
+	}
+
+	// The pointer goes down on one cell and up over another, as class_pointer hears it.
+	public static void drag(GameObject from, GameObject to)
+	{
+		class_pointer a = from.GetComponent<class_pointer>(), b = to.GetComponent<class_pointer>();
+		Input.SetKey("mouse 0", true);
+		a.OnPointerEnter(null);
+		a.OnPointerDown(null);
+		a.OnPointerExit(null);
+		b.OnPointerEnter(null);
+		a.OnPointerUp(null);
+		Input.SetKey("mouse 0", false);
 	}
 
 	// The field keeps the text and shows it in its Text.

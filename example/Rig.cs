@@ -21,7 +21,7 @@ public static class Rig
 			"gui_vr/gui_text", "gui_vr/gui_name", "gui_stats/gui_header/gui_text", "gui_stats/gui_text", "gui_info/gui_text",
 			"gui_message/gui_text", "gui_announce/gui_text", "gui_req/gui_text");
 		ui(gui_main, "gui_announce/gui_img", typeof(Image));
-		ui(gui_main, "gui_announce", typeof(cs_announce));
+		wire(ui(gui_main, "gui_announce", typeof(cs_announce)).GetComponent<cs_announce>());
 		foreach(string name in new[] { "gui_req/btn_ok", "gui_req/btn_yes", "gui_req/btn_no", "gui_book/book_menu", "gui_book/book_recipes", "gui_book/book_ema", "gui_details", "gui_tl" }) ui(gui_main, name);
 		GameObject dot = prefab(Build.ui("pf_kiss_dot", null, true, typeof(Image), typeof(cs_kiss_dot)));
 		ui(gui_main, "gui_kiss", typeof(cs_gui_kiss)).GetComponent<cs_gui_kiss>().pf_kiss_dot = dot;
@@ -37,6 +37,8 @@ public static class Rig
 		ui(btns, "gui_crayon/gui_canvas");
 		ui(btns, "gui_crayon/camera_crayon", typeof(Camera));
 		wire(ui(btns, "gui_crayon", typeof(cs_crayon)).GetComponent<cs_crayon>()).pf_crayon_dot = prefab(Build.ui("pf_crayon_dot", null, true, typeof(Image)));
+		Scenes.drawing(gui_main);
+		Scenes.panels(gui_main);
 		texts(gui_main, "gui_settings/gui_header/gui_text", "gui_settings/btn_lang/gui_text", "gui_settings/gui_music/gui_text",
 			"gui_settings/gui_sensitivity/gui_text", "gui_settings/gui_scroll/gui_text", "gui_settings/gui_aratio/gui_text",
 			"gui_language/gui_lang_legend/gui_text", "gui_save_load/gui_header/gui_text");
@@ -90,7 +92,7 @@ public static class Rig
 		foreach(string name in new[] { "gui_inventory", "gui_shop", "gui_hairstyle/colors/gui_col_active", "gui_equipment", "gui_house", "gui_storage", "gui_racka", "gui_rackb/btn_sleep", "gui_fridge", "parent_left", "parent_right" }) ui(inv, name);
 		cs_gui_inv gui_inv = wire(inv.GetComponent<cs_gui_inv>());
 		gui_inv.gacha_index = Resources.Load("xml_gacha") as TextAsset;
-		gui_inv.pf_inv_cell = prefab(Build.ui("pf_inv_cell", null, true, typeof(cs_inv_cell)));
+		gui_inv.pf_inv_cell = prefab(Build.ui("pf_inv_cell", null, true, typeof(cs_inv_cell), typeof(class_pointer), typeof(CanvasGroup)));
 		gui_inv.pf_shop_cell = prefab(Build.ui("pf_shop_cell", null, true, typeof(cs_shop_btn)));
 		foreach(GameObject cell in new[] { gui_inv.pf_inv_cell, gui_inv.pf_shop_cell })
 		{
@@ -98,6 +100,7 @@ public static class Rig
 			ui(cell, "cell_lock");
 			ui(cell, "cell_price", typeof(Text));
 		}
+		Scenes.inv_cells(gui_inv);
 
 		// Notices, sounds and the store.
 		GameObject alert = prefab(Build.ui("pf_item_alert", null, true, typeof(Image), typeof(cs_item_alert)));

@@ -17,7 +17,7 @@ public static partial class Scenes
 		Build.obj("npc_pillow", obj_base1);
 	}
 
-	// The home: the player and the partner, the music, the house places, the bed and the night camera.
+	// The home: the player and the partner, the music, the house places, the bed, the night camera and the desk.
 	public static void scene_apart()
 	{
 		Chara.player(null, Vector3.zero);
@@ -25,9 +25,13 @@ public static partial class Scenes
 		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip("bgm_home");
 		GameObject house_array = Build.obj("house_array", null);
 		for(int i = 0; i < cs_main.storage.house.Length; i++) Build.obj("obj_spawn_top" + i, house_array, typeof(cs_spawn_top)).GetComponent<cs_spawn_top>().array_id = i;
+		home(house_array);
 		Build.obj("trigger_nspot", Build.obj("trigger_bed", null, new Vector3(-3, 0, 2)));
+		bed(GameObject.Find("trigger_bed"));
 		GameObject obj_cam_night = Build.obj("obj_cam_night", null, new Vector3(0, 2, -3), typeof(BoxCollider), typeof(cs_cam_ctrl));
 		Build.obj("cam_pos", obj_cam_night, new Vector3(0, 2.5f, -4));
+		desk(new Vector3(3, 0, 3));
+		desk_pc(GameObject.Find("obj_desk"));
 	}
 
 	// Seven rail blocks 138.799 apart in the order the recycling expects (block0 nearest, then 6 ... 1),

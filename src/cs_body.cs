@@ -30,6 +30,7 @@ public class cs_body : MonoBehaviour
 	private int wgun_rem = 0;
 	private int action_cooldown = 0;
 	private int idle_counter = 200;
+	private float pedal_time = 0f;
 	private Vector3 head_rot_current = Vector3.zero;
 	private Vector3 head_rot_target = Vector3.zero;
 	private Rigidbody rb_comp;
@@ -649,9 +650,28 @@ public class cs_body : MonoBehaviour
 	{
 		f_fix_height(false);
 		f_wgun_update();
+		// Standing up ends a date.
+		if (Input.GetKeyDown("e") && cs_main.gui_state == "date")
+		{
+			cs_main.gui_ref.GetComponent<cs_main>().f_spot_close();
+		}
 		if (Input.GetKeyDown("e") && (cs_main.gui_state == "none" || cs_main.gui_state == "gui_btns") && target_pos_counter == 0)
 		{
 			f_sit();
+		}
+		// A click on the spot at hand uses it (cs_main.f_action), as cs_trigger_menu's spots are;
+		// in a job ("nogui") too.
+		RaycastHit hit;
+		if (Input.GetKeyDown("mouse 0") && (cs_main.gui_state == "none" || cs_main.gui_state == "nogui") && cs_main.interact_spot != null && cs_main.interact_spot.GetComponent<Collider>().Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, 10f))
+		{
+			cs_main.gui_ref.GetComponent<cs_main>().f_action(cs_main.interact_spot);
+		}
+		// On the bicycle the pedals turn with its front wheel.
+		if (sit_state == 57 && target_bench.name == "trigger_bicycle")
+		{
+			cs_bicycle bicycle = target_bench.GetComponentInParent<cs_bicycle>();
+			pedal_time = (pedal_time + bicycle.wheelColliders[0].rpm / 60f * Time.deltaTime) % 1f;
+			bicycle.f_pedals(pedal_time);
 		}
 	}
 
@@ -795,6 +815,8 @@ public class cs_body : MonoBehaviour
 			{
 				cs_main.bench_spot = spot;
 			}
+			// In the café job the dish in hand is served at the customer's desk.
+			cs_cafe.f_serve(spot);
 		}
 		else if (spot.GetComponent<cs_shop>() != null)
 		{
@@ -808,6 +830,10 @@ public class cs_body : MonoBehaviour
 				audio_src.PlayOneShot(cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_door, 1f);
 				door.f_door();
 			}
+		}
+		else if (other.tag == "tag_action")
+		{
+			cs_main.interact_spot = spot;
 		}
 		else if (spot.name == "trigger_goal" && cs_main.vr == 6)
 		{
@@ -849,6 +875,26 @@ public class cs_body : MonoBehaviour
 			else if (sea_level < swim_level - 0.1f && sit_state == 50)
 			{
 				f_swim(false);
+			}
+		}
+	}
+
+	void OnCollisionEnter (Collision coll)
+	{
+		// Touching the one who hides finds her; a cat's fireball costs a hit point, and the last one
+		// loses the battle.
+		string n = coll.transform.name;
+		if (cs_main.vr == 3 && (n == "obj_chara" || n == "pf_pillow"))
+		{
+			cs_main.date_spot.GetComponentInParent<cs_hideseek>().f_hideseek_win();
+		}
+		else if (cs_main.vr == 1 && n == "pf_fireball")
+		{
+			Destroy(coll.transform.gameObject);
+			cs_main.gui_ref.GetComponent<cs_main>().f_hp_update(-1);
+			if (cs_main.player.hp == 0)
+			{
+				cs_main.date_spot.GetComponentInParent<cs_wg>().f_defeat();
 			}
 		}
 	}

@@ -32,6 +32,7 @@ public class cs_clothes : MonoBehaviour
 	private Transform head_bone;
 	private Transform hips_bone;
 	private GameObject obj_tail;
+	private GameObject obj_pet;
 	private string shoes_id = "0";
 
 	public void f_initialize ()
@@ -136,6 +137,15 @@ public class cs_clothes : MonoBehaviour
 			Destroy(obj_tail);
 		}
 		obj_tail = f_attach(equip[6], hips_bone);
+		// A pet (910) worn in slot 7 rides on the head.
+		if (obj_pet != null)
+		{
+			Destroy(obj_pet);
+		}
+		if (f_id(equip[7]).StartsWith("910"))
+		{
+			obj_pet = f_attach(equip[7], head_bone);
+		}
 		f_change_acc(equip[11]);
 		f_restore_hold();
 	}

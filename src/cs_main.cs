@@ -99,6 +99,12 @@ public class cs_main : MonoBehaviour
 	public static string[] house_allow = new string[] { "940", "943", "944", "945", "947" };
 	public static string[] shelf_disallow = new string[] { "100", "110", "120", "910" };
 	public static string[] sit_disallow = new string[] { "90009" };
+	// The spot actions that open a panel of cs_gui_inv, named as its kinds.
+	static string[] inv_spots = new string[] { "shop", "gachapon", "gachapon1", "sell", "sellsq", "hair_player", "hair_chara", "wardrobe", "table", "fridge", "rackc", "racka", "rackb", "emastand", "house", "cooking", "cafecook", "recycle" };
+	// The event spots, and the skill each trains: they ask first (their text is the action's), and
+	// f_req_yes starts the event of the request named after the action.
+	static string[] event_spots = new string[] { "wg", "hs", "100m", "arubaito" };
+	static string[] event_skills = new string[] { "sports", "intimacy", "sports", null };
 	public static string[] holds_onehand = new string[] { "pf_pillow", "obj_cola", "obj_taiyaki", "obj_crepe", "obj_icecream", "obj_phone" };
 
 	public static bool mobile = false, debug = false;
@@ -513,10 +519,12 @@ public class cs_main : MonoBehaviour
 	public void f_find_player()
 	{
 		obj_player = GameObject.Find("obj_player");
-		// The title has its own menu; in the game the HUD comes back.
+		// The title has its own menu (and camera, lock 6); in the game the HUD and the free camera
+		// come back.
 		if(!SceneManager.GetSceneByName("scene_start").isLoaded)
 		{
 			f_gui_restore();
+			Camera.main.GetComponent<cs_camera>().f_camera_lock(0, null);
 		}
 	}
 
@@ -563,12 +571,59 @@ public class cs_main : MonoBehaviour
 
 	public void f_inv_success(string kind)
 	{
-		gui_state = kind;
+		// Pets are sold at the same counter as other things ("sell").
+		gui_state = kind == "sellsq" ? "sell" : kind;
 		f_gui_simple();
 		gui_inv.SetActive(true);
 		gui_inv.GetComponent<cs_gui_inv>().f_inv_disappear();
 		gui_inv.GetComponent<cs_gui_inv>().f_inv_appear(kind);
 		f_hud_update();
+	}
+
+	// The toolbar's bag buttons: 1 the player's, otherwise the partner's. The camera frames the
+	// body first (lock 1) and then opens the bag with f_inv_success.
+	public void f_inv_btn(int who)
+	{
+		Camera.main.GetComponent<cs_camera>().f_camera_lock(1, who == 1 ? obj_player : obj_chara);
+	}
+
+	// The panel's close button. An unbought hairstyle goes back to the kept one, a dish left on
+	// the table is the partner's dinner, and the café job keeps its own HUD.
+	public void f_inv_close()
+	{
+		if(gui_state.StartsWith("hair"))
+		{
+			(gui_state == "hair_chara" ? obj_chara : obj_player).GetComponent<cs_customize>().f_hair_rebuild();
+		}
+		bool dinner = gui_state == "table" && storage.racks[2].items[0] != "0" && obj_chara != null;
+		gui_inv.GetComponent<cs_gui_inv>().f_inv_disappear();
+		gui_inv.SetActive(false);
+		gui_info.SetActive(false);
+		Camera.main.GetComponent<cs_camera>().f_camera_lock(0, null);
+		if(vr == 5)
+		{
+			gui_state = "nogui";
+			return;
+		}
+		f_gui_restore();
+		if(dinner)
+		{
+			gui_state = "eat";
+		}
+	}
+
+	// The sell counter's button: what lies on it is paid at its price.
+	public void f_sell()
+	{
+		if(sell_array[0] == "0")
+		{
+			return;
+		}
+		cs_sfx.f_gui_sfx("sfx_cash");
+		f_money_update(f_price(sell_array[0]));
+		sell_array[0] = "0";
+		gui_inv.GetComponent<cs_gui_inv>().parent_right.transform.Find("pf_sell_cell").GetComponent<cs_inv_cell>().f_set_sprite("0");
+		f_sell_price("0");
 	}
 
 	public void f_stats_success(string kind)
@@ -719,6 +774,188 @@ public class cs_main : MonoBehaviour
 	}
 
 	//==========================================================================
+	// The player's use of a spot: cs_body keeps the spot touched in interact_spot, and a click on
+	// it comes here. Its cs_action says what it does; an NPC's head dummy starts a talk.
+
+	public void f_action(GameObject spot)
+	{
+		cs_npc npc = spot.GetComponentInParent<cs_npc>();
+		cs_action act = spot.GetComponent<cs_action>();
+		if(npc != null)
+		{
+			f_npc_talk(npc, act.message);
+		}
+		else if(act.action == "obtain")
+		{
+			// A drop, a shell or a pet goes to the bag; limits[0] counts the day's finds.
+			if(cs_gui_inv.f_find_empty(act.obtain) < 0)
+			{
+				cs_message.f_gui_message("invfull");
+				return;
+			}
+			player.limits[0]++;
+			cs_alerter.obj_ref.GetComponent<cs_alerter>().f_alert(act.obtain, "item");
+			interact_spot = null;
+			act.f_destroy();
+			// A tree's fruit leaves its slot empty to grow again.
+			if(spot.GetComponent<cs_fruit>() != null)
+			{
+				spot.GetComponent<cs_fruit>().f_fruit_update("0");
+			}
+		}
+		else if(Array.IndexOf(inv_spots, act.action) > -1)
+		{
+			// A shop, the salon or a place at home opens its panel; a home place's rack is the
+			// house place it stands on. The salon's camera frames its chair (trigger_hair).
+			cs_spawn_top place = spot.GetComponentInParent<cs_spawn_top>();
+			rack_id = place == null ? 0 : place.array_id;
+			if(act.action.StartsWith("hair"))
+			{
+				Camera.main.GetComponent<cs_camera>().f_camera_lock(2, spot);
+			}
+			f_inv_success(act.action);
+		}
+		else if(act.action == "cafejob" && vr == 0)
+		{
+			date_spot = spot;
+			req_action = "cafereq";
+			cs_message.f_event_req("cafejob", act.stamina, "cooking", null);
+		}
+		else if(act.action == "bed")
+		{
+			// The bed's shelf, with btn_sleep (f_sleep).
+			rack_id = 1;
+			f_inv_success("bed");
+		}
+		else if(act.action == "grades")
+		{
+			gui_btns.GetComponent<cs_gui_btns>().f_activate("grades");
+		}
+		else if(Array.IndexOf(event_spots, act.action) > -1 && vr == 0)
+		{
+			date_spot = spot;
+			req_action = act.action + "req";
+			cs_message.f_event_req(act.action, act.stamina, event_skills[Array.IndexOf(event_spots, act.action)], null);
+		}
+		else if(act.action == "ufo" && vr == 0)
+		{
+			// The claw machine: its panel buys credits and works the crane, framed by the camera.
+			gui_state = "ufo";
+			f_gui_simple();
+			GameObject ufo = spot.GetComponentInParent<cs_ufo>().gameObject;
+			transform.Find("gui_ufo").gameObject.SetActive(true);
+			transform.Find("gui_ufo").GetComponent<cs_gui_ufo>().f_activate(ufo);
+			Camera.main.GetComponent<cs_camera>().f_zoom_spot(ufo);
+		}
+		else if(act.action == "tennis" && vr == 0 && obj_chara != null && obj_chara.activeInHierarchy)
+		{
+			// The court: the partner plays (cs_behavior) and the player holds the racket, until the
+			// next click.
+			cs_chara.behavior = cs_chara.behavior == "tennis" ? "follow" : "tennis";
+		}
+	}
+
+	// The NPC stops and turns to the player (cs_npc, gui_state "npcgirl") and says her message. A
+	// classmate is asked along when the player has no partner; the answer ends the talk.
+	void f_npc_talk(cs_npc npc, string message)
+	{
+		npc.f_npc_disable();
+		interact_spot = npc.obj_h_dummy;
+		npc_spot = npc.obj_h_dummy;
+		gui_state = "npcgirl";
+		if(npc.GetComponent<cs_ref>() != null && player.gfref == 0)
+		{
+			cs_message.f_gui_message(message);
+			req_action = "invitereq";
+			cs_message.f_gui_req("npcinvite", 2);
+		}
+		else
+		{
+			cs_message.f_gui_req(message, 1);
+		}
+	}
+
+	// Invited, she becomes the partner (cs_npc.f_npc_chara); otherwise she goes on her way.
+	void f_npc_end(bool invited)
+	{
+		cs_npc npc = interact_spot.GetComponentInParent<cs_npc>();
+		interact_spot = null;
+		npc_spot = null;
+		f_gui_restore();
+		if(invited)
+		{
+			player.gfref = npc.GetComponent<cs_ref>().ref_id;
+			npc.f_npc_chara();
+		}
+		else
+		{
+			npc.StartCoroutine(npc.f_npc_restore());
+		}
+	}
+
+	//==========================================================================
+	// The day: a game hour passes in a minute while the player is about. The school bell rings at
+	// 9 and 11, and at 8 pm the night comes.
+
+	void Update()
+	{
+		if(obj_player == null || cs_loader.load_kind != string.Empty || vr != 0 || gui_state == "disable" || gui_state == "exit" || gui_state == "rent")
+		{
+			return;
+		}
+		float hour = player.timecount;
+		player.timecount += Time.deltaTime / 60f;
+		GameObject npc_creator = GameObject.Find("npc_creator");
+		if(npc_creator != null && hour < 9f && player.timecount >= 9f)
+		{
+			npc_creator.GetComponent<cs_npc_create>().f_school_start(true);
+		}
+		if(npc_creator != null && hour < 11f && player.timecount >= 11f)
+		{
+			npc_creator.GetComponent<cs_npc_create>().f_school_end();
+		}
+		if(player.timecount >= 20f)
+		{
+			f_sleep();
+		}
+		// An event's result banner stays until it has gone or is clicked away, and an event that
+		// has ended gives way to the plain HUD.
+		GameObject announce = transform.Find("gui_announce").gameObject;
+		if(gui_state == "announce" && Input.GetKeyDown("mouse 0"))
+		{
+			announce.SetActive(false);
+		}
+		if(gui_state == "announce" && !announce.activeSelf || gui_state == "none" && gui_vr.activeSelf)
+		{
+			f_close_all();
+			f_gui_restore();
+		}
+		// On a date, a click while the kiss window is open starts the kiss (cs_gui_kiss).
+		if(gui_state == "date" && kiss_counter > 1 && Input.GetKeyDown("mouse 0"))
+		{
+			gui_state = "kiss";
+			gui_kiss.SetActive(true);
+		}
+	}
+
+	// Standing up from a date, and the claw machine's close button: the view, the HUD and the spot
+	// come back.
+	public void f_spot_close()
+	{
+		transform.Find("gui_ufo").gameObject.SetActive(false);
+		Camera.main.GetComponent<cs_camera>().f_camera_lock(0, null);
+		Camera.main.GetComponent<cs_camera>().f_zoom_disable();
+		f_gui_restore();
+		f_spot_release();
+	}
+
+	// btn_sleep of the bed's shelf, and 8 pm: cs_loader runs the night.
+	public void f_sleep()
+	{
+		cs_loader.load_kind = "day";
+	}
+
+	//==========================================================================
 	// New game
 
 	public void f_newgame_reset()
@@ -776,9 +1013,10 @@ public class cs_main : MonoBehaviour
 			Application.Quit();
 			return;
 		}
-		// The drawing pays its own stamina; the other activities pay their spot's cost here. The
-		// piano and the drawing give their skills when they end.
-		if(action != "drawreq" && date_spot != null && date_spot.GetComponent<cs_action>() != null)
+		// The drawing, the café job, the VR battle and the leaf job pay their own stamina; the other
+		// activities pay their spot's cost here. The piano and the drawing give their skills when
+		// they end.
+		if(Array.IndexOf(new string[] { "drawreq", "cafereq", "wgreq", "arubaitoreq" }, action) < 0 && date_spot != null && date_spot.GetComponent<cs_action>() != null)
 		{
 			f_stamina_effect(-date_spot.GetComponent<cs_action>().stamina);
 		}
@@ -833,10 +1071,39 @@ public class cs_main : MonoBehaviour
 			gui_state = "piano";
 			gui_piano.SetActive(true);
 		}
+		else if(action == "cafereq")
+		{
+			f_date_prepare();
+			date_spot.GetComponentInParent<cs_cafe>().f_event_start();
+		}
+		else if(action == "invitereq")
+		{
+			f_npc_end(true);
+		}
+		else if(action == "wgreq")
+		{
+			date_spot.GetComponentInParent<cs_wg>().f_wg_start();
+		}
+		else if(action == "hsreq")
+		{
+			date_spot.GetComponentInParent<cs_hideseek>().f_event_start();
+		}
+		else if(action == "100mreq")
+		{
+			date_spot.GetComponentInParent<cs_100m>().f_event_start();
+		}
+		else if(action == "arubaitoreq")
+		{
+			date_spot.GetComponentInParent<cs_arubaito>().f_event_start();
+		}
 	}
 
 	public void f_req_no()
 	{
 		transform.Find("gui_req").gameObject.SetActive(false);
+		if(gui_state == "npcgirl")
+		{
+			f_npc_end(false);
+		}
 	}
 }

@@ -97,10 +97,11 @@ public static class cs_message
 		f_req_show(f_gui_string(key), kind);
 	}
 
-	// Asks to start an activity, with its stamina cost and the skills it trains. skill2 may be null.
+	// Asks to start an activity, with its stamina cost and the skills it trains. skill2, or both
+	// skills of a job that trains none, may be null.
 	public static void f_event_req(string key, int stamina, string skill1, string skill2)
 	{
-		string text = f_gui_string(key) + "\n" + f_gui_string("stamina") + " : -" + stamina + "\n" + f_gui_string(skill1);
+		string text = f_gui_string(key) + "\n" + f_gui_string("stamina") + " : -" + stamina + (skill1 == null ? string.Empty : "\n" + f_gui_string(skill1));
 		if(skill2 != null)
 		{
 			text += ", " + f_gui_string(skill2);

@@ -1,0 +1,26 @@
+// The host's part for the phone, the saves and the drawing: the home desk whose menu asks for a
+// drawing, and the panel that shows the saved drawing.
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+	// The desk, its chair's seat (tag_bench) with the partner's spot, and the menu's drawing spot
+	// (10 stamina).
+	public static void desk(Vector3 position)
+	{
+		GameObject desk = Build.obj("trigger_desk", Build.obj("obj_chair", Build.obj("obj_desk", null)), position);
+		desk.tag = "tag_bench";
+		Build.trigger(desk, Vector3.one);
+		Build.obj("trigger_nspot", desk, position - Vector3.forward);
+		GameObject draw = Build.obj("obj_draw", Build.obj("trigger_menu", desk), position + Vector3.up, typeof(BoxCollider), typeof(cs_action), typeof(cs_trigger_menu));
+		draw.GetComponent<cs_action>().stamina = 10;
+		draw.GetComponent<cs_trigger_menu>().action = "draw";
+	}
+
+	// gui_main/gui_drawing shows the saved drawing: its buttons call cs_img_load's f_load and f_delete.
+	public static void drawing(GameObject gui_main)
+	{
+		Rig.ui(gui_main, "gui_drawing", typeof(RawImage), typeof(cs_img_load)).SetActive(false);
+	}
+}

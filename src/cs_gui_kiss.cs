@@ -77,8 +77,8 @@ public class cs_gui_kiss : MonoBehaviour
 		cs_body.kissp_angle = Mathf.Lerp(cs_body.kissp_angle, cs_body.kiss_angle_target / 2f, Time.deltaTime * 3f);
 	}
 
-	// The lowest falling dot of the column within 64 of the line is caught.
-	private void f_dot_press(int column)
+	// The lowest falling dot of the column within 64 of the line is caught (the piano's too).
+	public static cs_kiss_dot f_dot_find(List<GameObject> dots, int column)
 	{
 		cs_kiss_dot hit_dot = null;
 		foreach (GameObject dot in dots)
@@ -92,6 +92,12 @@ public class cs_gui_kiss : MonoBehaviour
 				}
 			}
 		}
+		return hit_dot;
+	}
+
+	private void f_dot_press(int column)
+	{
+		cs_kiss_dot hit_dot = f_dot_find(dots, column);
 		if (hit_dot != null)
 		{
 			hit_dot.f_catch();

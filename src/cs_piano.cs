@@ -84,18 +84,7 @@ public class cs_piano : MonoBehaviour
 	{
 		test_counter = 5f;
 		f_piano_key(cs_main.gui_ref.GetComponent<cs_main>().obj_player, column);
-		cs_kiss_dot hit_dot = null;
-		foreach (GameObject dot in dots)
-		{
-			if (dot != null)
-			{
-				cs_kiss_dot d = dot.GetComponent<cs_kiss_dot>();
-				if (d.column == column && d.dot_state == 0 && Mathf.Abs(d.pos) < 64f && (hit_dot == null || d.pos < hit_dot.pos))
-				{
-					hit_dot = d;
-				}
-			}
-		}
+		cs_kiss_dot hit_dot = cs_gui_kiss.f_dot_find(dots, column);
 		if (hit_dot != null)
 		{
 			hit_dot.f_catch();

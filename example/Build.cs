@@ -1,7 +1,6 @@
 // The host's part: small helpers that build objects the way a scene file would.
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static class Build
 {
@@ -29,12 +28,6 @@ public static class Build
 		GameObject go = obj(name, parent, with_rect);
 		go.SetActive(active);
 		return go;
-	}
-
-	// A GUI text child named gui_text, the name most panels use for their label.
-	public static Text text(GameObject parent, string name = "gui_text")
-	{
-		return ui(name, parent, true, typeof(Text)).GetComponent<Text>();
 	}
 
 	// A trigger volume of the given size.

@@ -34,10 +34,10 @@ public static class Program
 			string[] part = rest.Split(' ', 3);
 			if(word[0] == "click") click(part[0], part[1], part.Length > 2 ? part[2] : null);
 			else if(word[0] == "type") type(part[0], rest.Split(' ', 2)[1]);
-			else if(word[0] == "key") { Input.SetKey(rest, true); Engine.Frame(); Input.SetKey(rest, false); }
+			else if(word[0] == "key") key(rest);
 			else if(word[0] == "enter") Engine.Send(GameObject.Find("obj_player"), "OnTriggerEnter", find(rest).GetComponent<Collider>());
 			else if(word[0] == "touch") touch(find(rest));
-			else if(word[0] == "load") { cs_loader.level_to_load = rest; cs_loader.load_kind = "level"; }
+			else if(word[0] == "load") Rig.load(rest);
 			else if(word[0] == "drag") { string[] w = rest.Split(' '); drag(cell(w[0], int.Parse(w[1])), cell(w[2], int.Parse(w[3]))); }
 			else if(word[0] == "frames") { for(int i = int.Parse(rest); i > 0; i--) { Engine.Frame(); show(false); } }
 			else if(word[0] == "print") show(true);
@@ -79,6 +79,14 @@ public static class Program
 			return;
 		}
 		throw new ArgumentException("no handler " + name + " on " + path);
+	}
+
+	// A key pressed for a frame.
+	public static void key(string name)
+	{
+		Input.SetKey(name, true);
+		Engine.Frame();
+		Input.SetKey(name, false);
 	}
 
 	// The player bumps into a body, as the engine reports a contact.

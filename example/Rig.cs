@@ -164,9 +164,15 @@ public static class Rig
 	{
 		boot();
 		faded_in("scene_start");
+		load(scene);
+		faded_in(scene);
+	}
+
+	// A change of scene the way the scripts ask for it: cs_loader fades out, loads it and fades in.
+	public static void load(string scene)
+	{
 		cs_loader.level_to_load = scene;
 		cs_loader.load_kind = "level";
-		faded_in(scene);
 	}
 
 	// Runs until the scene is loaded and faded in; false when it does not come.

@@ -26,8 +26,9 @@ public static partial class Scenes
 		GameObject house_array = Build.obj("house_array", null);
 		for(int i = 0; i < cs_main.storage.house.Length; i++) Build.obj("obj_spawn_top" + i, house_array, typeof(cs_spawn_top)).GetComponent<cs_spawn_top>().array_id = i;
 		home(house_array);
-		Build.obj("trigger_nspot", Build.obj("trigger_bed", null, new Vector3(-3, 0, 2)));
-		bed(GameObject.Find("trigger_bed"));
+		GameObject trigger_bed = Build.obj("trigger_bed", null, new Vector3(-3, 0, 2));
+		Build.obj("trigger_nspot", trigger_bed);
+		bed(trigger_bed);
 		GameObject obj_cam_night = Build.obj("obj_cam_night", null, new Vector3(0, 2, -3), typeof(BoxCollider), typeof(cs_cam_ctrl));
 		Build.obj("cam_pos", obj_cam_night, new Vector3(0, 2.5f, -4));
 		desk(new Vector3(3, 0, 3));

@@ -13,10 +13,7 @@ public static partial class Scenes
 		desk.tag = "tag_bench";
 		Build.trigger(desk, Vector3.one);
 		Build.obj("trigger_nspot", desk, position - Vector3.forward);
-		GameObject draw = Build.obj("obj_draw", Build.obj("trigger_menu", desk), position + Vector3.up, typeof(cs_action), typeof(cs_trigger_menu));
-		Build.trigger(draw, Vector3.one);
-		draw.GetComponent<cs_action>().stamina = 10;
-		draw.GetComponent<cs_trigger_menu>().action = "draw";
+		menu(desk, "draw", 10);
 	}
 
 	// gui_main/gui_drawing shows the saved drawing: its buttons call cs_img_load's f_load and f_delete.

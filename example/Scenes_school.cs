@@ -31,11 +31,9 @@ public static partial class Scenes
 		Build.obj("items", creator.sunday_spot).SetActive(false);
 		spot("trigger_grades", Build.obj("obj_board", null, new Vector3(3, 0, 3)), "grades");
 		// A desk in the classroom and its study spot (cs_trigger_menu "kanji").
-		seat(Build.obj("trigger_desk", null, new Vector3(-3, 0, 10)));
-		GameObject kanji = Build.obj("trigger_kanji", Build.obj("trigger_menu", null), new Vector3(-3, 1, 11), typeof(cs_action), typeof(cs_trigger_menu));
-		Build.trigger(kanji, Vector3.one);
-		kanji.GetComponent<cs_action>().stamina = 2;
-		kanji.GetComponent<cs_trigger_menu>().action = "kanji";
+		GameObject desk = Build.obj("trigger_desk", null, new Vector3(-3, 0, 10));
+		seat(desk);
+		menu(desk, "kanji", 2);
 
 		// The pool: swimming in obj_pool within swim_bounds, climbing out at the trigger_spot of a
 		// trigger_swimup on each side.

@@ -87,8 +87,13 @@ public class cs_clothes : MonoBehaviour
 		return item_value;
 	}
 
-	private GameObject f_attach (string item_value, Transform bone)
+	// The piece worn there before goes, and the new one is put on the bone.
+	private GameObject f_attach (GameObject old_item, string item_value, Transform bone)
 	{
+		if (old_item != null)
+		{
+			Destroy(old_item);
+		}
 		string item_id = f_id(item_value);
 		if (item_id == "0")
 		{
@@ -132,20 +137,9 @@ public class cs_clothes : MonoBehaviour
 			}
 		}
 		f_change_shoes(equip[3]);
-		if (obj_tail != null)
-		{
-			Destroy(obj_tail);
-		}
-		obj_tail = f_attach(equip[6], hips_bone);
+		obj_tail = f_attach(obj_tail, equip[6], hips_bone);
 		// A pet (910) worn in slot 7 rides on the head.
-		if (obj_pet != null)
-		{
-			Destroy(obj_pet);
-		}
-		if (f_id(equip[7]).StartsWith("910"))
-		{
-			obj_pet = f_attach(equip[7], head_bone);
-		}
+		obj_pet = f_attach(obj_pet, f_id(equip[7]).StartsWith("910") ? equip[7] : "0", head_bone);
 		f_change_acc(equip[11]);
 		f_restore_hold();
 	}
@@ -172,11 +166,7 @@ public class cs_clothes : MonoBehaviour
 		{
 			f_initialize();
 		}
-		if (obj_hat != null)
-		{
-			Destroy(obj_hat);
-		}
-		obj_hat = f_attach(item_id, head_bone);
+		obj_hat = f_attach(obj_hat, item_id, head_bone);
 	}
 
 	public void f_change_hold (string item_id)
@@ -185,11 +175,7 @@ public class cs_clothes : MonoBehaviour
 		{
 			f_initialize();
 		}
-		if (obj_hold != null)
-		{
-			Destroy(obj_hold);
-		}
-		obj_hold = f_attach(item_id, hand_bone);
+		obj_hold = f_attach(obj_hold, item_id, hand_bone);
 	}
 
 	/// <summary>

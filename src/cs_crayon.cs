@@ -18,7 +18,7 @@ public class cs_crayon : MonoBehaviour
 	private Vector2 last_pos = new Vector2(9999f, 9999f);
 
 	/// <summary>
-	/// Clears the canvas and charges the stamina cost of the drawing spot.
+	/// Clears the canvas; the drawing spot's stamina was paid when the request was accepted.
 	/// </summary>
 	public void f_activate()
 	{
@@ -29,12 +29,6 @@ public class cs_crayon : MonoBehaviour
 		}
 		strokes = 0;
 		draw_counter = draw_time;
-		int energy_cost = 0;
-		if (cs_main.date_spot != null && cs_main.date_spot.GetComponent<cs_action>() != null)
-		{
-			energy_cost = (-1) * cs_main.date_spot.GetComponent<cs_action>().stamina;
-		}
-		cs_main.f_stamina_effect(energy_cost);
 	}
 
 	void Update()
@@ -84,11 +78,7 @@ public class cs_crayon : MonoBehaviour
 		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "sc3d_draw.png"), draw_tex.EncodeToPNG());
 		Destroy(draw_tex);
 
-		if (cs_main.date_spot != null && cs_main.date_spot.GetComponent<cs_action>() != null)
-		{
-			cs_main.date_spot.GetComponent<cs_action>().f_activate();
-		}
-		cs_main.date_spot = null;
+		cs_main.f_spot_release();
 		cs_main.gui_state = "none";
 		gameObject.SetActive(false);
 		cs_message.f_gui_announce("victory", 1);

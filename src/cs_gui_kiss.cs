@@ -95,6 +95,29 @@ public class cs_gui_kiss : MonoBehaviour
 		return hit_dot;
 	}
 
+	// A new dot falls from the top of the panel in the column, at x (the piano's too).
+	public static GameObject f_dot_new(GameObject pf_dot, Transform panel, List<GameObject> dots, int column, float x)
+	{
+		GameObject dot = Instantiate(pf_dot);
+		dot.transform.SetParent(panel, false);
+		dot.GetComponent<RectTransform>().anchoredPosition = new Vector2(x, 512f);
+		dot.GetComponent<cs_kiss_dot>().column = column;
+		dot.GetComponent<cs_kiss_dot>().speed = 4f;
+		dot.GetComponent<cs_kiss_dot>().pos = 512f;
+		dots.Add(dot);
+		return dot;
+	}
+
+	// The dots left on the panel go (the piano's too).
+	public static void f_dots_clear(List<GameObject> dots)
+	{
+		foreach (GameObject dot in dots)
+		{
+			if (dot != null) { Destroy(dot); }
+		}
+		dots.Clear();
+	}
+
 	private void f_dot_press(int column)
 	{
 		cs_kiss_dot hit_dot = f_dot_find(dots, column);
@@ -107,18 +130,12 @@ public class cs_gui_kiss : MonoBehaviour
 
 	private void f_dot_spawn(int column, int color)
 	{
-		GameObject dot = Instantiate(pf_kiss_dot);
-		dot.transform.SetParent(transform, false);
-		dot.GetComponent<RectTransform>().anchoredPosition = new Vector2(-192f + 128f * column, 512f);
+		GameObject dot = f_dot_new(pf_kiss_dot, transform, dots, column, -192f + 128f * column);
 		if (color == 1)
 		{
 			dot.GetComponent<Image>().color = Color.gray;
 		}
-		dot.GetComponent<cs_kiss_dot>().column = column;
 		dot.GetComponent<cs_kiss_dot>().color = color;
-		dot.GetComponent<cs_kiss_dot>().speed = 4f;
-		dot.GetComponent<cs_kiss_dot>().pos = 512f;
-		dots.Add(dot);
 	}
 
 	private IEnumerator f_kiss()
@@ -191,11 +208,7 @@ public class cs_gui_kiss : MonoBehaviour
 		{
 			Camera.main.GetComponent<cs_camera>().f_camera_lock(0, null);
 		}
-		foreach (GameObject dot in dots)
-		{
-			if (dot != null) { Destroy(dot); }
-		}
-		dots.Clear();
+		f_dots_clear(dots);
 		kiss_state = 0;
 		pocky_kind = string.Empty;
 		cs_body.kiss_angle = 0f;

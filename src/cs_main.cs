@@ -45,7 +45,7 @@ public class cs_main : MonoBehaviour
 		public string[] inventory = f_zeros(20);
 		public string[] house = f_zeros(10);
 		public string[] ema = f_zeros(12);
-		public class_rack[] racks = f_racks(10);
+		public class_rack[] racks = f_new_array<class_rack>(10);
 	}
 
 	// 0 is the wardrobe, 1 the bed, 2 the table; the others follow their furniture.
@@ -73,7 +73,7 @@ public class cs_main : MonoBehaviour
 	public static string gui_state = "disable";
 
 	public static class_player player = new class_player();
-	public static class_girl[] girls = f_girls();
+	public static class_girl[] girls = f_new_array<class_girl>(10);
 	public static class_storage storage = new class_storage();
 	public static class_sett sett = new class_sett();
 	public static class_prem prem = new class_prem();
@@ -103,8 +103,8 @@ public class cs_main : MonoBehaviour
 	static string[] inv_spots = new string[] { "shop", "gachapon", "gachapon1", "sell", "sellsq", "hair_player", "hair_chara", "wardrobe", "table", "fridge", "rackc", "racka", "rackb", "emastand", "house", "cooking", "cafecook", "recycle" };
 	// The event spots, and the skill each trains: they ask first (their text is the action's), and
 	// f_req_yes starts the event of the request named after the action.
-	static string[] event_spots = new string[] { "wg", "hs", "100m", "arubaito" };
-	static string[] event_skills = new string[] { "sports", "intimacy", "sports", null };
+	static string[] event_spots = new string[] { "wg", "hs", "100m", "arubaito", "cafejob" };
+	static string[] event_skills = new string[] { "sports", "intimacy", "sports", null, "cooking" };
 	public static string[] holds_onehand = new string[] { "pf_pillow", "obj_cola", "obj_taiyaki", "obj_crepe", "obj_icecream", "obj_phone" };
 
 	public static bool mobile = false, debug = false;
@@ -131,22 +131,12 @@ public class cs_main : MonoBehaviour
 		return a;
 	}
 
-	static class_rack[] f_racks(int n)
+	static T[] f_new_array<T>(int n) where T : new()
 	{
-		class_rack[] a = new class_rack[n];
+		T[] a = new T[n];
 		for(int i = 0; i < n; i++)
 		{
-			a[i] = new class_rack();
-		}
-		return a;
-	}
-
-	static class_girl[] f_girls()
-	{
-		class_girl[] a = new class_girl[10];
-		for(int i = 0; i < a.Length; i++)
-		{
-			a[i] = new class_girl();
+			a[i] = new T();
 		}
 		return a;
 	}
@@ -296,7 +286,7 @@ public class cs_main : MonoBehaviour
 	}
 
 	// The event spot is switched on again and let go.
-	static void f_spot_release()
+	public static void f_spot_release()
 	{
 		if(date_spot != null && date_spot.GetComponent<cs_action>() != null)
 		{
@@ -557,9 +547,10 @@ public class cs_main : MonoBehaviour
 		f_vr_text(v.ToString(), cs_message.f_gui_string("score").ToUpper());
 	}
 
+	// The café job's score shows as the leaf job's does.
 	public void f_arubaito1_update(int score)
 	{
-		f_vr_text(score.ToString(), cs_message.f_gui_string("score").ToUpper());
+		f_arubaito_update(score);
 	}
 
 	public void f_ride_end(int kind)
@@ -815,12 +806,6 @@ public class cs_main : MonoBehaviour
 			}
 			f_inv_success(act.action);
 		}
-		else if(act.action == "cafejob" && vr == 0)
-		{
-			date_spot = spot;
-			req_action = "cafereq";
-			cs_message.f_event_req("cafejob", act.stamina, "cooking", null);
-		}
 		else if(act.action == "bed")
 		{
 			// The bed's shelf, with btn_sleep (f_sleep).
@@ -961,7 +946,7 @@ public class cs_main : MonoBehaviour
 	public void f_newgame_reset()
 	{
 		player = new class_player();
-		girls = f_girls();
+		girls = f_new_array<class_girl>(10);
 		// The story girls keep their names in every mode (the achievements show them).
 		for(int i = 1; i < girl_names.Length; i++)
 		{
@@ -1013,10 +998,9 @@ public class cs_main : MonoBehaviour
 			Application.Quit();
 			return;
 		}
-		// The drawing, the café job, the VR battle and the leaf job pay their own stamina; the other
-		// activities pay their spot's cost here. The piano and the drawing give their skills when
-		// they end.
-		if(Array.IndexOf(new string[] { "drawreq", "cafereq", "wgreq", "arubaitoreq" }, action) < 0 && date_spot != null && date_spot.GetComponent<cs_action>() != null)
+		// The VR battle and the leaf job pay their own stamina; the other activities pay their
+		// spot's cost here. The piano and the drawing give their skills when they end.
+		if(Array.IndexOf(new string[] { "wgreq", "arubaitoreq" }, action) < 0 && date_spot != null && date_spot.GetComponent<cs_action>() != null)
 		{
 			f_stamina_effect(-date_spot.GetComponent<cs_action>().stamina);
 		}
@@ -1071,7 +1055,7 @@ public class cs_main : MonoBehaviour
 			gui_state = "piano";
 			gui_piano.SetActive(true);
 		}
-		else if(action == "cafereq")
+		else if(action == "cafejobreq")
 		{
 			f_date_prepare();
 			date_spot.GetComponentInParent<cs_cafe>().f_event_start();

@@ -93,13 +93,7 @@ public class cs_piano : MonoBehaviour
 
 	private void f_dot_spawn(int column)
 	{
-		GameObject dot = Instantiate(pf_kiss_dot);
-		dot.transform.SetParent(transform, false);
-		dot.GetComponent<RectTransform>().anchoredPosition = new Vector2(-560f + 64f * column + (column > 8 ? 64f : 0f), 512f);
-		dot.GetComponent<cs_kiss_dot>().column = column;
-		dot.GetComponent<cs_kiss_dot>().speed = 4f;
-		dot.GetComponent<cs_kiss_dot>().pos = 512f;
-		dots.Add(dot);
+		cs_gui_kiss.f_dot_new(pf_kiss_dot, transform, dots, column, -560f + 64f * column + (column > 8 ? 64f : 0f));
 	}
 
 	/// <summary>
@@ -127,24 +121,13 @@ public class cs_piano : MonoBehaviour
 		if (cs_main.gui_state == "piano")
 		{
 			int gain = Mathf.FloorToInt(3f * (dots_total - dots_miss) / dots_total);
-			if (cs_main.date_spot != null && cs_main.date_spot.GetComponent<cs_action>() != null)
-			{
-				cs_main.date_spot.GetComponent<cs_action>().f_activate();
-			}
-			cs_main.date_spot = null;
+			cs_main.f_spot_release();
 			cs_main.gui_state = "none";
 			if (gain > 0) { cs_message.f_gui_announce("victory", 1); } else { cs_message.f_gui_announce("defeat", 0); }
 			cs_main.f_skill_effect("arts", gain);
-			if (cs_main.player.gfref != 0)
-			{
-				cs_main.f_intimacy_effect(gain);
-			}
+			cs_main.f_intimacy_effect(gain);
 		}
-		foreach (GameObject dot in dots)
-		{
-			if (dot != null) { Destroy(dot); }
-		}
-		dots.Clear();
+		cs_gui_kiss.f_dots_clear(dots);
 		piano_active = false;
 		gameObject.SetActive(false);
 	}

@@ -1,35 +1,25 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // A game in the park; the player's seat, keys and answers; what the GUI shows.
 public static class Park
 {
-	public static cs_main main { get { return cs_main.gui_ref.GetComponent<cs_main>(); } }
-
 	public static cs_main game(int gfref, int mode = 0) { return Play.game("scene_park", mode, gfref); }
-
-	public static void key(string name)
-	{
-		Input.SetKey(name, true);
-		Engine.Frame();
-		Input.SetKey(name, false);
-	}
 
 	// The player walks into the seat and sits down ("e").
 	public static void sit(string path)
 	{
 		GameObject player = GameObject.Find("obj_player");
 		Engine.Send(player, "OnTriggerEnter", GameObject.Find(path).GetComponent<Collider>());
-		key("e");
+		Program.key("e");
 		Assert.True(Engine.RunUntil(() => player.GetComponent<cs_body>().target_pos_counter == 0, 200));
 	}
 
 	// The player stands up ("e").
 	public static void stand()
 	{
-		key("e");
+		Program.key("e");
 		Assert.True(Engine.RunUntil(() => cs_body.sit_state == 0, 200));
 	}
 
@@ -37,7 +27,7 @@ public static class Park
 
 	public static void yes() { Program.click("gui_main", "f_req_yes", null); }
 
-	public static string text(string path) { return cs_main.gui_ref.transform.Find(path + "/gui_text").GetComponent<Text>().text; }
+	public static string text(string path) { return Hand.text(path + "/gui_text"); }
 
 	public static string say(string key) { return cs_message.f_gui_string(key); }
 
@@ -59,11 +49,11 @@ public class ActivityTests : GameTest
 	// The kiss notes near the line are pressed (the grey ones let through), until the kiss is over.
 	static void kiss(bool hit)
 	{
-		Park.key("mouse 0");
+		Program.key("mouse 0");
 		Assert.Equal("kiss", cs_main.gui_state);
 		for(int i = 0; i < 2000 && cs_main.gui_state == "kiss"; i++)
 		{
-			foreach(cs_kiss_dot d in Park.main.gui_kiss.GetComponentsInChildren<cs_kiss_dot>()) if(hit && d.dot_state == 0 && d.color == 0 && Mathf.Abs(d.pos) < 40f) Input.SetKey(arrows[d.column], true);
+			foreach(cs_kiss_dot d in Hand.main.gui_kiss.GetComponentsInChildren<cs_kiss_dot>()) if(hit && d.dot_state == 0 && d.color == 0 && Mathf.Abs(d.pos) < 40f) Input.SetKey(arrows[d.column], true);
 			Engine.Frame();
 			foreach(string a in arrows) Input.SetKey(a, false);
 		}
@@ -123,7 +113,7 @@ public class ActivityTests : GameTest
 		Assert.Equal("date", cs_main.gui_state);
 		Assert.Equal(127f, cs_main.girls[9].score);
 		Assert.Equal(0, cs_main.kiss_counter);
-		Park.key("e");
+		Program.key("e");
 		Assert.Equal("none", cs_main.gui_state);
 		Assert.True(Engine.RunUntil(() => cs_body.sit_state == 0, 200));
 	}
@@ -141,7 +131,7 @@ public class ActivityTests : GameTest
 		kiss(false);
 		Assert.Equal(Park.say("baka"), Park.text("gui_message"));
 		Assert.Equal(121f, cs_main.girls[9].score);
-		Park.key("e");
+		Program.key("e");
 		cs_main.kiss_counter = 2;
 		Engine.Run(5);
 		Assert.Equal(120f, cs_main.girls[9].score);
@@ -153,7 +143,7 @@ public class ActivityTests : GameTest
 		Park.yes();
 		Assert.Equal(3, cs_gui_kiss.kiss_mode);
 		Assert.True(cs_main.kiss_counter > 1);
-		Park.key("mouse 0");
+		Program.key("mouse 0");
 		Transform head = GameObject.Find("pf_pillow").transform.Find("prig/pbone.001/pbone.003");
 		Assert.True(Engine.RunUntil(() => head.localEulerAngles.x > 1f, 200));
 	}
@@ -207,10 +197,10 @@ public class ActivityTests : GameTest
 		Assert.Equal(7, cs_main.player.skills[4]);
 		Assert.Empty(GameObject.Find("obj_wg").GetComponentsInChildren<cs_box_cat>());
 		Assert.Equal("announce", cs_main.gui_state);
-		Park.key("mouse 0");
+		Program.key("mouse 0");
 		Engine.Run(1);
 		Assert.Equal("none", cs_main.gui_state);
-		Assert.True(Park.main.gui_hud.activeSelf);
+		Assert.True(Hand.main.gui_hud.activeSelf);
 	}
 
 	[Fact]
@@ -253,15 +243,14 @@ public class ActivityTests : GameTest
 		Play.game("scene_apart");
 		cs_main.player.daycount = 3;
 		cs_main.player.timecount = 8.95f;
-		cs_loader.level_to_load = "scene_school";
-		cs_loader.load_kind = "level";
+		Rig.load("scene_school");
 		Assert.True(Rig.faded_in("scene_school"));
 		Assert.True(Engine.RunUntil(() => GameObject.Find("wp_sports/trigger_100m") != null, seconds(10)));
 		Play.use(GameObject.Find("wp_sports/trigger_100m"));
 		Park.yes();
 		Assert.Equal("100m", cs_main.gui_state);
 		GameObject player = GameObject.Find("obj_player");
-		for(int i = 0; i < 90; i++) Park.key(i % 2 == 0 ? "a" : "d");
+		for(int i = 0; i < 90; i++) Program.key(i % 2 == 0 ? "a" : "d");
 		Assert.True(player.GetComponent<Rigidbody>().velocity.magnitude > 5f);
 		Engine.Run(seconds(7.5f));
 		Engine.Send(player, "OnTriggerEnter", GameObject.Find("wp_sports/trigger_100m/trigger_goal").GetComponent<Collider>());
@@ -269,7 +258,7 @@ public class ActivityTests : GameTest
 		Assert.Equal(2, cs_main.player.skills[4]);
 		Assert.Equal(4, cs_main.player.grades[2]);
 		Assert.True(Engine.RunUntil(() => cs_main.gui_state == "none", seconds(10)));
-		Assert.False(Park.main.gui_btns.activeSelf);
+		Assert.False(Hand.main.gui_btns.activeSelf);
 	}
 
 	[Fact]

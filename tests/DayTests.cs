@@ -2,24 +2,29 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// A new game's data in a scene, as the title leaves it; the player's use of a spot: touched, then
-// clicked where the camera shows it.
+// The title; a new game's data in a scene, as the title leaves it; the player's use of a spot:
+// touched, then clicked where the camera shows it.
 public static class Play
 {
+	// The game booted to its title.
+	public static cs_main title()
+	{
+		Rig.boot();
+		Assert.True(Rig.faded_in("scene_start"));
+		return Hand.main;
+	}
+
 	public static cs_main game(string scene, int mode = 2, int gfref = 0, float hour = 8f, int day = 1)
 	{
 		Engine.Reset();
-		Rig.boot();
-		Assert.True(Rig.faded_in("scene_start"));
-		cs_main main = cs_main.gui_ref.GetComponent<cs_main>();
+		cs_main main = title();
 		main.f_newgame_reset();
 		main.f_chara_build();
 		cs_main.player.mode = mode;
 		cs_main.player.gfref = gfref;
 		cs_main.player.timecount = hour;
 		cs_main.player.daycount = day;
-		cs_loader.level_to_load = scene;
-		cs_loader.load_kind = "level";
+		Rig.load(scene);
 		Assert.True(Rig.faded_in(scene));
 		return main;
 	}

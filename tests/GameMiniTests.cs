@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using TMPro;
 using Xunit;
 
@@ -9,7 +8,7 @@ public class GameMiniTests : GameTest
 {
 	static readonly string[] piano_keys = { "a", "s", "d", "f", "g", "h", "j", "k" };
 
-	static string ufo_text(string path) { return cs_main.gui_ref.transform.Find("gui_ufo/" + path).GetComponent<Text>().text; }
+	static string ufo_text(string path) { return Hand.text("gui_ufo/" + path); }
 
 	[Fact]
 	public void the_claw_machine_sells_credits_grabs_a_toy_and_the_won_toy_comes_out_of_the_chute()
@@ -27,10 +26,10 @@ public class GameMiniTests : GameTest
 		{
 			Program.click("gui_main/gui_ufo", "f_buy_credits", null);
 			Assert.Equal("1", ufo_text("btn_buy/cell_credits"));
-			Park.key("right");
-			Park.key("right");
+			Program.key("right");
+			Program.key("right");
 			Engine.Run(10);
-			Park.key("a");
+			Program.key("a");
 			Assert.True(Engine.RunUntil(() => { caught |= toy.transform.parent?.name == "crane_b"; return ufo.crane_state == 7; }, 1500));
 		}
 		Assert.True(caught);
@@ -53,8 +52,8 @@ public class GameMiniTests : GameTest
 		Program.click("gui_main/gui_ufo", "f_buy_credits", null);
 		Assert.Equal(Park.say("nomoney"), Park.text("gui_message"));
 		Assert.Equal("0", ufo_text("btn_buy/cell_credits"));
-		Park.key("a");
-		Park.key("right");
+		Program.key("a");
+		Program.key("right");
 		Assert.Equal(7, GameObject.Find("obj_ufo").GetComponent<cs_ufo>().crane_state);
 		Assert.Equal(100, cs_main.player.money);
 	}
@@ -70,7 +69,7 @@ public class GameMiniTests : GameTest
 		Assert.Equal("piano", cs_main.gui_state);
 		for(int i = 0; i < 2000 && cs_main.gui_state == "piano"; i++)
 		{
-			foreach(cs_kiss_dot d in Park.main.gui_piano.GetComponentsInChildren<cs_kiss_dot>()) if(d.dot_state == 0 && Mathf.Abs(d.pos) < 40f) Input.SetKey(piano_keys[d.column - 1], true);
+			foreach(cs_kiss_dot d in Hand.main.gui_piano.GetComponentsInChildren<cs_kiss_dot>()) if(d.dot_state == 0 && Mathf.Abs(d.pos) < 40f) Input.SetKey(piano_keys[d.column - 1], true);
 			Engine.Frame();
 			foreach(string k in piano_keys) Input.SetKey(k, false);
 		}
@@ -88,7 +87,7 @@ public class GameMiniTests : GameTest
 		Play.click(Park.menu("obj_chair_piano/trigger_sdesk", "piano"));
 		Park.yes();
 		Assert.True(Engine.RunUntil(() => cs_main.gui_state != "piano", seconds(20)));
-		Assert.Equal(24, Park.main.gui_piano.GetComponent<AudioSource>().one_shots.Count);
+		Assert.Equal(24, Hand.main.gui_piano.GetComponent<AudioSource>().one_shots.Count);
 		Assert.Equal("DEFEAT", Park.text("gui_announce"));
 	}
 

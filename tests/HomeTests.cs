@@ -5,15 +5,13 @@ using Xunit;
 // J18 and J21: the home's places, the kitchen, dinner at the table, food overnight and the fruit tree.
 public class HomeTests : GameTest
 {
-	static void bag(params string[] items) { items.CopyTo(cs_main.storage.inventory, 0); }
-
 	static Transform place(int i) { return GameObject.Find("house_array").transform.Find("obj_spawn_top" + i); }
 
 	[Fact]
 	public void the_home_places_take_and_give_items_and_furniture_stands_on_its_place_with_its_rack()
 	{
 		Play.game("scene_apart", 0);
-		bag("70002", "30001/100/3", "94001", "90501");
+		Hand.bag("70002", "30001/100/3", "94001", "90501");
 		Hand.use("spot_wardrobe");
 		Assert.Equal("WARDROBE", Hand.text("gui_inv/gui_inv_right/gui_title"));
 		Hand.drag(Hand.cell("0", 0), Hand.cell("996", 0));
@@ -41,7 +39,7 @@ public class HomeTests : GameTest
 	public void the_ema_stand_takes_only_ema_and_the_house_only_furniture_and_no_rack_that_holds_things()
 	{
 		Play.game("scene_apart", 0);
-		bag("30002", "90501", "94001");
+		Hand.bag("30002", "90501", "94001");
 		Hand.use("spot_ema");
 		Hand.drag(Hand.cell("0", 0), Hand.cell("905", 0));
 		Hand.drag(Hand.cell("0", 1), Hand.cell("905", 1));
@@ -61,7 +59,7 @@ public class HomeTests : GameTest
 	public void cooking_turns_the_ingredients_into_a_dish_for_stamina_and_refuses_what_it_cannot()
 	{
 		Play.game("scene_apart", 0);
-		bag("31002", "30002", "30001/80/3", "31002/60/3");
+		Hand.bag("31002", "30002", "30001/80/3", "31002/60/3");
 		Hand.use("spot_kitchen");
 		cs_cook_btn cook = Hand.main.gui_inv.transform.Find("gui_cooking/gui_cook_btn").GetComponent<cs_cook_btn>();
 		Assert.Equal("<color='yellow'>stamina : -1</color>", Hand.text("gui_inv/gui_cooking/gui_legend/gui_text"));
@@ -94,10 +92,9 @@ public class HomeTests : GameTest
 	{
 		Play.game("scene_apart", 0, 9);
 		cs_main.girls[9].food = 20f;
-		cs_loader.level_to_load = "scene_apart";
-		cs_loader.load_kind = "level";
+		Rig.load("scene_apart");
 		Assert.True(Engine.RunUntil(() => cs_loader.load_kind == string.Empty, 200));
-		bag(cs_main.girls[9].reqfood + "/100/3");
+		Hand.bag(cs_main.girls[9].reqfood + "/100/3");
 		GameObject table = GameObject.Find("trigger_table");
 		Assert.True(Engine.RunUntil(() => Hand.main.obj_chara.GetComponent<cs_chara>().f_check_bench(false) == table && cs_chara.sit_state != 0, 1000));
 		Hand.use("spot_table");
@@ -115,7 +112,7 @@ public class HomeTests : GameTest
 	public void food_in_the_bag_and_on_the_shelves_spoils_overnight()
 	{
 		Play.game("scene_apart", 0);
-		bag("30001/100/3", "70002");
+		Hand.bag("30001/100/3", "70002");
 		cs_main.storage.racks[3].items[0] = "32001/50/3";
 		Hand.main.f_sleep();
 		Assert.True(Play.night());
@@ -127,7 +124,7 @@ public class HomeTests : GameTest
 	public void a_planted_tree_grows_its_fruit_night_by_night_and_ripe_fruit_is_picked_into_the_bag()
 	{
 		Play.game("scene_apart", 0);
-		bag("94301");
+		Hand.bag("94301");
 		Hand.use("spot_house");
 		Hand.drag(Hand.cell("0", 0), Hand.cell("940", 7));
 		Hand.main.f_inv_close();

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The player's hand on the GUI: the example's cells and drags (Program), and a click that stays
-// down for two frames.
+// The player's hand on the GUI: the example's cells and drags (Program), a click that stays down
+// for two frames, the texts shown and the bag filled.
 public static class Hand
 {
 	public static cs_main main { get { return cs_main.gui_ref.GetComponent<cs_main>(); } }
@@ -38,18 +38,19 @@ public static class Hand
 	}
 
 	public static string text(string path) { return cs_main.gui_ref.transform.Find(path).GetComponent<Text>().text; }
+
+	// The bag's first cells hold these items.
+	public static void bag(params string[] items) { items.CopyTo(cs_main.storage.inventory, 0); }
 }
 
 // J15: the bag and the equipment of the player and the partner.
 public class InventoryTests : GameTest
 {
-	static void bag(params string[] items) { items.CopyTo(cs_main.storage.inventory, 0); }
-
 	[Fact]
 	public void the_bag_opens_for_the_player_and_the_partner_and_a_drag_dresses_them()
 	{
 		Play.game("scene_apart", 0, 9);
-		bag("70002");
+		Hand.bag("70002");
 		Hand.main.f_inv_btn(1);
 		Engine.Run(1);
 		Assert.Equal("inv_player", cs_main.gui_state);
@@ -79,7 +80,7 @@ public class InventoryTests : GameTest
 
 	static void open_bag(params string[] items)
 	{
-		bag(items);
+		Hand.bag(items);
 		Hand.main.f_inv_btn(1);
 		Engine.Run(1);
 	}
@@ -103,7 +104,7 @@ public class InventoryTests : GameTest
 	public void the_bin_deletes_an_item_and_a_photos_file_but_refuses_the_body()
 	{
 		Play.game("scene_apart", 0);
-		bag("90900/0/1", "11008");
+		Hand.bag("90900/0/1", "11008");
 		Directory.CreateDirectory(data_path);
 		string photo = Path.Combine(data_path, "sc3d_scr01.png");
 		File.WriteAllText(photo, "png");

@@ -17,8 +17,8 @@ public class NpcTests : GameTest
 
 		Play.use(saki.obj_h_dummy);
 		Assert.Equal("npcgirl", cs_main.gui_state);
-		Assert.Equal("saki : Let's have lunch together.", Play.text(cs_main.gui_ref, "gui_message/gui_text"));
-		Assert.Equal("Shall we go together?", Play.text(cs_main.gui_ref, "gui_req/gui_text"));
+		Assert.Equal("saki : Let's have lunch together.", Hand.text("gui_message/gui_text"));
+		Assert.Equal("Shall we go together?", Hand.text("gui_req/gui_text"));
 		Program.click("gui_main", "f_req_yes", null);
 		Engine.Run(5);
 		Assert.Equal(2, cs_main.player.gfref);
@@ -77,11 +77,11 @@ public class NpcTests : GameTest
 		GameObject player = main.obj_player;
 		player.transform.position = guard.transform.position + new Vector3(0, 0, 4);
 		Assert.True(Engine.RunUntil(() => guard.GetComponent<cs_npc>().sub_behavior == "chase", seconds(30)));
-		Assert.EndsWith(" : Stop right there!", Play.text(cs_main.gui_ref, "gui_message/gui_text"));
+		Assert.EndsWith(" : Stop right there!", Hand.text("gui_message/gui_text"));
 		Assert.True(Engine.RunUntil(() => cs_main.gui_state == "arrest", seconds(2)));
-		Assert.Equal("ARRESTED", Play.text(cs_main.gui_ref, "gui_announce/gui_text"));
+		Assert.Equal("ARRESTED", Hand.text("gui_announce/gui_text"));
 		Assert.True(Engine.RunUntil(() => cs_camera.camera_lock == 2, seconds(5)));
-		Assert.EndsWith(" : You are under arrest!", Play.text(cs_main.gui_ref, "gui_message/gui_text"));
+		Assert.EndsWith(" : You are under arrest!", Hand.text("gui_message/gui_text"));
 		Assert.Equal(GameObject.Find("wp_class/arrest_spot").transform.position + new Vector3(0, 0, 1.5f), player.transform.position);
 		Engine.Run(seconds(2));
 		Assert.Equal(9000, cs_main.player.money);
@@ -100,8 +100,8 @@ public class NpcTests : GameTest
 		Engine.Send(main.obj_player, "OnTriggerEnter", GameObject.Find("trigger_desk").GetComponent<Collider>());
 		main.obj_player.transform.position = new Vector3(-3, 0, 8);
 		Engine.Run(30);
-		Play.click(GameObject.Find("trigger_menu/trigger_kanji"));
-		Assert.StartsWith("Study", Play.text(cs_main.gui_ref, "gui_req/gui_text"));
+		Play.click(GameObject.Find("trigger_desk/trigger_menu/obj_kanji"));
+		Assert.StartsWith("Study", Hand.text("gui_req/gui_text"));
 		Program.click("gui_main", "f_req_yes", null);
 		Assert.Equal(2, cs_main.player.skills[1]);
 		Assert.Equal(4, cs_main.player.grades[0]);

@@ -15,8 +15,6 @@ public class PhoneTests : GameTest
 		return phone.GetComponent<cs_phone>();
 	}
 
-	public static string text(string path) { return cs_main.gui_ref.transform.Find(path).GetComponent<Text>().text; }
-
 	[Fact]
 	public void the_phone_zooms_and_keeps_a_photo_and_a_selfie_as_items_with_their_files()
 	{
@@ -27,7 +25,7 @@ public class PhoneTests : GameTest
 		phone.f_camera_btn();
 		phone.f_change_zoom();
 		Engine.Run(seconds(0.6f));
-		Assert.Equal("zoom\nX 2", text("gui_phone/pbtn_zoom"));
+		Assert.Equal("zoom\nX 2", Hand.text("gui_phone/pbtn_zoom"));
 		phone.f_take_photo();
 		Assert.True(phone.phone_rendertex.activeSelf && phone.pbtn_save.activeSelf);
 		phone.f_save_photo();
@@ -52,18 +50,18 @@ public class PhoneTests : GameTest
 		GameObject player = GameObject.Find("obj_player");
 		Build.obj("wall", null, player.GetComponent<cs_body>().head_bone.position + player.transform.forward * 0.5f, typeof(BoxCollider));
 		phone.f_selfie();
-		Assert.Equal("There is no room here.", text("gui_message/gui_text"));
+		Assert.Equal("There is no room here.", Hand.text("gui_message/gui_text"));
 		Assert.Equal("phone_zoom", cs_main.gui_state);
 
 		Engine.Run(seconds(0.6f));
 		phone.f_take_photo();
 		cs_main.player.photo.AddRange(new[] { "1", "2", "3", "4", "5" });
 		phone.f_save_photo();
-		Assert.Equal("The photo album is full.", text("gui_message/gui_text"));
+		Assert.Equal("The photo album is full.", Hand.text("gui_message/gui_text"));
 		cs_main.player.photo.Remove("3");
 		for(int i = 0; i < 20; i++) cs_main.storage.inventory[i] = "31002";
 		phone.f_save_photo();
-		Assert.Equal("Your bag is full.", text("gui_message/gui_text"));
+		Assert.Equal("Your bag is full.", Hand.text("gui_message/gui_text"));
 		Assert.Equal(4, cs_main.player.photo.Count);
 		Assert.Empty(Directory.GetFiles(data_path, "sc3d_scr*"));
 	}
@@ -75,7 +73,7 @@ public class PhoneTests : GameTest
 		GameObject desk = GameObject.Find("trigger_desk");
 		Engine.Send(GameObject.Find("obj_player"), "OnTriggerEnter", desk.GetComponent<Collider>());
 		desk.transform.Find("trigger_menu/obj_draw").GetComponent<cs_trigger_menu>().f_trigger_action();
-		Assert.Equal("Draw a picture?\nStamina : -10\nArts", text("gui_req/gui_text"));
+		Assert.Equal("Draw a picture?\nStamina : -10\nArts", Hand.text("gui_req/gui_text"));
 		cs_main.gui_ref.GetComponent<cs_main>().f_req_yes();
 		Assert.Equal("crayon", cs_main.gui_state);
 		Assert.Equal(90, cs_main.player.stamina);

@@ -91,11 +91,11 @@ public class RideTests : GameTest
 		Park.game(0);
 		Park.sit("obj_swing/anchor/obj_buranko1/trigger_swing");
 		Assert.Equal("gui_btns", cs_main.gui_state);
-		Park.key("a");
+		Program.key("a");
 		Assert.True(GameObject.Find("obj_swing/anchor/obj_buranko1").GetComponent<Rigidbody>().velocity.magnitude > 1f);
 		Park.stand();
 		Park.sit("obj_rhorse/trigger_rhorse");
-		Park.key("a");
+		Program.key("a");
 		Assert.True(GameObject.Find("obj_rhorse").GetComponent<Rigidbody>().angularVelocity.magnitude > 1f);
 		Park.stand();
 
@@ -124,13 +124,13 @@ public class RideTests : GameTest
 	{
 		Park.game(0);
 		Park.sit("obj_saw/anchor/trigger_saw");
-		Park.key("a");
+		Program.key("a");
 		Assert.Equal(Park.say("needsomebody"), Park.text("gui_message"));
 
 		Park.game(9);
 		Park.sit("obj_saw/anchor/trigger_saw");
 		Assert.True(Engine.RunUntil(() => cs_chara.sit_state == 9, 1500));
-		Park.key("a");
+		Program.key("a");
 		Engine.Run(10);
 		Assert.InRange(GameObject.Find("obj_saw").transform.eulerAngles.x, 1f, 13f);
 	}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // The rules that cs_main keeps for every job.
@@ -18,7 +17,7 @@ public class RulesTests : GameTest
 		cs_main m = main();
 		cs_main.f_money_update(-1000);
 		Assert.Equal(9000, cs_main.player.money);
-		Assert.Equal("9000 ¥", m.gui_hud.transform.Find("gui_money/gui_text").GetComponent<Text>().text);
+		Assert.Equal("9000 ¥", Hand.text("gui_hud/gui_money/gui_text"));
 		cs_main.f_money_update(-20000);
 		Assert.Equal(0, cs_main.player.money);
 

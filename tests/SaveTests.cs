@@ -12,16 +12,13 @@ public class SaveTests : GameTest
 
 	static cs_gui_btns btns() { return main().gui_btns.GetComponent<cs_gui_btns>(); }
 
-	static string text(string path) { return PhoneTests.text(path); }
-
 	// The game closes and starts again on the title: the statics are as a new start has them.
 	static void restart()
 	{
 		Engine.Reset();
 		cs_main.sett = new cs_main.class_sett();
 		cs_main.prem = new cs_main.class_prem();
-		Rig.boot();
-		Assert.True(Rig.faded_in("scene_start"));
+		Play.title();
 	}
 
 	[Fact]
@@ -29,40 +26,48 @@ public class SaveTests : GameTest
 	{
 		Rig.start("scene_apart");
 		cs_main.player.money = 1234;
+		cs_main.player.pname = "Alice";
+		cs_main.player.daycount = 3;
+		cs_main.girls[9].name = "Robin";
+		cs_main.storage.racks[2].items[0] = "31002/100/2";
 		PhoneTests.open_phone();
 		btns().f_save_load_btn();
 		Assert.Equal("phone_save", cs_main.gui_state);
-		Assert.Equal("SAVE GAME", text("gui_save_load/gui_header/gui_text"));
+		Assert.Equal("SAVE GAME", Hand.text("gui_save_load/gui_header/gui_text"));
 		main().GetComponent<cs_save>().f_save_game(1);
-		Assert.Equal("SLOT 1", text("gui_save_load/slot1/gui_header/gui_text"));
+		Assert.Equal("SLOT 1", Hand.text("gui_save_load/slot1/gui_header/gui_text"));
+		Assert.True(File.Exists(Path.Combine(data_path, "sc3d_preview1.png")));
 		btns().f_save_load_cancel();
 		Assert.Equal("phone", cs_main.gui_state);
 
 		restart();
+		main().f_newgame_reset();
 		btns().f_save_load_btn();
-		Assert.Equal("LOAD GAME", text("gui_save_load/gui_header/gui_text"));
-		Assert.Equal("NO DATA", text("gui_save_load/slot2/gui_header/gui_text"));
+		Assert.Equal("LOAD GAME", Hand.text("gui_save_load/gui_header/gui_text"));
+		Assert.Equal("NO DATA", Hand.text("gui_save_load/slot2/gui_header/gui_text"));
 		RawImage preview = cs_main.gui_ref.transform.Find("gui_save_load/slot1/gui_img").GetComponent<RawImage>();
 		Assert.Equal(320, preview.texture.height);
 		Assert.Equal(1f, preview.color.a);
 		cs_gui_title title = main().gui_title.GetComponent<cs_gui_title>();
 		title.f_continue_btn(2);
-		Assert.Equal("There is no save data.", text("gui_req/gui_text"));
+		Assert.Equal("There is no save data.", Hand.text("gui_req/gui_text"));
 		title.f_continue_btn(1);
 		Assert.True(Rig.faded_in("scene_apart"));
-		Assert.Equal("1234 ¥", text("gui_hud/gui_money/gui_text"));
+		Assert.Equal("1234 ¥", Hand.text("gui_hud/gui_money/gui_text"));
+		Assert.Equal(("Alice", 3, "Robin", "31002/100/2"), (cs_main.player.pname, cs_main.player.daycount, cs_main.girls[9].name, cs_main.storage.racks[2].items[0]));
 	}
 
 	[Fact]
 	public void a_damaged_save_is_refused_and_a_save_of_the_eighth_day_with_a_partner_resumes_at_school()
 	{
-		Rig.boot();
-		Assert.True(Rig.faded_in("scene_start"));
+		Play.title();
 		File.WriteAllText(Path.Combine(data_path, "sc3d_save1.xml"), "<broken");
 		btns().f_save_load_btn();
-		Assert.Equal("SLOT 1", text("gui_save_load/slot1/gui_header/gui_text"));
+		Assert.Equal("SLOT 1", Hand.text("gui_save_load/slot1/gui_header/gui_text"));
+		cs_main.player.pname = "Alice";
 		main().gui_title.GetComponent<cs_gui_title>().f_continue_btn(1);
-		Assert.Equal("The save data is damaged.", text("gui_req/gui_text"));
+		Assert.Equal("The save data is damaged.", Hand.text("gui_req/gui_text"));
+		Assert.Equal("Alice", cs_main.player.pname);
 		btns().f_save_load_cancel();
 		Assert.False(btns().gui_save_load.activeSelf);
 		Assert.True(main().gui_title.transform.Find("gui_main_menu").gameObject.activeSelf);
@@ -78,23 +83,24 @@ public class SaveTests : GameTest
 	[Fact]
 	public void the_language_chosen_in_the_settings_changes_the_texts_and_is_kept_after_a_restart()
 	{
-		Rig.boot();
-		Assert.True(Rig.faded_in("scene_start"));
+		Play.title();
 		btns().f_sett_btn();
-		Assert.Equal("Language : English", text("gui_settings/btn_lang/gui_text"));
+		Assert.Equal("Language : English", Hand.text("gui_settings/btn_lang/gui_text"));
 		btns().f_lang_btn();
 		btns().f_set_lang(cs_main.gui_ref.transform.Find("gui_language/lang_ja/gui_lang").gameObject);
 		Assert.Equal<Color>(new Color32(48, 255, 109, 255), cs_main.gui_ref.transform.Find("gui_language/lang_ja/gui_lang/gui_text").GetComponent<Text>().color);
 		btns().f_lang_save();
-		Assert.Equal("設定", text("gui_settings/gui_header/gui_text"));
+		Assert.Equal("設定", Hand.text("gui_settings/gui_header/gui_text"));
 		btns().f_sett_save();
-		Assert.Equal("ニューゲーム", text("gui_title/gui_main_menu/btn_new_game/gui_text"));
+		Assert.Equal("ニューゲーム", Hand.text("gui_title/gui_main_menu/btn_new_game/gui_text"));
 		// A text that Japanese lacks stays English.
-		Assert.Equal("Achievements", text("gui_title/gui_main_menu/btn_achievements/gui_text"));
+		Assert.Equal("Achievements", Hand.text("gui_title/gui_main_menu/btn_achievements/gui_text"));
+		Assert.Equal("error", cs_message.f_gui_string("no-such-key"));
 
 		restart();
 		Assert.Equal("ja", cs_main.sett.lang);
-		Assert.Equal("ニューゲーム", text("gui_title/gui_main_menu/btn_new_game/gui_text"));
+		Assert.Equal("0", cs_main.prem.data[0]);
+		Assert.Equal("ニューゲーム", Hand.text("gui_title/gui_main_menu/btn_new_game/gui_text"));
 	}
 
 	[Fact]
@@ -106,7 +112,7 @@ public class SaveTests : GameTest
 		Assert.True(btns().transform.Find("gui_controls").gameObject.activeSelf);
 		phone.f_updates_btn();
 		Assert.False(btns().transform.Find("gui_controls").gameObject.activeSelf);
-		Assert.StartsWith("Version", text("gui_btns/screen/gui_scroll_parent/gui_scroll_rect/Text"));
+		Assert.StartsWith("Version", Hand.text("gui_btns/screen/gui_scroll_parent/gui_scroll_rect/Text"));
 		phone.f_settings_btn();
 		Assert.Equal("phone_settings", cs_main.gui_state);
 		btns().f_sett_save();
@@ -114,45 +120,46 @@ public class SaveTests : GameTest
 		Assert.True(File.Exists(Path.Combine(data_path, "sc3d_sett.xml")));
 
 		phone.f_quit_btn();
-		Assert.Equal("Quit the game?", text("gui_req/gui_text"));
+		Assert.Equal("Quit the game?", Hand.text("gui_req/gui_text"));
+		Assert.True(main().transform.Find("gui_req/btn_yes").gameObject.activeSelf);
 		main().f_req_no();
 		Assert.False(Application.quit_requested);
 		phone.f_quit_btn();
 		main().f_req_yes();
 		Assert.True(Application.quit_requested);
+		Assert.False(main().transform.Find("gui_req").gameObject.activeSelf);
 	}
 
 	[Fact]
 	public void the_premium_card_stays_unpaid_until_the_store_itself_accepts_and_then_stays_bought()
 	{
 		cs_main.mobile = true;
-		Rig.boot();
-		Assert.True(Rig.faded_in("scene_start"));
-		Assert.Equal("UNLOCK FULL GAME", text("gui_title/gui_main_menu/title_premium/gui_text"));
+		Play.title();
+		Assert.Equal("UNLOCK FULL GAME", Hand.text("gui_title/gui_main_menu/title_premium/gui_text"));
 		GameObject shop = cs_main.gui_ref.transform.Find("gui_shop").gameObject;
 		shop.SetActive(true);
 		Purchaser purchaser = shop.GetComponent<Purchaser>();
 		purchaser.f_activate();
-		Assert.Equal("BUY", text("gui_shop/gui_buy1/gui_text"));
-		Assert.Equal("$1.99", text("gui_shop/gui_price1/gui_text"));
+		Assert.Equal("BUY", Hand.text("gui_shop/gui_buy1/gui_text"));
+		Assert.Equal("$1.99", Hand.text("gui_shop/gui_price1/gui_text"));
 		purchaser.BuyIAPPrem();
-		Assert.Equal("Purchase Failed. PurchaseFailureReason: UserCancelled", text("gui_shop/gui_desc"));
+		Assert.Equal("Purchase Failed. PurchaseFailureReason: UserCancelled", Hand.text("gui_shop/gui_desc"));
 		purchaser.BuyIAPMoney();
-		Assert.Equal("Cancelled. Product is not found or not available for purchase", text("gui_shop/gui_desc"));
+		Assert.Equal("Cancelled. Product is not found or not available for purchase", Hand.text("gui_shop/gui_desc"));
 		purchaser.RestorePurchases();
 		Assert.Equal(new[] { "0", "0" }, cs_main.prem.data);
 		Assert.False(File.Exists(Path.Combine(data_path, "sc3d_iap.xml")));
 
 		StoreStandIn.AcceptNextPurchase();
 		purchaser.BuyIAPPrem();
-		Assert.Equal("BOUGHT", text("gui_shop/gui_buy1/gui_text"));
+		Assert.Equal("BOUGHT", Hand.text("gui_shop/gui_buy1/gui_text"));
 		Assert.Equal("99701", cs_main.prem.data[0]);
 
 		restart();
 		cs_main.gui_ref.transform.Find("gui_shop").GetComponent<Purchaser>().f_activate();
-		Assert.Equal("BOUGHT", text("gui_shop/gui_buy1/gui_text"));
-		Assert.Equal("BUY", text("gui_shop/gui_buy2/gui_text"));
+		Assert.Equal("BOUGHT", Hand.text("gui_shop/gui_buy1/gui_text"));
+		Assert.Equal("BUY", Hand.text("gui_shop/gui_buy2/gui_text"));
 		main().gui_title.GetComponent<cs_gui_title>().f_title_menu();
-		Assert.Equal("PREMIUM ITEMS", text("gui_title/gui_main_menu/title_premium/gui_text"));
+		Assert.Equal("PREMIUM ITEMS", Hand.text("gui_title/gui_main_menu/title_premium/gui_text"));
 	}
 }

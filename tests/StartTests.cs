@@ -7,22 +7,14 @@ using Xunit;
 // J01 to J03: the boot, the title menu and a new game, through the example's rig and input.
 public class StartTests : GameTest
 {
-	static cs_gui_title title()
-	{
-		Rig.boot();
-		Assert.True(Rig.faded_in("scene_start"));
-		return cs_main.gui_ref.GetComponent<cs_main>().gui_title.GetComponent<cs_gui_title>();
-	}
-
-	static string text(GameObject panel, string path) { return panel.transform.Find(path).GetComponent<Text>().text; }
+	static cs_gui_title title() { return Play.title().gui_title.GetComponent<cs_gui_title>(); }
 
 	[Fact]
 	public void a_scene_change_fades_out_loads_and_fades_in_on_the_new_player()
 	{
 		title();
 		Image overlay = GameObject.Find("Main").GetComponent<cs_loader>().gui_loading.GetComponent<Image>();
-		cs_loader.level_to_load = "scene_apart";
-		cs_loader.load_kind = "level";
+		Rig.load("scene_apart");
 		Engine.Run(15);
 		Assert.InRange(overlay.color.a, 0.1f, 0.9f);
 		Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("scene_apart").isLoaded, 10));
@@ -39,15 +31,15 @@ public class StartTests : GameTest
 	public void the_title_menu_shows_its_texts_and_achievements_and_quit_asks_to_quit()
 	{
 		cs_gui_title menu = title();
-		Assert.Equal("New game", text(menu.gui_main_menu, "btn_new_game/gui_text"));
-		Assert.Equal("Load game", text(menu.gui_main_menu, "btn_load_game/gui_text"));
-		Assert.Equal("Quit", text(menu.gui_main_menu, "btn_quit/gui_text"));
+		Assert.Equal("New game", Play.text(menu.gui_main_menu, "btn_new_game/gui_text"));
+		Assert.Equal("Load game", Play.text(menu.gui_main_menu, "btn_load_game/gui_text"));
+		Assert.Equal("Quit", Play.text(menu.gui_main_menu, "btn_quit/gui_text"));
 		Assert.False(menu.transform.Find("gui_main_menu/title_premium").gameObject.activeSelf);
 
 		cs_main.sett.achievements[2] = "90201";
 		menu.f_achievements();
 		Assert.False(menu.gui_main_menu.activeSelf);
-		Assert.Equal("Ending with saki", text(menu.gui_achievements, "gui_cell_big2/gui_legend/gui_text"));
+		Assert.Equal("Ending with saki", Play.text(menu.gui_achievements, "gui_cell_big2/gui_legend/gui_text"));
 		Assert.Equal("90201", menu.gui_achievements.transform.Find("gui_cell_big2/pf_inv_cell").GetComponent<cs_inv_cell>().cell_value);
 		Assert.Equal("0", menu.gui_achievements.transform.Find("gui_cell_big1/pf_inv_cell").GetComponent<cs_inv_cell>().cell_value);
 
@@ -65,7 +57,7 @@ public class StartTests : GameTest
 		GameObject.Find("obj_player").GetComponent<cs_customize>().f_hair_type("long");
 		Program.type("gui_main/gui_title/gui_create/gui_cname/cname_input", "Al");
 		menu.f_title_chara();
-		Assert.Equal("The name needs 3 letters or more.", text(cs_main.gui_ref, "gui_req/gui_text"));
+		Assert.Equal("The name needs 3 letters or more.", Hand.text("gui_req/gui_text"));
 		Assert.True(menu.gui_create.activeSelf);
 
 		Program.type("gui_main/gui_title/gui_create/gui_cname/cname_input", "Alice");
@@ -75,7 +67,7 @@ public class StartTests : GameTest
 		Assert.Equal("long", cs_main.player.hair);
 		Assert.Equal("long", GameObject.Find("obj_player").GetComponent<cs_customize>().hair);
 		Assert.Equal(0, cs_main.player.gfref);
-		Assert.Equal("日 1/8", text(cs_main.gui_ref, "gui_hud/gui_day/gui_text"));
+		Assert.Equal("日 1/8", Hand.text("gui_hud/gui_day/gui_text"));
 		Assert.True(File.Exists(Path.Combine(data_path, "sc3d_portrait.png")));
 	}
 
@@ -101,6 +93,6 @@ public class StartTests : GameTest
 		GameObject partner = cs_main.gui_ref.GetComponent<cs_main>().obj_chara;
 		Assert.True(partner.activeInHierarchy);
 		Assert.Equal("ponytail", partner.GetComponent<cs_customize>().hair);
-		Assert.Equal("10000 ¥", text(cs_main.gui_ref, "gui_hud/gui_money/gui_text"));
+		Assert.Equal("10000 ¥", Hand.text("gui_hud/gui_money/gui_text"));
 	}
 }

@@ -95,8 +95,7 @@ public class WorldTests : GameTest
 		cs_main.player.bscale = 0.1f;
 		cs_main.player.emotion = "happy";
 		cs_main.player.equip[2] = "70005";
-		cs_loader.level_to_load = "scene_school";
-		cs_loader.load_kind = "level";
+		Rig.load("scene_school");
 		Assert.True(Rig.faded_in("scene_school"));
 		GameObject player = GameObject.Find("obj_player");
 		cs_customize body = player.GetComponent<cs_customize>();
@@ -173,9 +172,7 @@ public class WorldTests : GameTest
 		GameObject bench = GameObject.Find("trigger_bench");
 		player.transform.position = bench.transform.position - Vector3.forward;
 		Engine.Send(player, "OnTriggerEnter", bench.GetComponent<Collider>());
-		Input.SetKey("e", true);
-		Engine.Frame();
-		Input.SetKey("e", false);
+		Program.key("e");
 		Assert.True(Engine.RunUntil(() => cs_body.sit_state == 1 && cs_chara.sit_state == 1, seconds(10)));
 		Assert.InRange(Vector3.Distance(chara.transform.position, bench.transform.position), 0f, 1f);
 

@@ -1,23 +1,15 @@
 // The start: does what the engine's player would do. It builds the first scene's rig, runs frames
-// and prints what the game shows whenever that changes. The player's input, one command a line,
-// comes from the arguments or from standard input:
-//   click <object path> <method> [arg]   a button's OnClick: the public handler on that object (or SetActive)
-//   type <object path> <text>            the text typed into an input field
-//   key <name>                           a key pressed for a frame
-//   enter <object path>                  the player walks into that trigger
-//   touch <object path>                  the player bumps into that body
-//   load <scene>                         the player takes a way to another map (scene_park)
-//   drag <slot> <place> <slot> <place>   an item dragged between two cells of the open panel (slot 0 is the bag)
-//   frames <n>                           n more frames
-//   print                                what the game shows, now
-// After a click, a key, a trigger or a text the frames run on until a scene change or a night has ended.
+// and prints what the game shows whenever that changes. The player's input, one command a line (README
+// lists them), comes from the arguments or from standard input.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using TMPro;
 
 public static class Program
 {
@@ -26,6 +18,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Rig.boot();
+		AudioSource.started += (source, clip) => { if(clip != null) Console.WriteLine("[frame " + Engine.frame_count + "] sound " + clip?.name + " on " + path(source.transform)); };
 		settle();
 		foreach(string line in args.Length > 0 ? args : Console.IsInputRedirected ? lines() : new string[0])
 		{
@@ -35,13 +28,19 @@ public static class Program
 			if(word[0] == "click") click(part[0], part[1], part.Length > 2 ? part[2] : null);
 			else if(word[0] == "type") type(part[0], rest.Split(' ', 2)[1]);
 			else if(word[0] == "key") key(rest);
-			else if(word[0] == "enter") Engine.Send(GameObject.Find("obj_player"), "OnTriggerEnter", find(rest).GetComponent<Collider>());
-			else if(word[0] == "touch") touch(find(rest));
+			else if(word[0] == "enter" || word[0] == "leave" || word[0] == "touch")
+			{
+				string[] p = rest.Split(' ');
+				contact(find(p[0]), p.Length > 1 ? find(p[1]) : GameObject.Find("obj_player"), word[0] == "enter" ? "OnTriggerEnter" : word[0] == "leave" ? "OnTriggerExit" : "OnCollisionEnter");
+			}
+			else if(word[0] == "axis") Input.SetAxis(rest.Substring(0, rest.LastIndexOf(' ')), float.Parse(rest.Substring(rest.LastIndexOf(' ') + 1), CultureInfo.InvariantCulture));
+			else if(word[0] == "hold") Input.SetKey(rest.Substring(0, rest.LastIndexOf(' ')), rest.EndsWith(" 1"));
+			else if(word[0] == "use") use(find(rest));
 			else if(word[0] == "load") Rig.load(rest);
 			else if(word[0] == "drag") { string[] w = rest.Split(' '); drag(cell(w[0], int.Parse(w[1])), cell(w[2], int.Parse(w[3]))); }
 			else if(word[0] == "frames") { for(int i = int.Parse(rest); i > 0; i--) { Engine.Frame(); show(false); } }
-			else if(word[0] == "print") show(true);
-			if(word[0] == "click" || word[0] == "type" || word[0] == "key" || word[0] == "enter" || word[0] == "touch" || word[0] == "load" || word[0] == "drag") settle();
+			else if(word[0] == "print") { show(true); if(rest != string.Empty) print(find(rest)); }
+			if(new[] { "click", "type", "key", "enter", "leave", "touch", "use", "load", "drag" }.Contains(word[0])) settle();
 			if(Application.quit_requested) { Console.WriteLine("quit"); break; }
 		}
 		return 0;
@@ -52,20 +51,29 @@ public static class Program
 		for(string line = Console.ReadLine(); line != null; line = Console.ReadLine()) if(line.Trim() != string.Empty) yield return line;
 	}
 
-	// One frame, then more while a scene change or a night runs.
+	// One frame, then more while a scene change or a night runs and ten after it, when the morning is checked.
 	static void settle()
 	{
-		int n = 0;
-		do { Engine.Frame(); show(false); } while(cs_loader.load_kind != string.Empty && ++n < 2000);
+		int n = 0, after = 0;
+		do
+		{
+			Engine.Frame();
+			show(false);
+			if(cs_loader.load_kind != string.Empty) after = 10;
+		} while((cs_loader.load_kind != string.Empty || after-- > 0) && ++n < 2000);
 	}
 
-	// An object by its path from a root, active or not.
+	// An object by its path from a root, active or not; a step "name#n" is the n-th of that name.
 	static GameObject find(string path)
 	{
-		string[] part = path.Split('/', 2);
-		GameObject root = GameObject.live.FirstOrDefault(g => g.transform.parent == null && g.name == part[0]);
-		Transform t = root == null || part.Length == 1 ? root?.transform : root.transform.Find(part[1]);
-		if(t == null) throw new ArgumentException("no object " + path);
+		Transform t = null;
+		foreach(string step in path.Split('/'))
+		{
+			string[] part = step.Split('#');
+			IEnumerable<Transform> here = t == null ? GameObject.live.Where(g => g.transform.parent == null).Select(g => g.transform) : t.Cast<Transform>();
+			t = here.Where(c => c.name == part[0]).Skip(part.Length > 1 ? int.Parse(part[1]) - 1 : 0).FirstOrDefault();
+			if(t == null) throw new ArgumentException("no object " + path);
+		}
 		return t.gameObject;
 	}
 
@@ -89,10 +97,23 @@ public static class Program
 		Input.SetKey(name, false);
 	}
 
-	// The player bumps into a body, as the engine reports a contact.
-	public static void touch(GameObject body)
+	// A contact as the engine reports it, to both objects: a trigger or a body, and the other (the player by default).
+	public static void contact(GameObject a, GameObject b, string message)
 	{
-		Engine.Send(GameObject.Find("obj_player"), "OnCollisionEnter", new Collision(body.transform, Vector3.zero));
+		Vector3 relative = velocity(b) - velocity(a);
+		bool collision = message == "OnCollisionEnter";
+		Engine.Send(b, message, collision ? new Collision(a.transform, relative) : a.GetComponent<Collider>());
+		Engine.Send(a, message, collision ? new Collision(b.transform, relative) : b.GetComponent<Collider>());
+	}
+
+	static Vector3 velocity(GameObject go) { return go.GetComponent<Rigidbody>()?.velocity ?? Vector3.zero; }
+
+	// A click in the world: the pointer on the object's screen point through the main camera, mouse 0 down for a frame.
+	public static void use(GameObject target)
+	{
+		Collider col = target.GetComponent<Collider>();
+		Input.mousePosition = Camera.main.f_screen_point(col != null ? col.bounds.center : target.transform.position);
+		key("mouse 0");
 	}
 
 	// A cell of the open panel, by its slot and place (cell_ref).
@@ -130,6 +151,7 @@ public static class Program
 		foreach(GameObject g in GameObject.live.Where(g => g.activeInHierarchy))
 		{
 			foreach(Text text in g.components.OfType<Text>().Where(t => t.enabled && t.text != string.Empty)) now += "\n  " + path(g.transform) + ": " + text.text.Replace("\n", " / ");
+			foreach(TMP_Text text in g.components.OfType<TMP_Text>().Where(t => t.enabled && t.text != string.Empty)) now += "\n  " + path(g.transform) + ": " + text.text.Replace("\n", " / ");
 		}
 		if(now == shown && !always) return;
 		shown = now;
@@ -137,4 +159,16 @@ public static class Program
 	}
 
 	static string path(Transform t) { return t.parent == null ? t.name : path(t.parent) + "/" + t.name; }
+
+	// An object's place and motion, whether it is active, and the state its animator plays.
+	static void print(GameObject go)
+	{
+		Transform t = go.transform;
+		string line = "  " + path(t) + (go.activeInHierarchy ? ": active" : ": inactive") + ", position " + t.position + ", rotation " + t.eulerAngles;
+		Rigidbody body = go.GetComponent<Rigidbody>();
+		if(body != null) line += ", velocity " + body.velocity + ", angular velocity " + body.angularVelocity;
+		Animator animator = go.GetComponent<Animator>() ?? go.GetComponentInChildren<Animator>();
+		if(animator != null) line += ", animator " + animator.GetCurrentAnimatorStateInfo(0).name;
+		Console.WriteLine(line);
+	}
 }

@@ -190,7 +190,7 @@ public class ActivityTests : GameTest
 		for(int i = 0; i < 5; i++)
 		{
 			Assert.True(Engine.RunUntil(() => GameObject.Find("pf_fireball") != null, seconds(10)));
-			Program.touch(GameObject.Find("pf_fireball"));
+			Program.contact(GameObject.Find("pf_fireball"), GameObject.Find("obj_player"), "OnCollisionEnter");
 			Engine.Run(1);
 		}
 		Assert.Equal("DEFEAT", Park.text("gui_announce"));
@@ -215,7 +215,7 @@ public class ActivityTests : GameTest
 		Transform spot = GameObject.Find("obj_hs/trigger_hs").transform;
 		Assert.Contains(Enumerable.Range(1, 3), i => Vector3.Distance(spot.Find("trigger_cspot" + i).position, partner.transform.position) < 0.1f);
 		Engine.Run(seconds(15));
-		Program.touch(partner);
+		Program.contact(partner, GameObject.Find("obj_player"), "OnCollisionEnter");
 		Assert.Equal(Park.say("hswin"), Park.text("gui_message"));
 		Assert.Equal(5f, cs_main.girls[9].score);
 		Assert.Equal(0, cs_main.vr);

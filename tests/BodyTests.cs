@@ -41,6 +41,7 @@ public class BodyTests : GameTest
 		Assert.True(buoyancy.water_float);
 		Assert.Equal(9.81f * 2 * 0.02f, ring.GetComponent<Rigidbody>().velocity.y, 3);
 		ring.GetComponent<Rigidbody>().velocity = Vector3.zero;
+		ring.transform.position = new Vector3(0, -0.3f, 0);
 		buoyancy.f_new_density(550);
 		Engine.Run(1);
 		Assert.Equal(9.81f * (300f / 550f) * 0.02f, ring.GetComponent<Rigidbody>().velocity.y, 3);

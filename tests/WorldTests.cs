@@ -195,7 +195,8 @@ public class WorldTests : GameTest
 		Assert.True(Engine.RunUntil(() => cs_chara.behavior == "swimup", seconds(5)));
 		Transform exit = chara.GetComponent<cs_chara>().target_bench.transform;
 		chara.transform.position = new Vector3(exit.Find("trigger_spot").position.x, chara.transform.position.y, exit.Find("trigger_spot").position.z);
-		Assert.True(Engine.RunUntil(() => cs_chara.sit_state == 0 && cs_chara.behavior == "follow", seconds(10)));
+		Assert.True(Engine.RunUntil(() => cs_chara.sit_state == 0, seconds(10)));
 		Assert.Equal(exit.position, chara.transform.position);
+		Assert.True(Engine.RunUntil(() => cs_chara.behavior == "follow", seconds(1)));
 	}
 }

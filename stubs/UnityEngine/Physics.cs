@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's physics module: Collider and its kinds, Rigidbody, Collision and the
-// Physics queries. A plain stand-in: physics is not simulated, a Rigidbody only keeps the values set
-// on it, and queries answer from the enabled colliders that exist, by their bounds (a world box,
-// rotation ignored). Trigger and collision messages come from the host, not from here.
+// Physics queries. A plain stand-in: physics is not simulated beyond motion (each fixed step a
+// non-kinematic Rigidbody moves by its velocity and turns by its angular velocity; no gravity, no
+// collision response), and queries answer from the enabled colliders that exist, by their bounds (a
+// world box, rotation ignored). Trigger and collision messages come from the host, not from here.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -153,6 +154,15 @@ namespace UnityEngine
 
 		public void WakeUp()
 		{
+		}
+
+		// one fixed step of motion: the engine runs it after FixedUpdate for each body that is not kinematic
+		internal void f_move(float dt)
+		{
+			if (isKinematic) return;
+			transform.position += velocity * dt;
+			float angle = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
+			if (angle > 0f) transform.rotation = Quaternion.AngleAxis(angle, angularVelocity) * transform.rotation;
 		}
 	}
 

@@ -621,6 +621,17 @@ namespace UnityEngine
 			return new Ray(transform.position + dir * near_clip, dir);
 		}
 
+		// for the host: the screen point a world point shows at, the inverse of ScreenPointToRay
+		internal Vector3 f_screen_point(Vector3 world)
+		{
+			float px, py, pw, ph;
+			f_pixel_rect(out px, out py, out pw, out ph);
+			float tan_half = MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (world - transform.position);
+			float nx = local.x / local.z / (tan_half * pw / ph), ny = local.y / local.z / tan_half;
+			return new Vector3(px + (nx + 1f) * 0.5f * pw, py + (ny + 1f) * 0.5f * ph, local.z);
+		}
+
 		public Vector3 ScreenToViewportPoint(Vector3 pos)
 		{
 			float px, py, pw, ph;
@@ -813,8 +824,12 @@ namespace UnityEngine
 			get { return playing && clip != null && clip.length > Time.time - play_start; }
 		}
 
+		// for the host: each sound as it starts, with its source
+		internal static System.Action<AudioSource, AudioClip> started;
+
 		public void Play()
 		{
+			started?.Invoke(this, clip);
 			last_played = clip;
 			play_start = Time.time;
 			playing = true;
@@ -822,6 +837,7 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
+			started?.Invoke(this, clip);
 			one_shots.Add((clip, volumeScale));
 		}
 

@@ -160,13 +160,14 @@ public static class Program
 
 	static string path(Transform t) { return t.parent == null ? t.name : path(t.parent) + "/" + t.name; }
 
-	// An object's place and motion, whether it is active, and the state its animator plays.
+	// An object's place and motion, whether it is active (and its light on), and the state its animator plays.
 	static void print(GameObject go)
 	{
 		Transform t = go.transform;
 		string line = "  " + path(t) + (go.activeInHierarchy ? ": active" : ": inactive") + ", position " + t.position + ", rotation " + t.eulerAngles;
 		Rigidbody body = go.GetComponent<Rigidbody>();
 		if(body != null) line += ", velocity " + body.velocity + ", angular velocity " + body.angularVelocity;
+		if(go.GetComponent<Light>() != null) line += go.GetComponent<Light>().enabled ? ", light on" : ", light off";
 		Animator animator = go.GetComponent<Animator>() ?? go.GetComponentInChildren<Animator>();
 		if(animator != null) line += ", animator " + animator.GetCurrentAnimatorStateInfo(0).name;
 		Console.WriteLine(line);

@@ -62,6 +62,7 @@ public static class Rig
 		ui(phone, "phone_rendertex", typeof(RawImage));
 		ui(phone, "pbtn_zoom", typeof(Text));
 		foreach(string name in new[] { "phone_blur", "pbtns/gui_pbtn_controls", "pbtn_delete", "pbtn_save" }) ui(phone, name);
+		Scenes.phone_game(phone);
 		wire(btns.GetComponent<cs_gui_btns>(), gui_main).xml_update = Resources.Load("xml_update") as TextAsset;
 
 		// The title: the menu, the achievements, the mode cards and the character creator.

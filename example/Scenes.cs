@@ -17,7 +17,8 @@ public static partial class Scenes
 		Build.obj("npc_pillow", obj_base1);
 	}
 
-	// The home: the player and the partner, the music, the house places, the bed, the night camera and the desk.
+	// The home: the player and the partner, the music, the house places, the bed, the night camera, the
+	// desk with its PC, and the props.
 	public static void scene_apart()
 	{
 		Chara.player(null, Vector3.zero);
@@ -26,13 +27,16 @@ public static partial class Scenes
 		GameObject house_array = Build.obj("house_array", null);
 		for(int i = 0; i < cs_main.storage.house.Length; i++) Build.obj("obj_spawn_top" + i, house_array, typeof(cs_spawn_top)).GetComponent<cs_spawn_top>().array_id = i;
 		home(house_array);
-		GameObject trigger_bed = Build.obj("trigger_bed", null, new Vector3(-3, 0, 2));
+		// The bed stands as the desk does, a seat two steps under its piece of furniture, where
+		// cs_chara.f_start_pc looks for a PC.
+		GameObject trigger_bed = Build.obj("trigger_bed", Build.obj("obj_mattress", Build.obj("obj_bed", null)), new Vector3(-3, 0, 2));
 		Build.obj("trigger_nspot", trigger_bed);
 		bed(trigger_bed);
 		GameObject obj_cam_night = Build.obj("obj_cam_night", null, new Vector3(0, 2, -3), typeof(BoxCollider), typeof(cs_cam_ctrl));
 		Build.obj("cam_pos", obj_cam_night, new Vector3(0, 2.5f, -4));
 		desk(new Vector3(3, 0, 3));
-		desk_pc(GameObject.Find("obj_desk"));
+		flappy(Build.obj("trigger_pc", GameObject.Find("obj_desk")));
+		home_props();
 	}
 
 	// Seven rail blocks 138.799 apart in the order the recycling expects (block0 nearest, then 6 ... 1),

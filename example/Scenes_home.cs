@@ -1,6 +1,6 @@
 // The host's part for the home: the places the player keeps things in (each a spot whose cs_action
-// names its panel), the furniture that the house panel places (a rack, a fruit tree) and the cells
-// of the house and recycle panels.
+// names its panel), the furniture that the house panel places (a rack, a fruit tree), the props and
+// the cells of the house and recycle panels.
 using UnityEngine;
 
 public static partial class Scenes
@@ -36,6 +36,24 @@ public static partial class Scenes
 		tree.color1 = "#7A9A3A";
 		tree.color2 = "#E0402A";
 		Engine.AddResource("item/pf_94301", Engine.MakePrefab(tree.gameObject));
+	}
+
+	// The home's props: the front door (cs_door), opened and closed by its spot (action "door") as
+	// the player comes and goes, and opened again by anyone in its doorway while it closes; the wall
+	// clock's hands; the sun (dir_light) and the stars on the ceiling that glow as it dims (cs_gitd);
+	// a ball that sounds when hit hard.
+	static void home_props()
+	{
+		GameObject door = Build.obj("obj_door", null, new Vector3(0, 0, -10), typeof(cs_door));
+		Build.trigger(door, new Vector3(1.4f, 2, 1));
+		spot("trigger_door", door, "door");
+		GameObject clock = Build.obj("obj_clock", null, new Vector3(0, 2, 9), typeof(cs_clock));
+		Build.obj("obj_arrow_hour", clock, clock.transform.position);
+		Build.obj("obj_arrow_minute", clock, clock.transform.position);
+		Build.obj("dir_light", null, typeof(Light));
+		Build.obj("obj_stars", null, new Vector3(0, 3, 0), typeof(SkinnedMeshRenderer), typeof(cs_gitd));
+		GameObject ball = Build.obj("obj_ball", null, new Vector3(-2, 0.2f, 5), typeof(Rigidbody), typeof(SphereCollider), typeof(AudioSource), typeof(cs_ball), typeof(cs_bounce_sfx));
+		ball.GetComponent<AudioSource>().clip = Build.clip("sfx_ball");
 	}
 
 	// The panels' own cells: gui_house has a cell for each house place 5 to 9, which takes

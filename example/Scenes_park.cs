@@ -295,11 +295,11 @@ public static partial class Scenes
 		start.gameObject.SetActive(false);
 	}
 
-	// The desk's PC: the flappy game the partner plays while she sits there (cs_chara.f_start_pc),
-	// with its two rows of columns and their score gaps.
-	public static void desk_pc(GameObject desk)
+	// The flappy game, on the desk's PC (trigger_pc: the partner plays it while she sits there,
+	// cs_chara.f_start_pc) or on the phone, with its two rows of columns and their score gaps.
+	public static GameObject flappy(GameObject parent)
 	{
-		GameObject game = Rig.ui(Build.obj("trigger_pc", desk), "pf_game_flappy", typeof(AudioSource), typeof(cs_flappy_game));
+		GameObject game = Rig.ui(parent, "pf_game_flappy", typeof(AudioSource), typeof(cs_flappy_game));
 		foreach(string name in new[] { "game_over", "ground1", "ground2", "clouds1", "clouds2" }) Rig.ui(game, name);
 		Rig.ui(game, "text_score", typeof(TextMeshProUGUI));
 		foreach(string row in new[] { "col_row1", "col_row2" }) foreach(string col in new[] { "col_score", "col_top", "col_bottom" }) Build.trigger(Rig.ui(game, row + "/" + col), Vector3.one);
@@ -308,5 +308,6 @@ public static partial class Scenes
 		Rig.wire(game.GetComponent<cs_flappy_game>()).scroll_speed = 2f;
 		game.GetComponent<AudioSource>().clip = Build.clip("sfx_flap");
 		game.SetActive(false);
+		return game;
 	}
 }

@@ -1,5 +1,5 @@
 // The host's part for the phone, the saves and the drawing: the home desk whose menu asks for a
-// drawing, and the panel that shows the saved drawing.
+// drawing, the phone's game, and the panel that shows the saved drawing.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,6 +14,13 @@ public static partial class Scenes
 		Build.trigger(desk, Vector3.one);
 		Build.obj("trigger_nspot", desk, position - Vector3.forward);
 		menu(desk, "draw", 10);
+	}
+
+	// The phone's copy of the flappy game: its button shows it (SetActive True), it plays on while
+	// shown, and a tap on it is f_game_action.
+	public static void phone_game(GameObject phone)
+	{
+		flappy(phone).GetComponent<cs_flappy_game>().phone = true;
 	}
 
 	// gui_main/gui_drawing shows the saved drawing: its buttons call cs_img_load's f_load and f_delete.

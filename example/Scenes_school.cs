@@ -1,6 +1,6 @@
 // The host's part for the school and the shrine, and the spots the player uses: the NPC creator with
-// its waypoints and NPC prefabs, the teacher, the pets and drops, the grades board, the day-8 ending
-// objects, and the bed's shelf at home.
+// its waypoints and NPC prefabs, the teacher, the pets and drops, the grades board, the shrine's
+// props, the day-8 ending objects, and the bed's shelf at home.
 using System;
 using UnityEngine;
 using UnityEngine.AI;
@@ -24,6 +24,7 @@ public static partial class Scenes
 		teacher.name = "npc_teacher";
 		teacher.GetComponent<cs_npc>().obj_wp = creator.wp_class;
 		teacher.GetComponent<cs_npc>().behavior = "teacher1";
+		teacher.GetComponent<cs_npc>().npc_name = "sensei";
 		teacher.SetActive(false);
 		GameObject bench = Build.obj("trigger_bench", null, new Vector3(-4, 0, 4));
 		seat(bench);
@@ -56,17 +57,40 @@ public static partial class Scenes
 		Build.obj("mesh", Build.obj("pf_pillow", final), typeof(SkinnedMeshRenderer));
 	}
 
-	// The shrine (map 1): visitors after 9 (the bus before), and the bonfire of the day-8 ending.
+	// The shrine (map 1): visitors after 9 (the bus before), the grounds' props, and the bonfire of
+	// the day-8 ending.
 	public static void scene_jinja()
 	{
 		people("bgm_jinja");
 		npc_creator(1);
+		shrine_props();
 		Build.obj("obj_bus", null, new Vector3(15, 0, 0));
 		GameObject bonfire = Build.obj("bonfire", Build.obj("bonfire_parent", null, new Vector3(0, 0, 8)), new Vector3(0, 0, 8));
 		Build.obj("fire_light", bonfire, typeof(Light), typeof(cs_bonfire));
 		Build.obj("player_cspot", bonfire, new Vector3(0, 0, 7));
 		Build.obj("mesh", Build.obj("pf_pillow", bonfire), typeof(SkinnedMeshRenderer));
 		bonfire.SetActive(false);
+	}
+
+	// The grounds: a bush that bends as the player walks through (cs_tree), a lamp lit while she is
+	// near (cs_light), the cherry tree that drops petals she kicks up (cs_petal_create, cs_petal), the
+	// bell with its rope of four links (obj_suzu, cs_rope) and a balloon tied to its handle.
+	static void shrine_props()
+	{
+		Build.trigger(Build.obj("obj_bush", null, new Vector3(-3, 0, 3), typeof(cs_tree)), Vector3.one);
+		Build.obj("obj_lamp", null, new Vector3(3, 2, 3), typeof(Light), typeof(cs_light));
+		GameObject petal = Build.obj("pf_petal", null, typeof(SkinnedMeshRenderer), typeof(Rigidbody), typeof(cs_petal));
+		Build.trigger(petal, Vector3.one * 0.01f);
+		Build.obj("obj_sakura", null, new Vector3(-6, 3, 8), typeof(cs_petal_create)).GetComponent<cs_petal_create>().pf_petal = Engine.MakePrefab(petal);
+		cs_rope rope = Build.obj("obj_suzu", null, new Vector3(0, 4, 12), typeof(AudioSource), typeof(cs_rope)).GetComponent<cs_rope>();
+		rope.GetComponent<AudioSource>().clip = Build.clip("sfx_bell");
+		rope.curve = AnimationCurve.Linear(0f, 0.5f, 1f, 1f);
+		rope.link0 = Build.obj("link0", rope.gameObject, rope.transform.position);
+		rope.link1 = Build.obj("link1", rope.link0, rope.transform.position + Vector3.down * 0.5f);
+		rope.link2 = Build.obj("link2", rope.link1, rope.transform.position + Vector3.down * 1f);
+		rope.link3 = Build.obj("link3", rope.link2, rope.transform.position + Vector3.down * 1.5f);
+		GameObject handle = Build.obj("obj_handle", null, new Vector3(6, 1, 6));
+		Build.obj("obj_balloon", null, handle.transform.position + Vector3.up, typeof(cs_balloon)).GetComponent<cs_balloon>().obj_handle = handle;
 	}
 
 	// The bed at home: a seat the player lies on, and its shelf (cs_action "bed").

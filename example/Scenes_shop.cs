@@ -1,6 +1,6 @@
 // The host's part for the town (map 2): a shop, the capsule machine, the sell counters for things
-// and for pets, the hair salon, and the café with its part-time job. Each is a spot whose cs_action
-// names the panel it opens; a shop's spot carries its cs_shop too.
+// and for pets, the hair salon, and the café with its part-time job, its waitress and its piano.
+// Each is a spot whose cs_action names the panel it opens; a shop's spot carries its cs_shop too.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,8 +27,10 @@ public static partial class Scenes
 	}
 
 	// The café: cs_cafe above trigger_arubaito (the job's spot), the kitchen, the ingredients counter
-	// (free during the job) and two tables in a row, each with its desk, its top and its order
-	// screen. The customers' waypoints stand beside the desks, the door (wp_return) last, in the row.
+	// (free during the job) and two tables in a row, each with its desk (where a guest asks for the
+	// menu), its top and its order screen. The customers' waypoints stand beside the desks, the door
+	// (wp_return) last, in the row. Outside the job the waitress serves the orders from her place
+	// (her waypoint), and a piano stands there that anyone may try.
 	static void cafe(Vector3 at)
 	{
 		cs_cafe cafe = Build.obj("obj_cafe", null, at, typeof(cs_cafe)).GetComponent<cs_cafe>();
@@ -42,7 +44,9 @@ public static partial class Scenes
 		{
 			Vector3 seat = at + new Vector3(5 + 4 * i, 0, 6);
 			GameObject table = Build.obj("obj_table" + i, cafe.gameObject, seat);
-			Build.trigger(Build.obj("trigger_2desk", table, seat), Vector3.one);
+			GameObject desk = Build.obj("trigger_2desk", table, seat);
+			Build.trigger(desk, Vector3.one);
+			menu(desk, "cafe", 0);
 			Build.obj("obj_spawn_top", table, seat + Vector3.up, typeof(cs_spawn_top)).GetComponent<cs_spawn_top>().array_id = i;
 			GameObject screen = Build.obj("obj_screen", table, seat + new Vector3(0, 2, 1), typeof(cs_screen));
 			Rig.ui(screen, "screen/text", typeof(Text));
@@ -50,5 +54,13 @@ public static partial class Scenes
 			Build.obj("wp" + i, all_wp, seat - new Vector3(0.7f, 0, 0));
 		}
 		Build.obj("wp_return", all_wp, at + new Vector3(-4, 0, 6));
+		cs_npc waitress = Chara.npc(cafe.gameObject, at + new Vector3(2, 0, 2), false).GetComponent<cs_npc>();
+		waitress.name = "obj_npc_waitress";
+		waitress.behavior = "waitress";
+		waitress.obj_wp = Build.obj("wp_waitress", cafe.gameObject);
+		Build.obj("wp0", Build.obj("all_wp", waitress.obj_wp), waitress.transform.position);
+		GameObject stool = Build.obj("trigger_sdesk", Build.obj("obj_piano", cafe.gameObject, at + new Vector3(-4, 0, 2)), at + new Vector3(-4, 0, 2));
+		seat(stool);
+		menu(stool, "pianotest", 0);
 	}
 }

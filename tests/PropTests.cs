@@ -1,46 +1,39 @@
 using UnityEngine;
 using Xunit;
 
-// J13: the props that react to the player and the partner.
+// J13: the props of the home and the shrine that react to the player and the partner.
 public class PropTests : GameTest
 {
-	static GameObject player(Vector3 position, Vector3 velocity)
-	{
-		GameObject p = Build.obj("obj_player", null, position, typeof(Rigidbody));
-		p.tag = "Player";
-		p.GetComponent<Rigidbody>().velocity = velocity;
-		return p;
-	}
-
 	[Fact]
-	public void door_opens_closes_and_reopens_when_someone_walks_in()
+	public void door_opens_as_the_player_comes_closes_as_she_goes_and_reopens_for_someone_in_its_doorway()
 	{
-		cs_door door = Build.obj("obj_door", null, new Vector3(5, 0, 0), typeof(cs_door)).GetComponent<cs_door>();
-		Engine.Run(1);
-		door.f_door();
+		Play.game("scene_apart");
+		cs_door door = GameObject.Find("obj_door").GetComponent<cs_door>();
+		GameObject player = GameObject.Find("obj_player"), spot = GameObject.Find("obj_door/trigger_door");
+		Program.contact(spot, player, "OnTriggerEnter");
 		Engine.Run(40);
 		Assert.Equal(2, door.door_state);
-		Assert.Equal(3.6f, door.transform.position.x, 3);
+		Assert.Equal(-1.4f, door.transform.position.x, 3);
 
-		door.f_door();
+		Program.contact(spot, player, "OnTriggerExit");
 		Engine.Run(5);
 		Assert.Equal(3, door.door_state);
-		Engine.Send(door.gameObject, "OnTriggerEnter", player(Vector3.zero, Vector3.zero).AddComponent<BoxCollider>());
+		Program.contact(door.gameObject, player, "OnTriggerEnter");
 		Engine.Run(40);
 		Assert.Equal(2, door.door_state);
 
-		door.f_door();
+		Program.contact(spot, player, "OnTriggerExit");
 		Engine.Run(40);
 		Assert.Equal(0, door.door_state);
-		Assert.Equal(5f, door.transform.position.x, 3);
+		Assert.Equal(0f, door.transform.position.x, 3);
 	}
 
 	[Fact]
 	public void door_toggles_only_unlocked_and_after_its_cooldown()
 	{
-		cs_door door = Build.obj("obj_door", null, typeof(cs_door)).GetComponent<cs_door>();
+		Play.game("scene_apart");
+		cs_door door = GameObject.Find("obj_door").GetComponent<cs_door>();
 		door.door_lock = "1";
-		Engine.Run(1);
 		door.f_door();
 		Assert.Equal(0, door.door_state);
 		door.door_lock = "0";
@@ -52,13 +45,13 @@ public class PropTests : GameTest
 	[Fact]
 	public void bush_bends_with_the_player_and_returns_upright()
 	{
-		GameObject bush = Build.obj("obj_bush", null, typeof(cs_tree));
-		Collider walker = player(Vector3.zero, new Vector3(0, 0, 0.2f)).AddComponent<BoxCollider>();
-		Engine.Run(1);
-		Engine.Send(bush, "OnTriggerEnter", walker);
+		Play.game("scene_jinja");
+		GameObject bush = GameObject.Find("obj_bush"), player = GameObject.Find("obj_player");
+		player.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 0.2f);
+		Program.contact(bush, player, "OnTriggerEnter");
 		Engine.Run(60);
 		Assert.Equal(40f, bush.transform.localEulerAngles.x, 1);
-		Engine.Send(bush, "OnTriggerExit", walker);
+		Program.contact(bush, player, "OnTriggerExit");
 		Engine.Run(200);
 		Assert.Equal(0f, bush.transform.localEulerAngles.x, 1);
 	}
@@ -66,30 +59,22 @@ public class PropTests : GameTest
 	[Fact]
 	public void lamp_lights_only_within_its_distance()
 	{
-		GameObject lamp = Build.obj("obj_lamp", null, typeof(Light), typeof(cs_light));
-		GameObject p = player(new Vector3(20, 0, 0), Vector3.zero);
-		Engine.Run(seconds(2.1f));
-		Assert.False(lamp.GetComponent<Light>().enabled);
-		p.transform.position = new Vector3(5, 0, 0);
+		Play.game("scene_jinja");
+		Light lamp = GameObject.Find("obj_lamp").GetComponent<Light>();
 		Engine.Run(seconds(2));
-		Assert.True(lamp.GetComponent<Light>().enabled);
-		p.transform.position = new Vector3(9, 0, 0);
+		Assert.True(lamp.enabled);
+		GameObject.Find("obj_player").transform.position = new Vector3(3, 0, 11);
 		Engine.Run(seconds(2));
-		Assert.False(lamp.GetComponent<Light>().enabled);
+		Assert.False(lamp.enabled);
 	}
 
 	[Fact]
 	public void bell_rope_swings_with_its_sound_and_settles()
 	{
-		GameObject bell = Build.obj("obj_suzu", null, typeof(AudioSource), typeof(cs_rope));
-		cs_rope rope = bell.GetComponent<cs_rope>();
-		rope.link0 = Build.obj("link0", bell); rope.link1 = Build.obj("link1", bell);
-		rope.link2 = Build.obj("link2", bell); rope.link3 = Build.obj("link3", bell);
-		bell.GetComponent<AudioSource>().clip = Build.clip("sfx_bell");
-		rope.curve = AnimationCurve.Linear(0f, 0.5f, 1f, 1f);
-		Engine.Run(1);
+		Play.game("scene_jinja");
+		cs_rope rope = GameObject.Find("obj_suzu").GetComponent<cs_rope>();
 		rope.f_rope_start();
-		Assert.Equal("sfx_bell", bell.GetComponent<AudioSource>().last_played.name);
+		Assert.Equal("sfx_bell", rope.GetComponent<AudioSource>().last_played.name);
 		Engine.Run(20);
 		Assert.NotEqual(0f, rope.link3.transform.localEulerAngles.z);
 		Engine.Run(seconds(30));

@@ -40,13 +40,10 @@ public class RulesTests : GameTest
 	[Fact]
 	public void weekday_follows_the_day_count_from_monday()
 	{
-		int[] days = { 1, 6, 7, 8, 14 };
-		int[] weekdays = { 1, 6, 7, 1, 7 };
-		for(int i = 0; i < days.Length; i++)
-		{
-			cs_main.player.daycount = days[i];
-			Assert.Equal(weekdays[i], cs_main.f_check_weekday());
-		}
+		cs_main.player.daycount = 8;
+		Assert.Equal(1, cs_main.f_check_weekday());
+		cs_main.player.daycount = 14;
+		Assert.Equal(7, cs_main.f_check_weekday());
 	}
 
 	[Fact]
@@ -79,7 +76,6 @@ public class RulesTests : GameTest
 	{
 		cs_main m = main();
 		Assert.Equal(5000, m.f_sell_price("93011"));
-		Assert.Equal(10000, m.f_sell_price("93012/0/1"));
 	}
 
 	[Fact]

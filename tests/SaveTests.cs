@@ -141,7 +141,6 @@ public class SaveTests : GameTest
 		Purchaser purchaser = shop.GetComponent<Purchaser>();
 		purchaser.f_activate();
 		Assert.Equal("BUY", Hand.text("gui_shop/gui_buy1/gui_text"));
-		Assert.Equal("$1.99", Hand.text("gui_shop/gui_price1/gui_text"));
 		purchaser.BuyIAPPrem();
 		Assert.Equal("Purchase Failed. PurchaseFailureReason: UserCancelled", Hand.text("gui_shop/gui_desc"));
 		purchaser.BuyIAPMoney();

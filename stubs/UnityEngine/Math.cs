@@ -441,11 +441,6 @@ namespace UnityEngine
 			return MathF.Abs(p.x - c.x) <= e.x && MathF.Abs(p.y - c.y) <= e.y && MathF.Abs(p.z - c.z) <= e.z;
 		}
 
-		internal bool Intersects(Bounds o)
-		{
-			return MathF.Abs(o.c.x - c.x) <= e.x + o.e.x && MathF.Abs(o.c.y - c.y) <= e.y + o.e.y && MathF.Abs(o.c.z - c.z) <= e.z + o.e.z;
-		}
-
 		internal Vector3 ClosestPoint(Vector3 p)
 		{
 			Vector3 lo = min, hi = max;

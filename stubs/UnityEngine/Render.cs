@@ -115,12 +115,6 @@ namespace UnityEngine
 			Texture t;
 			return textures.TryGetValue(name, out t) ? t : null;
 		}
-
-		internal float f_float(string name)
-		{
-			float f;
-			return floats.TryGetValue(name, out f) ? f : 0f;
-		}
 	}
 
 	public class Renderer : Component

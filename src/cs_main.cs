@@ -522,7 +522,6 @@ public class cs_main : MonoBehaviour
 	{
 		gui_hud.SetActive(false);
 		gui_vr.SetActive(true);
-		f_vr_text(string.Empty, string.Empty);
 	}
 
 	void f_vr_text(string value, string label)

@@ -39,7 +39,7 @@ public static class Program
 			else if(word[0] == "load") Rig.load(rest);
 			else if(word[0] == "drag") { string[] w = rest.Split(' '); drag(cell(w[0], int.Parse(w[1])), cell(w[2], int.Parse(w[3]))); }
 			else if(word[0] == "frames") { for(int i = int.Parse(rest); i > 0; i--) { Engine.Frame(); show(false); } }
-			else if(word[0] == "print") { show(true); if(rest != string.Empty) print(find(rest)); }
+			else if(word[0] == "print") { show(true); if(rest != string.Empty) print(rest); }
 			if(new[] { "click", "type", "key", "enter", "leave", "touch", "use", "load", "drag" }.Contains(word[0])) settle();
 			if(Application.quit_requested) { Console.WriteLine("quit"); break; }
 		}
@@ -150,8 +150,11 @@ public static class Program
 			+ (GameObject.Find("Main/gui_loading") != null ? ", loading" : string.Empty);
 		foreach(GameObject g in GameObject.live.Where(g => g.activeInHierarchy))
 		{
-			foreach(Text text in g.components.OfType<Text>().Where(t => t.enabled && t.text != string.Empty)) now += "\n  " + path(g.transform) + ": " + text.text.Replace("\n", " / ");
-			foreach(TMP_Text text in g.components.OfType<TMP_Text>().Where(t => t.enabled && t.text != string.Empty)) now += "\n  " + path(g.transform) + ": " + text.text.Replace("\n", " / ");
+			foreach(Component c in g.components)
+			{
+				string text = c is Text t && t.enabled ? t.text : c is TMP_Text m && m.enabled ? m.text : (c as TextMesh)?.text;
+				if(!string.IsNullOrEmpty(text)) now += "\n  " + path(g.transform) + ": " + text.Replace("\n", " / ");
+			}
 		}
 		if(now == shown && !always) return;
 		shown = now;
@@ -161,8 +164,10 @@ public static class Program
 	static string path(Transform t) { return t.parent == null ? t.name : path(t.parent) + "/" + t.name; }
 
 	// An object's place and motion, whether it is active (and its light on), and the state its animator plays.
-	static void print(GameObject go)
+	static void print(string at)
 	{
+		GameObject go;
+		try { go = find(at); } catch(ArgumentException) { Console.WriteLine("  " + at + ": none"); return; }
 		Transform t = go.transform;
 		string line = "  " + path(t) + (go.activeInHierarchy ? ": active" : ": inactive") + ", position " + t.position + ", rotation " + t.eulerAngles;
 		Rigidbody body = go.GetComponent<Rigidbody>();

@@ -1,7 +1,9 @@
 // The host's part: the character bodies that the scenes and prefabs hold. A body is a root with the
-// scripts, then a "body" model (Animator) whose first child mesh_body carries the face materials, a
-// hidden skinned mesh "mesh_<id>" for every wearable item, and the metarig bones found by path.
+// scripts, then a "body" model (Animator, with its controller's transitions) whose first child
+// mesh_body carries the face materials, a hidden skinned mesh "mesh_<id>" for every wearable item,
+// and the metarig bones found by path.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -29,6 +31,30 @@ public static class Chara
 		"bone_hroot/bone_hback.001/bone_htail_right.001/bone_htail_right.002/bone_htail_right.003",
 		"bone_hroot/bone_hback.002/bone_htail.001/bone_htail.002/bone_htail.003/bone_htail.004",
 		"bone_hroot/bone_hback.003/bone_htail_left.001/bone_htail_left.002/bone_htail_left.003"
+	};
+
+	// The transitions of the characters' controller that cs_chara waits for, each at its clip's end:
+	// a sitting or lying down goes on to its idle, from which f_sit stands up (tag_idle), and a
+	// standing up to AAAIdle, from which f_sit sits again.
+	static readonly Dictionary<string, string> transitions = new Dictionary<string, string>
+	{
+		{ "metarig|SitGround", "metarig|SitGroundIdle" },
+		{ "metarig|SitBench", "metarig|SitBenchIdle" },
+		{ "metarig|SitMove", "metarig|SitBenchIdle" },
+		{ "metarig|Swing", "metarig|SwingIdle" },
+		{ "metarig|SitCafe", "metarig|SitCafeIdle" },
+		{ "metarig|SitDeck", "metarig|SitDeckIdle" },
+		{ "metarig|Swimring", "metarig|SwimringIdle" },
+		{ "metarig|SitDolphin", "metarig|SitDolphinIdle" },
+		{ "metarig|Sleep", "metarig|SleepIdle" },
+		{ "metarig|SitGroundUp", "metarig|AAAIdle" },
+		{ "metarig|SitBenchUp", "metarig|AAAIdle" },
+		{ "metarig|SitSawUp", "metarig|AAAIdle" },
+		{ "metarig|SitCafeUp", "metarig|AAAIdle" },
+		{ "metarig|SitDeckUp", "metarig|AAAIdle" },
+		{ "metarig|SwimringUp", "metarig|AAAIdle" },
+		{ "metarig|SitDolphinUp", "metarig|AAAIdle" },
+		{ "metarig|SleepUp", "metarig|AAAIdle" }
 	};
 
 	// Built once and again after an Engine.Reset, which destroys them.
@@ -125,6 +151,7 @@ public static class Chara
 
 		// mesh_body comes first: the scripts take the body's first Renderer for the face.
 		GameObject body = Build.obj("body", go, typeof(Animator));
+		body.GetComponent<Animator>().transitions = transitions;
 		Build.obj("mesh_body", body, typeof(SkinnedMeshRenderer)).GetComponent<Renderer>().materials = materials(6);
 		foreach(XmlNode uid in cs_main.xml_items.SelectNodes("/index/item/uid"))
 		{

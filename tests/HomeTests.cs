@@ -97,8 +97,10 @@ public class HomeTests : GameTest
 		Hand.bag(cs_main.girls[9].reqfood + "/100/3");
 		GameObject table = GameObject.Find("trigger_table");
 		Assert.True(Engine.RunUntil(() => Hand.main.obj_chara.GetComponent<cs_chara>().f_check_bench(false) == table && cs_chara.sit_state != 0, 1000));
-		Hand.use("spot_table");
+		// The player sits down at the table too: were he standing, she would stand up.
 		Engine.Send(Hand.main.obj_player, "OnTriggerEnter", table.GetComponent<Collider>());
+		Program.key("e");
+		Hand.use("spot_table");
 		Hand.drag(Hand.cell("0", 0), Hand.cell("995", 0));
 		Hand.main.f_inv_close();
 		Assert.Equal("eat", cs_main.gui_state);

@@ -3,7 +3,8 @@
 // particle systems, render settings and the PNG image conversion.
 // A plain stand-in: every value set is kept, nothing is drawn. A render or a screenshot is a blank
 // (opaque black) picture of the asked size; EncodeToPNG and LoadImage write and read real PNG data.
-// The Animator only records what was played and triggered; an AudioSource records its clips.
+// The Animator keeps the state played and goes on by the transitions the host hands it; an
+// AudioSource records its clips.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -668,8 +669,9 @@ namespace UnityEngine
 		}
 
 		Dictionary<int, layer_state> layers = new Dictionary<int, layer_state>();
-		internal List<string> triggers = new List<string>();
-		internal Dictionary<string, float> floats = new Dictionary<string, float>();
+		// for the host: the controller's transitions, as an asset holds them; a state named here
+		// goes on to its next state when its clip ends (a clip lasts 1 s here)
+		internal Dictionary<string, string> transitions;
 
 		// Playing the state that a layer already plays, with no time given, keeps it going as the
 		// engine does; a CrossFade with a normalizedTimeOffset restarts it at that offset.
@@ -708,9 +710,10 @@ namespace UnityEngine
 			f_play(stateName, layer, float.NegativeInfinity);
 		}
 
-		public void SetTrigger(string name) { triggers.Add(name); }
+		// the controller's parameters: no transition here takes one
+		public void SetTrigger(string name) { }
 
-		public void SetFloat(string name, float value) { floats[name] = value; }
+		public void SetFloat(string name, float value) { }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
@@ -731,6 +734,12 @@ namespace UnityEngine
 			foreach (layer_state ls in layers.Values)
 			{
 				ls.time += deltaTime;
+				string next;
+				if (ls.time >= 1f && transitions != null && transitions.TryGetValue(ls.name, out next))
+				{
+					ls.name = next;
+					ls.time = 0f;
+				}
 			}
 		}
 
@@ -738,21 +747,6 @@ namespace UnityEngine
 		protected internal override void OnEngineFrame()
 		{
 			Update(Time.deltaTime);
-		}
-
-		// for tests: the state a layer plays, null when none
-		internal string current_state(int layer)
-		{
-			layer_state ls;
-			return layers.TryGetValue(layer, out ls) ? ls.name : null;
-		}
-
-		internal bool was_triggered(string name) { return triggers.Contains(name); }
-
-		internal float float_value(string name)
-		{
-			float f;
-			return floats.TryGetValue(name, out f) ? f : 0f;
 		}
 
 		protected internal override void OnCloned()
@@ -764,8 +758,6 @@ namespace UnityEngine
 			{
 				layers[kv.Key] = new layer_state { name = kv.Value.name, time = kv.Value.time };
 			}
-			triggers = new List<string>(triggers);
-			floats = new Dictionary<string, float>(floats);
 		}
 	}
 

@@ -153,7 +153,7 @@ public static partial class Scenes
 	}
 
 	// The bicycle: its seat, its pedals on their axis and bones, two wheels and the handlebar, and
-	// the rolling sound; both wheels' meshes turn with the front one.
+	// the rolling sound, which loops; both wheels' meshes turn with the front one.
 	static void bicycle(Vector3 at)
 	{
 		GameObject bike = Build.obj("obj_bicycle", null, at, typeof(Rigidbody), typeof(cs_bicycle));
@@ -166,7 +166,9 @@ public static partial class Scenes
 			Build.obj("pedal_bone_" + side, rig, at);
 		}
 		foreach(string name in new[] { "seat", "centerOfMass", "steeringWheelMesh" }) Build.obj(name, bike, at);
-		Build.obj("audio_src", bike, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip("sfx_bicycle");
+		AudioSource rolling = Build.obj("audio_src", bike, typeof(AudioSource)).GetComponent<AudioSource>();
+		rolling.clip = Build.clip("sfx_bicycle");
+		rolling.loop = true;
 		cs_bicycle b = Rig.wire(bike.GetComponent<cs_bicycle>());
 		b.wheelMeshes = new[] { Build.obj("wheel_front", bike, at), Build.obj("wheel_rear", bike, at) };
 		b.wheelColliders = new[] { Build.obj("collider_front", bike, at, typeof(WheelCollider)).GetComponent<WheelCollider>(), Build.obj("collider_rear", bike, at, typeof(WheelCollider)).GetComponent<WheelCollider>() };

@@ -62,7 +62,8 @@ namespace UnityEngine.AI
 		}
 
 		// each frame: a straight step of speed * deltaTime towards the destination, stopping at
-		// stoppingDistance from it, turned to face the way it goes (yaw only)
+		// stoppingDistance from it, turning to face the way it goes (yaw only) at the engine's
+		// default angular speed, 120 degrees a second
 		protected internal override void OnEngineFrame()
 		{
 			Vector3 to = target - transform.position;
@@ -78,7 +79,9 @@ namespace UnityEngine.AI
 			velocity = desiredVelocity = dir * speed;
 			if (dir.x != 0f || dir.z != 0f)
 			{
-				transform.rotation = Quaternion.Euler(0f, System.MathF.Atan2(dir.x, dir.z) * Mathf.Rad2Deg, 0f);
+				Quaternion face = Quaternion.Euler(0f, System.MathF.Atan2(dir.x, dir.z) * Mathf.Rad2Deg, 0f);
+				float angle = Quaternion.Angle(transform.rotation, face), turn = 120f * Time.deltaTime;
+				transform.rotation = angle <= turn ? face : Quaternion.Slerp(transform.rotation, face, turn / angle);
 			}
 		}
 	}

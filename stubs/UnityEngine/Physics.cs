@@ -108,9 +108,22 @@ namespace UnityEngine
 	public class WheelCollider : Collider
 	{
 		public float motorTorque { get; set; }
-		// nothing turns the wheel; the host may set a spin
+		// the engine's default radius
+		const float radius = 0.5f;
+		// the wheel turns with its body's speed along it
 		public float rpm { get; internal set; }
 		public float steerAngle { get; set; }
+
+		// one fixed step on the ground: the motor's torque pushes the body (unit mass) along the
+		// wheel's heading, and the wheel rolls at the body's speed along it
+		internal void f_roll(float dt)
+		{
+			Rigidbody body = GetComponentInParent<Rigidbody>();
+			if (body == null || body.isKinematic) return;
+			Vector3 heading = Quaternion.AngleAxis(steerAngle, transform.up) * transform.forward;
+			body.velocity += heading * (motorTorque / radius * dt);
+			rpm = Vector3.Dot(body.velocity, heading) / (2f * System.MathF.PI * radius) * 60f;
+		}
 
 		public void GetWorldPose(out Vector3 pos, out Quaternion quat)
 		{

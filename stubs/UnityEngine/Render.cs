@@ -817,11 +817,13 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public float pitch { get; set; } = 1f;
 		public float volume { get; set; } = 1f;
+		// set by the scene: a looping source plays until it is stopped
+		public bool loop { get; set; }
 
-		// playing while the clip lasts
+		// playing while the clip lasts, or until stopped when it loops
 		public bool isPlaying
 		{
-			get { return playing && clip != null && clip.length > Time.time - play_start; }
+			get { return playing && clip != null && (loop || clip.length > Time.time - play_start); }
 		}
 
 		// for the host: each sound as it starts, with its source

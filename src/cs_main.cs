@@ -518,11 +518,11 @@ public class cs_main : MonoBehaviour
 		}
 	}
 
+	// Each event writes its own first value (HP, time, count or score) to the panel.
 	public void f_vr_activate()
 	{
 		gui_hud.SetActive(false);
 		gui_vr.SetActive(true);
-		f_vr_text(string.Empty, string.Empty);
 	}
 
 	void f_vr_text(string value, string label)

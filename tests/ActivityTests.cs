@@ -149,7 +149,7 @@ public class ActivityTests : GameTest
 	}
 
 	[Fact]
-	public void the_water_gun_battle_is_won_when_the_portals_and_cats_are_down()
+	public void the_water_gun_battle_starts_at_hp_5_and_is_won_when_the_portals_and_cats_are_down()
 	{
 		Park.game(0);
 		cs_main.player.skills[4] = 10;
@@ -157,7 +157,7 @@ public class ActivityTests : GameTest
 		Park.yes();
 		Engine.Run(1);
 		Assert.Equal(1, cs_main.vr);
-		Assert.Equal(5, cs_main.player.hp);
+		Assert.Equal(("HP", "5"), (Hand.text("gui_vr/gui_name"), Park.text("gui_vr")));
 		Assert.Equal(80, cs_main.player.stamina);
 		Assert.Equal("GET READY", Park.text("gui_announce"));
 		cs_camera cam = Camera.main.GetComponent<cs_camera>();

@@ -818,6 +818,13 @@ public class cs_main : MonoBehaviour
 		}
 		else if(Array.IndexOf(event_spots, act.action) > -1 && vr == 0)
 		{
+			// As at the menu spots (cs_trigger_menu), an event costing more stamina than is left
+			// is refused.
+			if(act.stamina > player.stamina)
+			{
+				cs_message.f_gui_message("tootired");
+				return;
+			}
 			date_spot = spot;
 			req_action = act.action + "req";
 			cs_message.f_event_req(act.action, act.stamina, event_skills[Array.IndexOf(event_spots, act.action)], null);

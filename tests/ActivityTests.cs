@@ -99,6 +99,16 @@ public class ActivityTests : GameTest
 	}
 
 	[Fact]
+	public void an_event_spot_refuses_the_tired()
+	{
+		Park.game(0);
+		cs_main.player.stamina = 0;
+		Play.use(GameObject.Find("obj_wg/trigger_vr"));
+		Assert.Equal(Park.say("tootired"), Park.text("gui_message"));
+		Assert.False(cs_main.gui_ref.transform.Find("gui_req").gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void a_date_opens_to_a_kiss_whose_notes_hit_and_standing_up_ends_it()
 	{
 		Park.game(9);

@@ -15,6 +15,20 @@ public class cs_settings : MonoBehaviour
 		f_set_text("gui_aratio/gui_text", cs_message.f_gui_string("aratio") + " : " + aratio[cs_main.sett.aratio]);
 	}
 
+	// The buttons gui_music, gui_sensitivity, gui_scroll and gui_aratio pass their name. A click
+	// steps the value to the next the panel shows (music on or off, 0.5 to 2.0, the three
+	// ratios), round to the first after the last; the check button (f_sett_save) keeps it.
+	public void f_sett_step(string button)
+	{
+		cs_sfx.f_gui_sfx("sfx_click");
+		cs_main.class_sett sett = cs_main.sett;
+		if(button == "gui_music") sett.music = 1 - sett.music;
+		else if(button == "gui_sensitivity") sett.sensitivity = sett.sensitivity >= 2f ? 0.5f : sett.sensitivity + 0.5f;
+		else if(button == "gui_scroll") sett.scroll = sett.scroll >= 2f ? 0.5f : sett.scroll + 0.5f;
+		else if(button == "gui_aratio") sett.aratio = (sett.aratio + 1) % 3;
+		f_update_sett();
+	}
+
 	void f_set_text(string path, string text)
 	{
 		transform.Find(path).GetComponent<Text>().text = text;

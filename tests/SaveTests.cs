@@ -104,6 +104,20 @@ public class SaveTests : GameTest
 	}
 
 	[Fact]
+	public void the_settings_buttons_step_their_values_which_are_kept_after_a_restart()
+	{
+		Play.title();
+		btns().f_sett_btn();
+		foreach(string button in new[] { "gui_music", "gui_sensitivity", "gui_scroll", "gui_scroll", "gui_scroll", "gui_aratio", "gui_aratio" }) Program.click("gui_main/gui_settings", "f_sett_step", button);
+		btns().f_sett_save();
+
+		restart();
+		btns().f_sett_btn();
+		string[] shown = { "gui_music", "gui_sensitivity", "gui_scroll", "gui_aratio" };
+		Assert.Equal(new[] { "Music : OFF", "Sensitivity : 1.5", "Scroll : 0.5", "Aspect : 2:1" }, System.Array.ConvertAll(shown, b => Hand.text("gui_settings/" + b + "/gui_text")));
+	}
+
+	[Fact]
 	public void the_phone_opens_the_controls_the_update_log_and_the_settings_and_asks_before_quitting()
 	{
 		Rig.start("scene_apart");

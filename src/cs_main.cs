@@ -578,6 +578,13 @@ public class cs_main : MonoBehaviour
 		Camera.main.GetComponent<cs_camera>().f_camera_lock(1, who == 1 ? obj_player : obj_chara);
 	}
 
+	// The toolbar's stats buttons, as the bag's: the camera frames the player, the partner or the
+	// pillow partner (lock 11) and then shows the stats with f_stats_success.
+	public void f_stats_btn(int who)
+	{
+		Camera.main.GetComponent<cs_camera>().f_camera_lock(11, who == 1 ? obj_player : f_check_pillow() == 1 ? GameObject.Find("pf_pillow") : obj_chara);
+	}
+
 	// The panel's close button. An unbought hairstyle goes back to the kept one, a dish left on
 	// the table is the partner's dinner, and the café job keeps its own HUD.
 	public void f_inv_close()

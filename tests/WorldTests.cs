@@ -59,6 +59,17 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
+	public void the_stats_button_frames_the_partner_and_shows_her_stats()
+	{
+		Play.game("scene_apart", 0, 9);
+		cs_main.girls[9].name = "Robin";
+		Program.click("gui_main", "f_stats_btn", "2");
+		Assert.Equal("stats_chara", cs_main.gui_state);
+		Assert.Equal(("Robin", "Score : 0\nfood : 80\ndrink : 80"), (Hand.text("gui_stats/gui_header/gui_text"), Hand.text("gui_stats/gui_text")));
+		Assert.Same(Hand.main.obj_chara, Camera.main.GetComponent<cs_camera>().camera_target);
+	}
+
+	[Fact]
 	public void a_stat_pop_up_a_banner_and_a_head_icon_show_and_go()
 	{
 		Play.game("scene_school");

@@ -840,6 +840,14 @@ public class cs_body : MonoBehaviour
 			run_speed = 0f;
 			spot.GetComponentInParent<cs_100m>().f_event_end();
 		}
+		else if (spot.name == "trigger_final")
+		{
+			// The day-8 ending is reached at the partner: her top, or the pillow, is her ending's
+			// achievement on the title, kept with the settings.
+			int g = cs_main.player.gfref;
+			cs_main.sett.achievements[g] = g == 8 ? cs_main.player.pillow : cs_main.girls[g].bequip[2];
+			cs_main.gui_ref.GetComponent<cs_save>().f_save_sett();
+		}
 		else if (spot.name.StartsWith("trigger_swimup") && sit_state == 50)
 		{
 			// Climbs out onto the ledge at the exit's trigger_spot.

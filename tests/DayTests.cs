@@ -130,7 +130,7 @@ public class DayTests : GameTest
 	}
 
 	[Fact]
-	public void day_eight_ends_at_the_school_with_the_best_loved_girl_or_at_the_shrine_alone()
+	public void day_eight_ends_at_the_school_with_the_best_loved_girl_whose_achievement_is_kept_or_at_the_shrine_alone()
 	{
 		cs_main main = Play.game("scene_apart");
 		cs_main.player.daycount = 7;
@@ -144,6 +144,8 @@ public class DayTests : GameTest
 		Assert.Equal("kiss", main.obj_chara.GetComponent<cs_customize>().emotion_state);
 		Assert.True(GameObject.Find("trigger_final/player_block") != null);
 		Assert.False(GameObject.Find("npc_creator") != null);
+		// Reaching her there unlocks her ending's achievement.
+		Engine.Send(main.obj_player, "OnTriggerEnter", GameObject.Find("trigger_final").GetComponent<Collider>());
 
 		main = Play.game("scene_apart");
 		cs_main.player.daycount = 7;
@@ -157,5 +159,10 @@ public class DayTests : GameTest
 		Assert.Equal(13, cs_body.sit_state);
 		Assert.Equal(14, cs_camera.camera_lock);
 		Assert.Equal("exit", cs_main.gui_state);
+
+		SaveTests.restart();
+		cs_gui_title title = Hand.main.gui_title.GetComponent<cs_gui_title>();
+		title.f_achievements();
+		Assert.Equal("70002", title.gui_achievements.transform.Find("gui_cell_big2/pf_inv_cell").GetComponent<cs_inv_cell>().cell_value);
 	}
 }

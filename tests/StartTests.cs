@@ -48,23 +48,6 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
-	public void the_ending_reached_at_school_is_among_the_achievements_after_a_restart()
-	{
-		cs_main main = Play.game("scene_apart");
-		cs_main.player.daycount = 7;
-		cs_main.girls[2].score = 160;
-		main.f_sleep();
-		Play.night();
-		Assert.True(Rig.faded_in("scene_school"));
-		Engine.Send(GameObject.Find("obj_player"), "OnTriggerEnter", GameObject.Find("trigger_final").GetComponent<Collider>());
-
-		SaveTests.restart();
-		cs_gui_title menu = Hand.main.gui_title.GetComponent<cs_gui_title>();
-		menu.f_achievements();
-		Assert.Equal("70002", menu.gui_achievements.transform.Find("gui_cell_big2/pf_inv_cell").GetComponent<cs_inv_cell>().cell_value);
-	}
-
-	[Fact]
 	public void a_story_mode_game_refuses_a_short_name_then_starts_on_the_train()
 	{
 		cs_gui_title menu = title();

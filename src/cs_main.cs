@@ -518,6 +518,7 @@ public class cs_main : MonoBehaviour
 		}
 	}
 
+	// Each event writes its own first value (HP, time, count or score) to the panel.
 	public void f_vr_activate()
 	{
 		gui_hud.SetActive(false);
@@ -575,6 +576,13 @@ public class cs_main : MonoBehaviour
 	public void f_inv_btn(int who)
 	{
 		Camera.main.GetComponent<cs_camera>().f_camera_lock(1, who == 1 ? obj_player : obj_chara);
+	}
+
+	// The toolbar's stats buttons, as the bag's: the camera frames the player, the partner or the
+	// pillow partner (lock 11) and then shows the stats with f_stats_success.
+	public void f_stats_btn(int who)
+	{
+		Camera.main.GetComponent<cs_camera>().f_camera_lock(11, who == 1 ? obj_player : f_check_pillow() == 1 ? GameObject.Find("pf_pillow") : obj_chara);
 	}
 
 	// The panel's close button. An unbought hairstyle goes back to the kept one, a dish left on
@@ -817,6 +825,13 @@ public class cs_main : MonoBehaviour
 		}
 		else if(Array.IndexOf(event_spots, act.action) > -1 && vr == 0)
 		{
+			// As at the menu spots (cs_trigger_menu), an event costing more stamina than is left
+			// is refused.
+			if(act.stamina > player.stamina)
+			{
+				cs_message.f_gui_message("tootired");
+				return;
+			}
 			date_spot = spot;
 			req_action = act.action + "req";
 			cs_message.f_event_req(act.action, act.stamina, event_skills[Array.IndexOf(event_spots, act.action)], null);

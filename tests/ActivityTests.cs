@@ -99,6 +99,16 @@ public class ActivityTests : GameTest
 	}
 
 	[Fact]
+	public void an_event_spot_refuses_the_tired()
+	{
+		Park.game(0);
+		cs_main.player.stamina = 0;
+		Play.use(GameObject.Find("obj_wg/trigger_vr"));
+		Assert.Equal(Park.say("tootired"), Park.text("gui_message"));
+		Assert.False(cs_main.gui_ref.transform.Find("gui_req").gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void a_date_opens_to_a_kiss_whose_notes_hit_and_standing_up_ends_it()
 	{
 		Park.game(9);
@@ -149,7 +159,7 @@ public class ActivityTests : GameTest
 	}
 
 	[Fact]
-	public void the_water_gun_battle_starts_at_5_hp_shown_and_is_won_when_the_portals_and_cats_are_down()
+	public void the_water_gun_battle_starts_at_hp_5_and_is_won_when_the_portals_and_cats_are_down()
 	{
 		Park.game(0);
 		cs_main.player.skills[4] = 10;
@@ -157,7 +167,7 @@ public class ActivityTests : GameTest
 		Park.yes();
 		Engine.Run(1);
 		Assert.Equal(1, cs_main.vr);
-		Assert.Equal("5", Hand.text("gui_vr/gui_text"));
+		Assert.Equal(("HP", "5"), (Hand.text("gui_vr/gui_name"), Park.text("gui_vr")));
 		Assert.Equal(80, cs_main.player.stamina);
 		Assert.Equal("GET READY", Park.text("gui_announce"));
 		cs_camera cam = Camera.main.GetComponent<cs_camera>();

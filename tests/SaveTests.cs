@@ -13,7 +13,7 @@ public class SaveTests : GameTest
 	static cs_gui_btns btns() { return main().gui_btns.GetComponent<cs_gui_btns>(); }
 
 	// The game closes and starts again on the title: the statics are as a new start has them.
-	static void restart()
+	public static void restart()
 	{
 		Engine.Reset();
 		cs_main.sett = new cs_main.class_sett();
@@ -101,6 +101,20 @@ public class SaveTests : GameTest
 		Assert.Equal("ja", cs_main.sett.lang);
 		Assert.Equal("0", cs_main.prem.data[0]);
 		Assert.Equal("ニューゲーム", Hand.text("gui_title/gui_main_menu/btn_new_game/gui_text"));
+	}
+
+	[Fact]
+	public void the_settings_buttons_step_their_values_which_are_kept_after_a_restart()
+	{
+		Play.title();
+		btns().f_sett_btn();
+		foreach(string button in new[] { "gui_music", "gui_sensitivity", "gui_scroll", "gui_scroll", "gui_scroll", "gui_aratio", "gui_aratio" }) Program.click("gui_main/gui_settings", "f_sett_step", button);
+		btns().f_sett_save();
+
+		restart();
+		btns().f_sett_btn();
+		string[] shown = { "gui_music", "gui_sensitivity", "gui_scroll", "gui_aratio" };
+		Assert.Equal(new[] { "Music : OFF", "Sensitivity : 1.5", "Scroll : 0.5", "Aspect : 2:1" }, System.Array.ConvertAll(shown, b => Hand.text("gui_settings/" + b + "/gui_text")));
 	}
 
 	[Fact]

@@ -163,7 +163,7 @@ public static class Program
 
 	static string path(Transform t) { return t.parent == null ? t.name : path(t.parent) + "/" + t.name; }
 
-	// An object's place and motion, whether it is active (and its light on), and the state its animator plays.
+	// An object's place and motion, whether it is active (its picture, its light on), and the state its animator plays.
 	static void print(string at)
 	{
 		GameObject go;
@@ -172,6 +172,7 @@ public static class Program
 		string line = "  " + path(t) + (go.activeInHierarchy ? ": active" : ": inactive") + ", position " + t.position + ", rotation " + t.eulerAngles;
 		Rigidbody body = go.GetComponent<Rigidbody>();
 		if(body != null) line += ", velocity " + body.velocity + ", angular velocity " + body.angularVelocity;
+		if(go.GetComponent<Image>()?.sprite != null) line += ", picture " + go.GetComponent<Image>().sprite.name;
 		if(go.GetComponent<Light>() != null) line += go.GetComponent<Light>().enabled ? ", light on" : ", light off";
 		Animator animator = go.GetComponent<Animator>() ?? go.GetComponentInChildren<Animator>();
 		if(animator != null) line += ", animator " + animator.GetCurrentAnimatorStateInfo(0).name;

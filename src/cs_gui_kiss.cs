@@ -189,7 +189,7 @@ public class cs_gui_kiss : MonoBehaviour
 		{
 			bool kiss_win = kiss_state != -1;
 			if (kiss_win) { kiss_state = 10; }
-			else if (obj_chara != null) { obj_chara.GetComponent<cs_customize>().f_emotion("kissangry"); }
+			else if (cs_main.player.gfref != 8 && obj_chara != null) { obj_chara.GetComponent<cs_customize>().f_emotion("kissangry"); }
 			yield return new WaitForSeconds(2f);
 			cs_main.kiss_counter = 0;
 			cs_main.gui_state = on_date ? "date" : "none";
@@ -202,7 +202,7 @@ public class cs_gui_kiss : MonoBehaviour
 				cs_message.f_gui_message("baka");
 				cs_main.f_intimacy_effect(-1f);
 			}
-			if (obj_chara != null) { obj_chara.GetComponent<cs_customize>().f_emotion("std"); }
+			if (cs_main.player.gfref != 8 && obj_chara != null) { obj_chara.GetComponent<cs_customize>().f_emotion("std"); }
 		}
 		if (!on_date)
 		{

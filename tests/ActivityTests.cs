@@ -146,6 +146,9 @@ public class ActivityTests : GameTest
 		Program.key("mouse 0");
 		Transform head = GameObject.Find("pf_pillow").transform.Find("prig/pbone.001/pbone.003");
 		Assert.True(Engine.RunUntil(() => head.localEulerAngles.x > 1f, 200));
+		Assert.True(Engine.RunUntil(() => cs_main.gui_state == "date", seconds(30)));
+		Assert.Equal(Park.say("baka"), Park.text("gui_message"));
+		Assert.Equal(1f, cs_main.girls[8].score);
 	}
 
 	[Fact]

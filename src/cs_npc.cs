@@ -858,7 +858,7 @@ public class cs_npc : MonoBehaviour {
 	{
 		if (Vector3.Distance(transform.position, wp_array[next_wp].transform.position) > 1f)
 		{
-			sub_behavior = "patrol";
+			if (sub_behavior != "cooldown") sub_behavior = "patrol";
 			f_navmesh_enable();
 			GetComponent<cs_customize>().emotion_default = "std";
 			GetComponent<cs_customize>().f_emotion("neutral");

@@ -86,6 +86,8 @@ public class NpcTests : GameTest
 		Engine.Run(seconds(2));
 		Assert.Equal(9000, cs_main.player.money);
 		Assert.Contains("90101", cs_main.storage.inventory);
+		Engine.Run(seconds(20));
+		Assert.Equal(9000, cs_main.player.money);
 	}
 
 	[Fact]

@@ -947,11 +947,24 @@ public class cs_main : MonoBehaviour
 	{
 		player = new class_player();
 		girls = f_new_array<class_girl>(10);
-		// The story girls keep their names in every mode (the achievements show them).
+		// The story girls keep their names (the achievements show them), looks, lines and school
+		// outfits in every mode, since they are the classmates at school in every mode.
+		string[] hairs = new string[] { "long", "ponytail", "2tail", "short", "braid", "medium", "2bun" };
+		string[] colors = new string[] { "black", "brown", "pink", "blue", "red", "yellow", "aqua" };
 		for(int i = 1; i < girl_names.Length; i++)
 		{
-			girls[i].name = girl_names[i];
+			class_girl g = girls[i];
+			g.name = girl_names[i];
+			g.hair = hairs[i - 1];
+			g.hcolor = colors[i - 1];
+			g.eyes = i;
+			g.message = "npcschool-gen" + (1 + i % 3);
+			g.bequip = new string[] { "11008", "10007", "7000" + i, "72006", "80001", "60002", "0", "0", "0", "0", "0", "0" };
+			g.equip = (string[])g.bequip.Clone();
 		}
+		// The new-game partner starts dressed as the player does.
+		girls[9].bequip = (string[])player.equip.Clone();
+		girls[9].equip = (string[])player.equip.Clone();
 		storage = new class_storage();
 		storage.inventory[0] = "30001";
 		storage.inventory[1] = "31002";
@@ -967,20 +980,12 @@ public class cs_main : MonoBehaviour
 		sell_array = new string[] { "0" };
 	}
 
+	// The story mode's own data: each story girl's skill requirement and the pillow's name.
 	public void f_chara_build()
 	{
-		string[] hairs = new string[] { "long", "ponytail", "2tail", "short", "braid", "medium", "2bun" };
-		string[] colors = new string[] { "black", "brown", "pink", "blue", "red", "yellow", "aqua" };
 		for(int i = 1; i < 8; i++)
 		{
-			class_girl g = girls[i];
-			g.hair = hairs[i - 1];
-			g.hcolor = colors[i - 1];
-			g.eyes = i;
-			g.message = "npcschool-gen" + (1 + i % 3);
-			g.bequip = new string[] { "11008", "10007", "7000" + i, "72006", "80001", "60002", "0", "0", "0", "0", "0", "0" };
-			g.equip = (string[])g.bequip.Clone();
-			g.skillreq[i % 6] = 10;
+			girls[i].skillreq[i % 6] = 10;
 		}
 		girls[8].name = cs_message.f_gui_string("dakimakura");
 	}

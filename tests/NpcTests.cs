@@ -30,6 +30,27 @@ public class NpcTests : GameTest
 	}
 
 	[Fact]
+	public void in_free_mode_a_classmate_talks_and_she_and_the_partner_come_dressed()
+	{
+		cs_gui_title menu = Play.title().gui_title.GetComponent<cs_gui_title>();
+		menu.f_title_pre();
+		menu.f_mode(0);
+		menu.f_title_create();
+		Program.type("gui_main/gui_title/gui_create/gui_cname/cname_input", "Alice");
+		menu.f_title_chara();
+		Program.type("gui_main/gui_title/gui_create_chara/gui_cname_chara/cname_input", "Robin");
+		menu.f_title_final();
+		Assert.True(Rig.faded_in("scene_apart"));
+		Rig.load("scene_school");
+		Assert.True(Engine.RunUntil(() => GameObject.Find("npc_creator/girls/npc_girl") != null, seconds(60)));
+		cs_npc ayano = npcs("girls").Single();
+		Play.use(ayano.obj_h_dummy);
+		Assert.Equal("Did you do the homework?", Hand.text("gui_req/gui_text"));
+		Assert.True(ayano.transform.Find("body/mesh_70001").gameObject.activeSelf);
+		Assert.True(Hand.main.obj_chara.transform.Find("body/mesh_71011").gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void a_visitor_talks_and_walks_on_and_a_partner_asks_no_classmate_along()
 	{
 		Play.game("scene_jinja", hour: 10f);

@@ -90,7 +90,8 @@ public class cs_main : MonoBehaviour
 	public static float height_diff, shoe_diff;
 	public static int total_poses = 12;
 
-	public static string[] stack_allow = new string[] { "900", "920", "930" };
+	// Capsules (920) do not stack: the hand opens a capsule by its whole id.
+	public static string[] stack_allow = new string[] { "900", "930" };
 	public static string[] zoom_allow = new string[] { "905", "90008" };
 	// Items the game puts in the hand for a while (game, camera, study book, menu, chair).
 	public static string[] inv_disallow = new string[] { "90000", "90002", "90004", "90007", "90009" };

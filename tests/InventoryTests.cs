@@ -88,13 +88,13 @@ public class InventoryTests : GameTest
 	[Fact]
 	public void a_wrong_slot_refuses_an_item_and_bag_cells_merge_stacks_up_to_99_or_swap()
 	{
-		open("70002", "92001/0/3", "92001/0/2", "30001", "92001/0/60", "92001/0/50");
+		open("70002", "93011/0/3", "93011/0/2", "30001", "93011/0/60", "93011/0/50");
 		Hand.drag(Hand.cell("0", 0), Hand.cell("800", 4));
 		Assert.Equal("80004", cs_main.player.equip[4]);
 		Hand.drag(Hand.cell("0", 1), Hand.cell("0", 2));
 		Hand.drag(Hand.cell("0", 0), Hand.cell("0", 3));
 		Hand.drag(Hand.cell("0", 4), Hand.cell("0", 5));
-		Assert.Equal(new[] { "30001", "0", "92001/0/5", "70002", "0", "92001/0/99" }, cs_main.storage.inventory.Take(6));
+		Assert.Equal(new[] { "30001", "0", "93011/0/5", "70002", "0", "93011/0/99" }, cs_main.storage.inventory.Take(6));
 		Hand.drag(Hand.cell("700", 2), Hand.cell("0", 1));
 		Assert.Equal("0", cs_main.player.equip[2]);
 		Assert.Equal("71011", cs_main.storage.inventory[1]);
@@ -135,5 +135,20 @@ public class InventoryTests : GameTest
 		Hand.drag(Hand.cell("0", 2), Hand.cell("900", 8));
 		Assert.Equal("90008", cs_main.player.equip[8]);
 		Assert.True(Hand.main.gui_book.transform.Find("book_recipes").gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void two_capsules_bought_take_two_cells_and_the_first_opens_in_the_hand()
+	{
+		Play.game("scene_akihabara", 0);
+		Hand.use("trigger_gachapon");
+		cs_shop_btn buy = Hand.main.gui_inv.GetComponent<cs_gui_inv>().gui_gachapon.transform.Find("gacha_cell").GetComponent<cs_shop_btn>();
+		buy.f_buy();
+		buy.f_buy();
+		Hand.main.f_inv_close();
+		open_bag();
+		Hand.drag(Hand.cell("0", 2), Hand.cell("900", 8));
+		Assert.Contains(cs_main.storage.inventory[2], new[] { "93011", "93012" });
+		Assert.Equal("92001", cs_main.storage.inventory[3]);
 	}
 }

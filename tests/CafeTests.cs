@@ -72,11 +72,12 @@ public class CafeTests : GameTest
 		start();
 		cs_screen screen = order();
 		serve(screen, screen.order_id == "33001" ? "33002" : "33001");
+		Assert.NotEqual("COMPLETE", shown(screen));
 		Assert.True(Engine.RunUntil(() => Hand.text("gui_message/gui_text").EndsWith(" : That is not what I ordered."), seconds(20)));
-		Assert.Equal(0, cs_cafe.cafe_score);
-		Assert.True(Engine.RunUntil(() => screens.Any(s => shown(s) == "FAILURE"), seconds(330)));
 		Assert.Equal(-200, cs_cafe.cafe_score);
+		Assert.True(Engine.RunUntil(() => screens.Any(s => shown(s) == "FAILURE"), seconds(330)));
+		Assert.Equal(-400, cs_cafe.cafe_score);
 		Assert.EndsWith(" : I'm leaving!", Hand.text("gui_message/gui_text"));
-		Assert.Equal("-200", Hand.text("gui_vr/gui_text"));
+		Assert.Equal("-400", Hand.text("gui_vr/gui_text"));
 	}
 }

@@ -13,7 +13,7 @@ public class SaveTests : GameTest
 	static cs_gui_btns btns() { return main().gui_btns.GetComponent<cs_gui_btns>(); }
 
 	// The game closes and starts again on the title: the statics are as a new start has them.
-	public static void restart()
+	internal static void restart()
 	{
 		Engine.Reset();
 		cs_main.sett = new cs_main.class_sett();

@@ -18,7 +18,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Rig.boot();
-		AudioSource.started += (source, clip) => { if(clip != null) Console.WriteLine("[frame " + Engine.frame_count + "] sound " + clip?.name + " on " + path(source.transform)); };
+		AudioSource.started += (source, clip) => { if(clip != null) Console.WriteLine("[frame " + Engine.frame_count + "] sound " + clip.name + " on " + path(source.transform)); };
 		settle();
 		foreach(string line in args.Length > 0 ? args : Console.IsInputRedirected ? lines() : new string[0])
 		{

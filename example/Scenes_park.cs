@@ -16,6 +16,7 @@ public static partial class Scenes
 		Chara.player(null, Vector3.zero);
 		Chara.partner(park, new Vector3(1, 0, 0), cs_main.player.gfref);
 		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip("bgm_park");
+		night_parts();
 		GameObject bench = Build.obj("trigger_bench", park, new Vector3(-6, 0, 0));
 		Build.trigger(bench, new Vector3(2.5f, 1, 1)).gameObject.tag = "tag_bench";
 		menu(bench, "date", 10);
@@ -246,11 +247,11 @@ public static partial class Scenes
 		return Engine.MakePrefab(go);
 	}
 
-	// The spot (10 stamina) with the place the game ends at and three hiding places round it.
+	// The spot (5 stamina) with the place the game ends at and three hiding places round it.
 	static void hide_and_seek(Vector3 at)
 	{
 		cs_action hs = spot("trigger_hs", Build.obj("obj_hs", null, at), "hs");
-		hs.stamina = 10;
+		hs.stamina = 5;
 		hs.gameObject.AddComponent<cs_hideseek>();
 		Build.obj("trigger_cspot", hs.gameObject, at + Vector3.forward);
 		for(int i = 1; i < 4; i++) Build.obj("trigger_cspot" + i, hs.gameObject, at + Quaternion.Euler(0, i * 120, 0) * Vector3.forward * 12);

@@ -100,13 +100,19 @@ public static partial class Scenes
 		spot("trigger_sleep", trigger_bed, "bed");
 	}
 
-	// The player, the partner, the music, the house places (none here; the morning walks them) and
-	// the night camera.
+	// The player, the partner, the music and what the night looks up.
 	static void people(string music)
 	{
 		Chara.player(null, Vector3.zero);
 		Chara.partner(null, new Vector3(1, 0, 0), cs_main.player.gfref);
 		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip(music);
+		night_parts();
+	}
+
+	// What the night looks up on every map: the house places (none here; the morning walks them)
+	// and the night camera.
+	static void night_parts()
+	{
 		Build.obj("house_array", null);
 		GameObject cam_night = Build.obj("obj_cam_night", null, new Vector3(0, 2, -40), typeof(cs_cam_ctrl));
 		Build.trigger(cam_night, Vector3.one);

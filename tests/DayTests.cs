@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -127,6 +128,44 @@ public class DayTests : GameTest
 		Assert.True(Play.night());
 		Assert.Equal("EVICTION", Play.text(loader, "gui_game_end/game_over/gui_header"));
 		Assert.Equal("￥30000", Play.text(loader, "gui_game_end/game_over/gui_header1"));
+	}
+
+	// Each day of the story week: four studies at the desk on class days (64 by Friday), Ayano asked
+	// along (in class, or on Sunday's bench), and hide and seek with her at the park until too tired.
+	[Fact]
+	public void a_story_week_of_study_and_hide_and_seek_with_one_girl_ends_at_the_school_with_her()
+	{
+		cs_main main = Play.game("scene_school", hour: 9.5f);
+		for(int day = 1; day < 8; day++)
+		{
+			cs_main.player.timecount = 9.5f;
+			Rig.load("scene_school");
+			Assert.True(Rig.faded_in("scene_school"));
+			Engine.Run(seconds(3));
+			for(int i = 0; i < 4 && day % 3 != 0 && day < 7; i++)
+			{
+				Engine.Send(main.obj_player, "OnTriggerEnter", GameObject.Find("trigger_desk").GetComponent<Collider>());
+				main.obj_player.transform.position = new Vector3(-3, 0, 8);
+				Engine.Run(30);
+				Play.click(GameObject.Find("trigger_desk/trigger_menu/obj_kanji"));
+				Program.click("gui_main", "f_req_yes", null);
+			}
+			Play.use(GameObject.Find("npc_creator/girls").GetComponentsInChildren<cs_npc>().First(n => n.GetComponent<cs_ref>().ref_id == 1).obj_h_dummy);
+			Program.click("gui_main", "f_req_yes", null);
+			Rig.load("scene_park");
+			Assert.True(Rig.faded_in("scene_park"));
+			for(Play.use(GameObject.Find("obj_hs/trigger_hs")); cs_main.req_action == "hsreq"; Play.use(GameObject.Find("obj_hs/trigger_hs")))
+			{
+				Park.yes();
+				Engine.Run(seconds(10));
+				Program.contact(main.obj_chara, main.obj_player, "OnCollisionEnter");
+				Engine.Run(seconds(3));
+			}
+			main.f_sleep();
+			Assert.True(Play.night());
+		}
+		Assert.True(Rig.faded_in("scene_school"));
+		Assert.Equal(1, cs_main.player.gfref);
 	}
 
 	[Fact]

@@ -41,10 +41,9 @@ public class cs_trigger_menu : MonoBehaviour {
 		if (action == "date") {
 			//verify spot
 			if (cs_main.player.gfref != 8) {
-				// For a date, obj_chara is looked for beside bench_spot, under its parent. When
-				// gfref is 8, the pillow must be a child of bench_spot itself.
-				chara = cs_main.bench_spot.transform.parent.Find("obj_chara");
-				if (cs_chara.sit_state != 1 || chara == null || cs_body.sit_state != 1) {
+				// For a date, the obj_chara found by name above must be there and both must sit.
+				// When gfref is 8, the pillow must be a child of bench_spot itself.
+				if (cs_chara.sit_state != 1 || target == null || cs_body.sit_state != 1) {
 					cs_message.f_gui_message("notnow");
 					return;
 				}

@@ -60,7 +60,7 @@ public class ActivityTests : GameTest
 	}
 
 	[Fact]
-	public void a_spot_asks_for_its_activity_no_leaves_all_as_it_was_and_yes_starts_it()
+	public void a_spot_asks_for_its_activity_no_leaves_all_as_it_was_yes_starts_it_and_sat_again_it_asks_again()
 	{
 		Park.game(9);
 		Park.on_bench();
@@ -75,6 +75,13 @@ public class ActivityTests : GameTest
 		Park.yes();
 		Assert.Equal("date", cs_main.gui_state);
 		Assert.Equal(90, cs_main.player.stamina);
+
+		Park.stand();
+		Assert.True(Engine.RunUntil(() => cs_chara.sit_state == 0, 500));
+		Park.on_bench();
+		Play.click(Park.date_spot);
+		Assert.True(cs_main.gui_ref.transform.Find("gui_req").gameObject.activeSelf);
+		Assert.Equal("Go on a date?\nStamina : -10\nIntimacy, Social", Park.text("gui_req"));
 	}
 
 	[Fact]

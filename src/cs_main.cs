@@ -487,6 +487,7 @@ public class cs_main : MonoBehaviour
 		gui_info.SetActive(false);
 		gui_book.SetActive(false);
 		transform.Find("gui_req").gameObject.SetActive(false);
+		transform.Find("gui_announce").gameObject.SetActive(false);
 		if(action_details != null)
 		{
 			Destroy(action_details);
@@ -919,13 +920,13 @@ public class cs_main : MonoBehaviour
 			f_sleep();
 		}
 		// An event's result banner stays until it has gone or is clicked away, and an event that
-		// has ended gives way to the plain HUD.
+		// has ended gives way to the plain HUD once its banner has gone.
 		GameObject announce = transform.Find("gui_announce").gameObject;
 		if(gui_state == "announce" && Input.GetKeyDown("mouse 0"))
 		{
 			announce.SetActive(false);
 		}
-		if(gui_state == "announce" && !announce.activeSelf || gui_state == "none" && gui_vr.activeSelf)
+		if(!announce.activeSelf && (gui_state == "announce" || gui_state == "none" && gui_vr.activeSelf))
 		{
 			f_close_all();
 			f_gui_restore();

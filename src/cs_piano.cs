@@ -122,7 +122,7 @@ public class cs_piano : MonoBehaviour
 		{
 			int gain = Mathf.FloorToInt(3f * (dots_total - dots_miss) / dots_total);
 			cs_main.f_spot_release();
-			cs_main.gui_state = "none";
+			cs_main.gui_state = gain > 0 ? "none" : "announce";
 			if (gain > 0) { cs_message.f_gui_announce("victory", 1); } else { cs_message.f_gui_announce("defeat", 0); }
 			cs_main.f_skill_effect("arts", gain);
 			cs_main.f_intimacy_effect(gain);

@@ -79,7 +79,7 @@ public class GameMiniTests : GameTest
 	}
 
 	[Fact]
-	public void with_the_partner_seated_beside_her_columns_play_themselves()
+	public void with_the_partner_seated_beside_her_columns_play_themselves_and_a_click_clears_the_defeat()
 	{
 		Park.game(9);
 		Park.sit("obj_chair_piano/trigger_sdesk");
@@ -89,6 +89,10 @@ public class GameMiniTests : GameTest
 		Assert.True(Engine.RunUntil(() => cs_main.gui_state != "piano", seconds(20)));
 		Assert.Equal(24, Hand.main.gui_piano.GetComponent<AudioSource>().one_shots.Count);
 		Assert.Equal("DEFEAT", Park.text("gui_announce"));
+		Program.key("mouse 0");
+		Engine.Run(1);
+		Assert.False(cs_main.gui_ref.transform.Find("gui_announce").gameObject.activeSelf);
+		Assert.True(Hand.main.gui_hud.activeSelf);
 	}
 
 	[Fact]

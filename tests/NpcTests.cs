@@ -90,7 +90,7 @@ public class NpcTests : GameTest
 	}
 
 	[Fact]
-	public void a_guard_who_sees_the_player_undressed_chases_arrests_and_fines_her()
+	public void a_guard_who_sees_the_player_undressed_chases_arrests_and_fines_her_and_the_banner_goes()
 	{
 		cs_main main = Play.game("scene_school", hour: 11.5f);
 		cs_main.player.equip[5] = "0";
@@ -103,6 +103,7 @@ public class NpcTests : GameTest
 		Assert.Equal("ARRESTED", Hand.text("gui_announce/gui_text"));
 		Assert.True(Engine.RunUntil(() => cs_camera.camera_lock == 2, seconds(5)));
 		Assert.EndsWith(" : You are under arrest!", Hand.text("gui_message/gui_text"));
+		Assert.False(cs_main.gui_ref.transform.Find("gui_announce").gameObject.activeSelf);
 		Assert.Equal(GameObject.Find("wp_class/arrest_spot").transform.position + new Vector3(0, 0, 1.5f), player.transform.position);
 		Engine.Run(seconds(2));
 		Assert.Equal(9000, cs_main.player.money);

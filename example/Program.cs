@@ -163,7 +163,7 @@ public static class Program
 
 	static string path(Transform t) { return t.parent == null ? t.name : path(t.parent) + "/" + t.name; }
 
-	// An object's place and motion, whether it is active (its picture, its light on), and the state its animator plays.
+	// An object's place and motion, whether it is active (its picture, its light on, its sound playing, a camera's view rect), and the state its animator plays.
 	static void print(string at)
 	{
 		GameObject go;
@@ -174,6 +174,8 @@ public static class Program
 		if(body != null) line += ", velocity " + body.velocity + ", angular velocity " + body.angularVelocity;
 		if(go.GetComponent<Image>()?.sprite != null) line += ", picture " + go.GetComponent<Image>().sprite.name;
 		if(go.GetComponent<Light>() != null) line += go.GetComponent<Light>().enabled ? ", light on" : ", light off";
+		if(go.GetComponent<AudioSource>() != null) line += go.GetComponent<AudioSource>().isPlaying ? ", playing" : ", stopped";
+		if(go.GetComponent<Camera>() != null) { Rect r = go.GetComponent<Camera>().rect; line += string.Format(CultureInfo.InvariantCulture, ", view rect ({0:f3}, {1:f3}, {2:f3}, {3:f3})", r.x, r.y, r.width, r.height); }
 		Animator animator = go.GetComponent<Animator>() ?? go.GetComponentInChildren<Animator>();
 		if(animator != null) line += ", animator " + animator.GetCurrentAnimatorStateInfo(0).name;
 		Console.WriteLine(line);

@@ -23,7 +23,9 @@ public static partial class Scenes
 	{
 		Chara.player(null, Vector3.zero);
 		Chara.partner(null, new Vector3(1, 0, 0), cs_main.player.gfref);
-		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip("bgm_home");
+		AudioSource bgm = Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>();
+		bgm.clip = Build.clip("bgm_home");
+		bgm.loop = true;
 		GameObject house_array = Build.obj("house_array", null);
 		for(int i = 0; i < cs_main.storage.house.Length; i++) Build.obj("obj_spawn_top" + i, house_array, typeof(cs_spawn_top)).GetComponent<cs_spawn_top>().array_id = i;
 		home(house_array);

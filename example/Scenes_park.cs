@@ -15,7 +15,9 @@ public static partial class Scenes
 		GameObject park = Build.obj("park", null);
 		Chara.player(null, Vector3.zero);
 		Chara.partner(park, new Vector3(1, 0, 0), cs_main.player.gfref);
-		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip("bgm_park");
+		AudioSource bgm = Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>();
+		bgm.clip = Build.clip("bgm_park");
+		bgm.loop = true;
 		GameObject bench = Build.obj("trigger_bench", park, new Vector3(-6, 0, 0));
 		Build.trigger(bench, new Vector3(2.5f, 1, 1)).gameObject.tag = "tag_bench";
 		menu(bench, "date", 10);

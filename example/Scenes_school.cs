@@ -106,7 +106,9 @@ public static partial class Scenes
 	{
 		Chara.player(null, Vector3.zero);
 		Chara.partner(null, new Vector3(1, 0, 0), cs_main.player.gfref);
-		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip(music);
+		AudioSource bgm = Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>();
+		bgm.clip = Build.clip(music);
+		bgm.loop = true;
 		Build.obj("house_array", null);
 		GameObject cam_night = Build.obj("obj_cam_night", null, new Vector3(0, 2, -40), typeof(cs_cam_ctrl));
 		Build.trigger(cam_night, Vector3.one);

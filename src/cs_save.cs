@@ -20,6 +20,7 @@ public class cs_save : MonoBehaviour
 		if(sett != null)
 		{
 			cs_main.sett = sett;
+			Camera.main.GetComponent<cs_camera>().f_set_ratio();
 		}
 		cs_main.class_prem prem = f_read<cs_main.class_prem>("sc3d_iap.xml");
 		if(prem != null)

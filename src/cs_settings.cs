@@ -17,15 +17,26 @@ public class cs_settings : MonoBehaviour
 
 	// The buttons gui_music, gui_sensitivity, gui_scroll and gui_aratio pass their name. A click
 	// steps the value to the next the panel shows (music on or off, 0.5 to 2.0, the three
-	// ratios), round to the first after the last; the check button (f_sett_save) keeps it.
+	// ratios), round to the first after the last, and takes effect at once: the scene's music stops
+	// or plays again, the view takes the ratio. The check button (f_sett_save) keeps it.
 	public void f_sett_step(string button)
 	{
 		cs_sfx.f_gui_sfx("sfx_click");
 		cs_main.class_sett sett = cs_main.sett;
-		if(button == "gui_music") sett.music = 1 - sett.music;
+		if(button == "gui_music")
+		{
+			sett.music = 1 - sett.music;
+			GameObject obj_audio = GameObject.Find("obj_audio");
+			if(obj_audio != null && sett.music == 0) obj_audio.GetComponent<AudioSource>().Stop();
+			cs_sfx.f_resume_bgm();
+		}
 		else if(button == "gui_sensitivity") sett.sensitivity = sett.sensitivity >= 2f ? 0.5f : sett.sensitivity + 0.5f;
 		else if(button == "gui_scroll") sett.scroll = sett.scroll >= 2f ? 0.5f : sett.scroll + 0.5f;
-		else if(button == "gui_aratio") sett.aratio = (sett.aratio + 1) % 3;
+		else if(button == "gui_aratio")
+		{
+			sett.aratio = (sett.aratio + 1) % 3;
+			Camera.main.GetComponent<cs_camera>().f_set_ratio();
+		}
 		f_update_sett();
 	}
 

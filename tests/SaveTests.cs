@@ -109,12 +109,28 @@ public class SaveTests : GameTest
 		Play.title();
 		btns().f_sett_btn();
 		foreach(string button in new[] { "gui_music", "gui_sensitivity", "gui_scroll", "gui_scroll", "gui_scroll", "gui_aratio", "gui_aratio" }) Program.click("gui_main/gui_settings", "f_sett_step", button);
+		// 2:1 on the 16:9 screen letterboxes the view.
+		Assert.Equal(8f / 9f, Camera.main.rect.height, 4);
 		btns().f_sett_save();
 
 		restart();
+		Assert.Equal(1f / 18f, Camera.main.rect.y, 4);
 		btns().f_sett_btn();
 		string[] shown = { "gui_music", "gui_sensitivity", "gui_scroll", "gui_aratio" };
 		Assert.Equal(new[] { "Music : OFF", "Sensitivity : 1.5", "Scroll : 0.5", "Aspect : 2:1" }, System.Array.ConvertAll(shown, b => Hand.text("gui_settings/" + b + "/gui_text")));
+	}
+
+	[Fact]
+	public void music_off_in_the_settings_stops_the_scenes_music_at_once_and_on_plays_it_again()
+	{
+		Play.game("scene_apart");
+		AudioSource music = GameObject.Find("obj_audio").GetComponent<AudioSource>();
+		Assert.True(music.isPlaying);
+		PhoneTests.open_phone().f_settings_btn();
+		Program.click("gui_main/gui_settings", "f_sett_step", "gui_music");
+		Assert.False(music.isPlaying);
+		Program.click("gui_main/gui_settings", "f_sett_step", "gui_music");
+		Assert.True(music.isPlaying);
 	}
 
 	[Fact]

@@ -586,8 +586,8 @@ public class cs_main : MonoBehaviour
 		Camera.main.GetComponent<cs_camera>().f_camera_lock(11, who == 1 ? obj_player : f_check_pillow() == 1 ? GameObject.Find("pf_pillow") : obj_chara);
 	}
 
-	// The panel's close button. An unbought hairstyle goes back to the kept one, a dish left on
-	// the table is the partner's dinner, and the café job keeps its own HUD.
+	// The panels' close button, the stats' too. An unbought hairstyle goes back to the kept one, a
+	// dish left on the table is the partner's dinner, and the café job keeps its own HUD.
 	public void f_inv_close()
 	{
 		if(gui_state.StartsWith("hair"))
@@ -598,6 +598,7 @@ public class cs_main : MonoBehaviour
 		gui_inv.GetComponent<cs_gui_inv>().f_inv_disappear();
 		gui_inv.SetActive(false);
 		gui_info.SetActive(false);
+		gui_stats.SetActive(false);
 		Camera.main.GetComponent<cs_camera>().f_camera_lock(0, null);
 		if(vr == 5)
 		{

@@ -59,7 +59,7 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
-	public void the_stats_button_frames_the_partner_and_shows_her_stats()
+	public void the_stats_button_frames_the_partner_and_shows_her_stats_which_the_close_hides()
 	{
 		Play.game("scene_apart", 0, 9);
 		cs_main.girls[9].name = "Robin";
@@ -67,6 +67,9 @@ public class WorldTests : GameTest
 		Assert.Equal("stats_chara", cs_main.gui_state);
 		Assert.Equal(("Robin", "Score : 0\nfood : 80\ndrink : 80"), (Hand.text("gui_stats/gui_header/gui_text"), Hand.text("gui_stats/gui_text")));
 		Assert.Same(Hand.main.obj_chara, Camera.main.GetComponent<cs_camera>().camera_target);
+		Program.click("gui_main", "f_inv_close", null);
+		Assert.Equal("none", cs_main.gui_state);
+		Assert.False(Hand.main.gui_stats.activeSelf);
 	}
 
 	[Fact]

@@ -23,7 +23,7 @@ public static partial class Scenes
 	{
 		Chara.player(null, Vector3.zero);
 		Chara.partner(null, new Vector3(1, 0, 0), cs_main.player.gfref);
-		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip("bgm_home");
+		bgm("bgm_home");
 		GameObject house_array = Build.obj("house_array", null);
 		for(int i = 0; i < cs_main.storage.house.Length; i++) Build.obj("obj_spawn_top" + i, house_array, typeof(cs_spawn_top)).GetComponent<cs_spawn_top>().array_id = i;
 		home(house_array);
@@ -37,6 +37,14 @@ public static partial class Scenes
 		desk(new Vector3(3, 0, 3));
 		flappy(Build.obj("trigger_pc", GameObject.Find("obj_desk")));
 		home_props();
+	}
+
+	// The map's music, obj_audio, which plays on while the map is shown.
+	static void bgm(string clip)
+	{
+		AudioSource source = Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>();
+		source.clip = Build.clip(clip);
+		source.loop = true;
 	}
 
 	// Seven rail blocks 138.799 apart in the order the recycling expects (block0 nearest, then 6 ... 1),

@@ -9,13 +9,13 @@ using TMPro;
 
 public static partial class Scenes
 {
-	// Everything stands under "park", where the date looks for the partner beside the bench.
+	// Everything stands under "park".
 	public static void scene_park()
 	{
 		GameObject park = Build.obj("park", null);
 		Chara.player(null, Vector3.zero);
 		Chara.partner(park, new Vector3(1, 0, 0), cs_main.player.gfref);
-		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip("bgm_park");
+		bgm("bgm_park");
 		night_parts();
 		GameObject bench = Build.obj("trigger_bench", park, new Vector3(-6, 0, 0));
 		Build.trigger(bench, new Vector3(2.5f, 1, 1)).gameObject.tag = "tag_bench";

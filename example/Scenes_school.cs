@@ -105,7 +105,7 @@ public static partial class Scenes
 	{
 		Chara.player(null, Vector3.zero);
 		Chara.partner(null, new Vector3(1, 0, 0), cs_main.player.gfref);
-		Build.obj("obj_audio", null, typeof(AudioSource)).GetComponent<AudioSource>().clip = Build.clip(music);
+		bgm(music);
 		night_parts();
 	}
 

@@ -175,20 +175,19 @@ public static partial class Scenes
 		b.rearWheelDrive = false;
 	}
 
-	// The crane with its claws, a toy under them with its prize, the chute, the stop at the floor,
-	// and the spot that opens the machine's panel.
+	// The crane with its claws, a toy under them with its prize, the chute, the stop at the floor
+	// (0.3 under the crane, which the claws reach within their 0.38 drop), and the machine's spot.
 	static void claw_machine(Vector3 at)
 	{
 		cs_ufo ufo = Build.obj("obj_ufo", null, at, typeof(cs_ufo)).GetComponent<cs_ufo>();
 		GameObject crane = Build.obj("obj_ufo_crane", ufo.gameObject, at + new Vector3(0.1f, 1, 0.1f));
 		GameObject carriage = Build.obj("crane_b", crane, crane.transform.position, typeof(Rigidbody));
-		Build.obj("obj_ufo_clawr", carriage, crane.transform.position);
-		Build.obj("obj_ufo_clawl", carriage, crane.transform.position);
+		foreach(string claw in new[] { "obj_ufo_clawr", "obj_ufo_clawl" }) Build.obj(claw, carriage, crane.transform.position, typeof(BoxCollider)).GetComponent<BoxCollider>().size = Vector3.one * 0.1f;
 		GameObject toy = Build.obj("obj_toy", ufo.gameObject, crane.transform.position + Vector3.down * 0.2f, typeof(Rigidbody), typeof(BoxCollider));
 		spot("pf_item_obtain", toy, "obtain", "90301").gameObject.SetActive(false);
 		ufo.toy_array = new[] { toy };
 		Build.trigger(Build.obj("obj_chute", ufo.gameObject, at + new Vector3(0.4f, 0.3f, 0.4f), typeof(cs_ufo_assign)), Vector3.one * 0.2f);
-		Build.trigger(Build.obj("obj_ufo_stop", ufo.gameObject, at + Vector3.up * 0.5f, typeof(cs_ufo_stop)), new Vector3(1, 0.05f, 1)).GetComponent<cs_ufo_stop>().ufo_ref = ufo.gameObject;
+		Build.trigger(Build.obj("obj_ufo_stop", ufo.gameObject, at + Vector3.up * 0.7f, typeof(cs_ufo_stop)), new Vector3(1, 0.05f, 1)).GetComponent<cs_ufo_stop>().ufo_ref = ufo.gameObject;
 		spot("trigger_ufo", ufo.gameObject, "ufo");
 	}
 

@@ -62,7 +62,11 @@ public static partial class Scenes
 	public static void scene_jinja()
 	{
 		people("bgm_jinja");
-		npc_creator(1);
+		cs_npc_create creator = npc_creator(1);
+		// The visitors' third point stands before the bell, where a visitor rings its rope and prays.
+		Transform pray = creator.wp_visitor.transform.Find("all_wp/wp2");
+		pray.name = "wp_pray";
+		pray.position = new Vector3(0, 0, 11);
 		shrine_props();
 		Build.obj("obj_bus", null, new Vector3(15, 0, 0));
 		GameObject bonfire = Build.obj("bonfire", Build.obj("bonfire_parent", null, new Vector3(0, 0, 8)), new Vector3(0, 0, 8));

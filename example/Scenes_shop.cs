@@ -45,7 +45,9 @@ public static partial class Scenes
 			Vector3 seat = at + new Vector3(5 + 4 * i, 0, 6);
 			GameObject table = Build.obj("obj_table" + i, cafe.gameObject, seat);
 			GameObject desk = Build.obj("trigger_2desk", table, seat);
-			Build.trigger(desk, Vector3.one);
+			// The desk reaches 1.25 before and behind it, so the partner's seat point (1.25 before
+			// and 0.9 left of it) finds the table as the player sits.
+			Build.trigger(desk, new Vector3(1, 1, 2.5f));
 			menu(desk, "cafe", 0);
 			Build.obj("obj_spawn_top", table, seat + Vector3.up, typeof(cs_spawn_top)).GetComponent<cs_spawn_top>().array_id = i;
 			GameObject screen = Build.obj("obj_screen", table, seat + new Vector3(0, 2, 1), typeof(cs_screen));

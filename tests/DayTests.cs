@@ -135,18 +135,18 @@ public class DayTests : GameTest
 	[Fact]
 	public void a_story_week_of_study_and_hide_and_seek_with_one_girl_ends_at_the_school_with_her()
 	{
-		cs_main main = Play.game("scene_school", hour: 9.5f);
+		cs_main main = Play.game("scene_apart");
 		for(int day = 1; day < 8; day++)
 		{
 			cs_main.player.timecount = 9.5f;
 			Rig.load("scene_school");
 			Assert.True(Rig.faded_in("scene_school"));
 			Engine.Run(seconds(3));
+			Engine.Send(main.obj_player, "OnTriggerEnter", GameObject.Find("trigger_desk").GetComponent<Collider>());
+			main.obj_player.transform.position = new Vector3(-3, 0, 8);
+			Engine.Run(30);
 			for(int i = 0; i < 4 && day % 3 != 0 && day < 7; i++)
 			{
-				Engine.Send(main.obj_player, "OnTriggerEnter", GameObject.Find("trigger_desk").GetComponent<Collider>());
-				main.obj_player.transform.position = new Vector3(-3, 0, 8);
-				Engine.Run(30);
 				Play.click(GameObject.Find("trigger_desk/trigger_menu/obj_kanji"));
 				Program.click("gui_main", "f_req_yes", null);
 			}

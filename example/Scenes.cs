@@ -37,6 +37,14 @@ public static partial class Scenes
 		desk(new Vector3(3, 0, 3));
 		flappy(Build.obj("trigger_pc", GameObject.Find("obj_desk")));
 		home_props();
+		roof(new Vector3(0, 4, 0), new Vector3(30, 0.2f, 30));
+	}
+
+	// A room's roof: a collider overhead, which keeps the rain off what stands under it
+	// (cs_weather.f_pos_wet).
+	static void roof(Vector3 center, Vector3 size)
+	{
+		Build.obj("obj_roof", null, center, typeof(BoxCollider)).GetComponent<BoxCollider>().size = size;
 	}
 
 	// The map's music, obj_audio, which plays on while the map is shown.

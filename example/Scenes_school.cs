@@ -35,6 +35,8 @@ public static partial class Scenes
 		GameObject desk = Build.obj("trigger_desk", null, new Vector3(-3, 0, 10));
 		seat(desk);
 		menu(desk, "kanji", 2);
+		// The classroom's roof, over the class waypoints, the desk and the teacher's place.
+		roof(new Vector3(0, 4, 12), new Vector3(12, 0.2f, 10));
 
 		// The pool: swimming in obj_pool within swim_bounds, climbing out at the trigger_spot of a
 		// trigger_swimup on each side.

@@ -847,6 +847,14 @@ public class cs_body : MonoBehaviour
 			int g = cs_main.player.gfref;
 			cs_main.sett.achievements[g] = g == 8 ? cs_main.player.pillow : cs_main.girls[g].bequip[2];
 			cs_main.gui_ref.GetComponent<cs_save>().f_save_sett();
+			// The story closes there as the shrine's ending does (cs_loader.f_game_end), framing her.
+			cs_main.gui_state = "final";
+			Camera.main.GetComponent<cs_camera>().f_zoom_spot(g == 8 ? spot.transform.Find("pf_pillow").gameObject : cs_main.gui_ref.GetComponent<cs_main>().obj_chara);
+			GameObject gui_game_end = FindObjectOfType<cs_loader>().gui_game_end;
+			gui_game_end.SetActive(true);
+			gui_game_end.transform.Find("game_over").gameObject.SetActive(false);
+			gui_game_end.transform.Find("game_end").gameObject.SetActive(true);
+			cs_main.gui_ref.GetComponent<cs_main>().f_gui_simple();
 		}
 		else if (spot.name.StartsWith("trigger_swimup") && sit_state == 50)
 		{

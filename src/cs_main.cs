@@ -901,7 +901,7 @@ public class cs_main : MonoBehaviour
 
 	void Update()
 	{
-		if(obj_player == null || cs_loader.load_kind != string.Empty || vr != 0 || gui_state == "disable" || gui_state == "exit" || gui_state == "rent")
+		if(obj_player == null || cs_loader.load_kind != string.Empty || vr != 0 || gui_state == "disable" || gui_state == "exit" || gui_state == "final" || gui_state == "rent")
 		{
 			return;
 		}

@@ -183,8 +183,14 @@ public class DayTests : GameTest
 		Assert.Equal("kiss", main.obj_chara.GetComponent<cs_customize>().emotion_state);
 		Assert.True(GameObject.Find("trigger_final/player_block") != null);
 		Assert.False(GameObject.Find("npc_creator") != null);
-		// Reaching her there unlocks her ending's achievement.
+		// Reaching her there unlocks her ending's achievement and closes the story, framing her; the day stops.
 		Engine.Send(main.obj_player, "OnTriggerEnter", GameObject.Find("trigger_final").GetComponent<Collider>());
+		Assert.True(loader.transform.Find("gui_game_end/game_end").gameObject.activeInHierarchy);
+		Assert.Equal("final", cs_main.gui_state);
+		Assert.Equal(7, cs_camera.camera_lock);
+		cs_main.player.timecount = 19.99f;
+		Engine.Run(seconds(2));
+		Assert.Equal(8, cs_main.player.daycount);
 
 		main = Play.game("scene_apart");
 		cs_main.player.daycount = 7;

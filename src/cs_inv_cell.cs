@@ -431,8 +431,13 @@ public class cs_inv_cell : MonoBehaviour {
 				
 				int del_ref = cs_gui_inv.drag_cell.GetComponent<cs_inv_cell>().cell_ref;
 				
-				// Recycling clears storage.inventory, so it assumes the source is a bag cell.
-				cs_main.storage.inventory[del_ref] = "0";
+				// Recycling clears storage.inventory for a bag cell, and the screen's array for a slot.
+				if (cs_gui_inv.drag_cell.GetComponent<cs_inv_cell>().cell_slot[0] != "0"){
+					rec_item[del_ref] = "0";
+				}
+				else{
+					cs_main.storage.inventory[del_ref] = "0";
+				}
 				cs_gui_inv.drag_cell.GetComponent<cs_inv_cell>().f_set_sprite("0");
 			}
 			else if (cell_slot[0] != "0" && block == false){

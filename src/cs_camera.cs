@@ -577,6 +577,10 @@ public class cs_camera : MonoBehaviour
         }
         else if (id == 5)
         {
+            if (cam_inv_target != null)
+            {
+                Destroy(cam_inv_target);
+            }
             cam_inv_target = new GameObject("cam_inv_target");
             if (cs_gui_kiss.kiss_mode == 0)
             {
@@ -1067,8 +1071,8 @@ public class cs_camera : MonoBehaviour
                     if (ray_check || sphere_check)
                     {
                         int max_height = 30;
-                        Quaternion fallback_rot = Quaternion.Euler(min_angle_fix, camera_x_current, 0);
-                        Vector3 endPos2 = rayRotation2 * new Vector3(0, 0, -camera_dist_current) + player_pos;
+                        Quaternion fallback_rot = Quaternion.Euler(max_height, camera_x_current, 0);
+                        Vector3 endPos2 = fallback_rot * new Vector3(0, 0, -camera_dist_current) + player_pos;
                         ray_check = Physics.Linecast(player_pos, endPos2, mask_no_camblock, QueryTriggerInteraction.Ignore);
                         sphere_check = Physics.CheckSphere(endPos2, 0.2f, yes_obj_player, QueryTriggerInteraction.Ignore);
                         if (!ray_check && !sphere_check)

@@ -7,6 +7,8 @@ using System.IO;
 /// </summary>
 public class cs_img_load : MonoBehaviour
 {
+    // The texture the last f_load made; the next load destroys it before making its own.
+    private Texture2D loaded_texture;
 
     void Start()
     {
@@ -22,9 +24,14 @@ public class cs_img_load : MonoBehaviour
         {          
             byte[] bytes = File.ReadAllBytes(tmp_path);
 
+            if (loaded_texture != null)
+            {
+                Destroy(loaded_texture);
+            }
             // LoadImage resizes the texture to the image, so 512x512 is only a starting size.
             Texture2D texture = new Texture2D(512, 512, TextureFormat.ARGB32, true);
             texture.LoadImage(bytes);
+            loaded_texture = texture;
 
             this.GetComponent<RawImage>().texture = texture;
 

@@ -25,6 +25,9 @@ public class cs_gui_btns : MonoBehaviour {
 	GameObject			btn_a;
 	GameObject			btn_d;
 	GameObject			obj_player;
+	// The save slots' preview pictures made by f_activate; a new one for a slot destroys the one before.
+	Texture2D			preview_tex1;
+	Texture2D			preview_tex2;
 
 
 
@@ -244,6 +247,10 @@ public class cs_gui_btns : MonoBehaviour {
 				var tex = new Texture2D( 640, 360, TextureFormat.RGB24, true );
 				tex.LoadImage( pngBytes );
 				
+				if (preview_tex1 != null) {
+					Destroy (preview_tex1);
+				}
+				preview_tex1 = tex;
 				obj_img1.GetComponent<RawImage>().texture = tex;
 				col.a = 1f;
 				obj_img1.GetComponent<RawImage>().color = col;
@@ -259,6 +266,10 @@ public class cs_gui_btns : MonoBehaviour {
 				var tex = new Texture2D( 640, 360, TextureFormat.RGB24, true );
 				tex.LoadImage( pngBytes );
 				
+				if (preview_tex2 != null) {
+					Destroy (preview_tex2);
+				}
+				preview_tex2 = tex;
 				obj_img2.GetComponent<RawImage>().texture = tex;
 				col2.a = 1f;
 				obj_img2.GetComponent<RawImage>().color = col2;

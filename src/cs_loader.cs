@@ -798,6 +798,7 @@ public class cs_loader : MonoBehaviour
 		Destroy(active_render);
 
 		byte[] bytes = portraitImage.EncodeToPNG();
+		Destroy(portraitImage);
 		string save_png = Path.Combine (Application.persistentDataPath, "sc3d_portrait.png");
 		File.WriteAllBytes(save_png, bytes);
 

@@ -290,6 +290,7 @@ public void f_save_preview (string preview_filename)
 	tempp.antiAliasing = 4;
 	camera_phone.GetComponent<Camera>().targetTexture = tempp;
 	
+	Destroy (save_photo);
 	save_photo = new Texture2D (tw,th, TextureFormat.RGB24, false);
 	camera_phone.GetComponent<Camera>().Render();
 	RenderTexture.active = tempp;
@@ -303,6 +304,7 @@ public void f_save_preview (string preview_filename)
 	byte[] bytes = save_photo.EncodeToPNG();
 	string filePath = Path.Combine(Application.persistentDataPath, preview_filename);
 	File.WriteAllBytes(filePath, bytes);
+	Destroy (save_photo);
 
 	}
 
@@ -342,8 +344,9 @@ public void f_take_photo ()
 			tempp.antiAliasing = 4;
 			camera_phone.GetComponent<Camera>().targetTexture = tempp;
 			
-			// Each photo is read into a new texture; the earlier one held in save_photo is not
-			// destroyed here, only in f_cam_resume.
+			// Each photo is read into a new texture, and the one save_photo held before is destroyed
+			// first.
+			Destroy (save_photo);
 			save_photo = new Texture2D (tw,th, TextureFormat.RGB24, false);
 			// Render must run while tempp is the camera target and before ReadPixels, which reads
 			// from whichever RenderTexture is active at that moment.

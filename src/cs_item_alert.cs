@@ -40,13 +40,13 @@ public class cs_item_alert : MonoBehaviour {
             Color tmp_col2 = add_img.GetComponent<UnityEngine.UI.Image>().color;
             Color tmp_col3 = add_text.GetComponent<UnityEngine.UI.Text>().color;
 
-            // Ticks 0-9 raise alpha by 0.1 each, reaching 1.0; for a target of 100, ticks 91-99
+            // Ticks 0-9 raise alpha by 0.1 each, reaching 1.0; for a target of 100, ticks 90-99
             // lower it by 0.1 each.
             if (counter<10) {
                 tmp_col.a+=0.1f;
                 tmp_col2.a+=0.1f;
                 tmp_col3.a+=0.1f;
-            } else if (counter>counter_target-10) {
+            } else if (counter>=counter_target-10) {
                 tmp_col.a-=0.1f;
                 tmp_col2.a-=0.1f;
                 tmp_col3.a-=0.1f;
@@ -57,9 +57,9 @@ public class cs_item_alert : MonoBehaviour {
 
 
 
-            // The notice moves 30 units per tick only while fading, so 19 steps or 570 units in
+            // The notice moves 30 units per tick only while fading, so 20 steps or 600 units in
             // total: downward for a negative value, otherwise upward.
-            if (counter<10 || counter>counter_target-10) {
+            if (counter<10 || counter>=counter_target-10) {
                 //position
                 if (value<0) {
                     GetComponent<RectTransform>().anchoredPosition -= new Vector2(0, 30);

@@ -57,9 +57,9 @@ public class cs_item_alert : MonoBehaviour {
 
 
 
-            // The notice moves 30 units per tick only while fading, so 20 steps or 600 units in
+            // The notice moves 30 units per tick only while fading, so 19 steps or 570 units in
             // total: downward for a negative value, otherwise upward.
-            if (counter<10 || counter>=counter_target-10) {
+            if (counter<10 || counter>counter_target-10) {
                 //position
                 if (value<0) {
                     GetComponent<RectTransform>().anchoredPosition -= new Vector2(0, 30);

@@ -173,7 +173,6 @@ public static partial class Scenes
 		cs_bicycle b = Rig.wire(bike.GetComponent<cs_bicycle>());
 		b.wheelMeshes = new[] { Build.obj("wheel_front", bike, at), Build.obj("wheel_rear", bike, at) };
 		b.wheelColliders = new[] { Build.obj("collider_front", bike, at, typeof(WheelCollider)).GetComponent<WheelCollider>(), Build.obj("collider_rear", bike, at, typeof(WheelCollider)).GetComponent<WheelCollider>() };
-		b.rearWheelDrive = false;
 	}
 
 	// The crane with its claws, a toy under them with its prize, the chute, the stop at the floor

@@ -149,8 +149,7 @@ public class cs_bicycle : MonoBehaviour {
 			wheelColliders[0].motorTorque = motorTorque;
 		}
 		if (rearWheelDrive) {
-			wheelColliders[2].motorTorque = motorTorque;
-			wheelColliders[3].motorTorque = motorTorque;
+			wheelColliders[1].motorTorque = motorTorque;
 		}
 	}
 }

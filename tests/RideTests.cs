@@ -111,6 +111,7 @@ public class RideTests : GameTest
 		Engine.Run(20);
 		Assert.Equal(35f, bike.steer_angle, 0);
 		Assert.Equal(10f, bike.wheelColliders[0].motorTorque);
+		Assert.Equal(10f, bike.wheelColliders[1].motorTorque);
 		Assert.True(bike.audio_src.isPlaying);
 		Assert.Equal(1f, bike.audio_src.volume);
 		Assert.NotEqual(180f, bike.pedal_axis.localEulerAngles.x, 0);

@@ -31,6 +31,7 @@ public class cs_flappy_game : MonoBehaviour {
 		gameover = false;
 		game_over.SetActive(false);
 		character.GetComponent<RectTransform>().anchoredPosition = new Vector2(-64, 0);
+		character.GetComponent<cs_flappy_char>().velocity = 0;
 		col_row1.GetComponent<RectTransform>().anchoredPosition = new Vector2(240.0f, 0.0f);
 		col_row1.transform.Find("col_score").gameObject.SetActive(true);
 		col_row2.GetComponent<RectTransform>().anchoredPosition = new Vector2(580.0f, UnityEngine.Random.Range(-15, 15));

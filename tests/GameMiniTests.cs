@@ -107,6 +107,10 @@ public class GameMiniTests : GameTest
 		Engine.Send(flappy.character, "OnTriggerEnter", flappy.col_row1.transform.Find("col_score").GetComponent<Collider>());
 		Assert.Equal("SCORE : 1", flappy.text_score.GetComponent<TextMeshProUGUI>().text);
 		Assert.Equal("sfx_flap", game.GetComponent<AudioSource>().last_played.name);
+		Engine.Send(flappy.character, "OnTriggerEnter", flappy.col_row1.transform.Find("col_bottom").GetComponent<Collider>());
+		Assert.True(Engine.RunUntil(() => !flappy.gameover, seconds(3)));
+		Engine.Run(1);
+		Assert.InRange(flappy.character.GetComponent<RectTransform>().anchoredPosition.y, -5f, 5f);
 	}
 
 	[Fact]

@@ -180,10 +180,13 @@ public class cs_hideseek : MonoBehaviour {
 	}
 
 	private IEnumerator f_action () {
-		// The loop ends whenever vr leaves 3, so a win that resets vr also stops the countdown
-		// without touching hs_counter.
+		// The loop ends whenever vr leaves 3, checked again after each wait, so a win that resets vr
+		// also stops the countdown before its next tick without touching hs_counter.
 		while (cs_main.vr == 3) {
 			yield return new WaitForSeconds(1);
+			if (cs_main.vr != 3) {
+				yield break;
+			}
 			if (hs_counter > 0 && hs_step == 0) {
 				hs_counter--;
 				cs_main.gui_ref.GetComponent<cs_main> ().f_hs_update (hs_counter.ToString(),"...");

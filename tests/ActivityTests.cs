@@ -243,6 +243,19 @@ public class ActivityTests : GameTest
 	}
 
 	[Fact]
+	public void hide_and_seek_found_in_its_last_seconds_stays_won()
+	{
+		Park.game(9);
+		Play.use(GameObject.Find("obj_hs/trigger_hs"));
+		Park.yes();
+		Assert.True(Engine.RunUntil(() => Hand.text("gui_vr/gui_name") != "..." && Park.text("gui_vr") == "2", seconds(100)));
+		Program.contact(GameObject.Find("obj_chara"), GameObject.Find("obj_player"), "OnCollisionEnter");
+		Engine.Run(seconds(2));
+		Assert.Equal(Park.say("hswin"), Park.text("gui_message"));
+		Assert.Equal(5f, cs_main.girls[9].score);
+	}
+
+	[Fact]
 	public void hide_and_seek_found_too_late_costs_intimacy_and_brings_them_back()
 	{
 		Park.game(9);

@@ -171,7 +171,7 @@ public class cs_box_cat : MonoBehaviour
             }
 
             // Makes the enemy look at the player
-            if (player_dist < 11)
+            if (obj_player != null && player_dist < 11)
             {
                 Vector3 target_dir = ((obj_player.transform.position - transform.position).normalized);
                 Quaternion target_rot = Quaternion.LookRotation(target_dir);

@@ -72,11 +72,10 @@ public class cs_gui_ufo : MonoBehaviour {
 
 		btn_buy.GetComponent<cs_shop_btn>().f_simple_btn();
 
-		// Money is charged even when credits are already at 99, so at the cap a purchase takes
-		// money without adding a play.
+		// At the cap of 99 credits a purchase does nothing, so no money is taken without a play.
 		if(cs_main.player.money < ufo_price){
 			cs_message.f_gui_message("nomoney");
-		}else{
+		}else if(credits < 99){
 			cs_sfx.f_gui_sfx("sfx_cash");
 			cs_main.f_money_update(-1 * ufo_price);
 			if(credits < 99){

@@ -61,9 +61,9 @@ public class cs_kiss_dot : MonoBehaviour {
                     gui_piano.GetComponent<cs_piano>().f_piano_key(tmp_chara, column);
                     dot_state = 1;
                 }
-                // If one frame carries the dot below both lines, the key is triggered and the miss
-                // is still reported in that same frame.
-                if (pos<dot_level-128f) {
+                // A dot whose key was triggered is not also reported as a miss, even when one frame
+                // carries it below both lines.
+                if (dot_state==0 && pos<dot_level-128f) {
                     //遠くにいってしまった。
                     gui_piano.GetComponent<cs_piano>().f_miss_dot();
                     Destroy(gameObject);

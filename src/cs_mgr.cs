@@ -131,10 +131,10 @@ public class cs_mgr : MonoBehaviour
                 cs_sfx.f_bgm_volume(this.bgm_vol);
             }
 
-            // Moves the camera at the platform's own rate of 0.2 per step so the view turns with
-            // the ride.
-            Camera.main.GetComponent<cs_camera>().camera_x_target += 0.2f;
-            Camera.main.GetComponent<cs_camera>().camera_x_current += 0.2f;
+            // Moves the camera at the platform's own rate (0.2 per step, 0.1 past 350 degrees) so
+            // the view turns with the ride.
+            Camera.main.GetComponent<cs_camera>().camera_x_target += this.rot_y > 350f ? 0.1f : 0.2f;
+            Camera.main.GetComponent<cs_camera>().camera_x_current += this.rot_y > 350f ? 0.1f : 0.2f;
             // About 1850 fixed steps reach 360 degrees and end the ride.
             if (this.rot_y >= 360)
             {

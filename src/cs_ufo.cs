@@ -199,6 +199,7 @@ public class cs_ufo : MonoBehaviour
                 f_catch_toy();
                 crane_state = 4;
                 // Snaps to the exact home height to remove float overshoot before the return trip.
+                posb_y_current = posb_y;
                 obj_ufo_crane_b.transform.localPosition = new Vector3(obj_ufo_crane_b.transform.localPosition.x, posb_y, obj_ufo_crane_b.transform.localPosition.z);
             }
         }

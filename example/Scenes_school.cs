@@ -90,7 +90,6 @@ public static partial class Scenes
 		Build.obj("obj_sakura", null, new Vector3(-6, 3, 8), typeof(cs_petal_create)).GetComponent<cs_petal_create>().pf_petal = Engine.MakePrefab(petal);
 		cs_rope rope = Build.obj("obj_suzu", null, new Vector3(0, 4, 12), typeof(AudioSource), typeof(cs_rope)).GetComponent<cs_rope>();
 		rope.GetComponent<AudioSource>().clip = Build.clip("sfx_bell");
-		rope.curve = AnimationCurve.Linear(0f, 0.5f, 1f, 1f);
 		rope.link0 = Build.obj("link0", rope.gameObject, rope.transform.position);
 		rope.link1 = Build.obj("link1", rope.link0, rope.transform.position + Vector3.down * 0.5f);
 		rope.link2 = Build.obj("link2", rope.link1, rope.transform.position + Vector3.down * 1f);

@@ -39,9 +39,10 @@ public class cs_rope : MonoBehaviour
         if (rope_swing > 0)
         {
             float tmp = Mathf.Abs(rope_angle - rope_angle_target);
-            // Used only while swing_full is zero, so the step never drops to nothing.
+            // The least curve factor, so the step never drops to nothing and each swing reaches
+            // its target.
             float curve_tmp = 0.1f;
-            if (swing_full != 0.0f)
+            if (swing_full != 0.0f && Mathf.Abs(curve.Evaluate(tmp / swing_full)) > curve_tmp)
             {
                 // Example: start at 0, target -8, swing_full 8, so the first step evaluates the
                 // curve at 8/8 = 1.

@@ -79,5 +79,8 @@ public class PropTests : GameTest
 		Assert.NotEqual(0f, rope.link3.transform.localEulerAngles.z);
 		Engine.Run(seconds(30));
 		Assert.Equal(0f, rope.link3.transform.localEulerAngles.z);
+		rope.f_rope_start();
+		Engine.Run(20);
+		Assert.NotEqual(0f, rope.link3.transform.localEulerAngles.z);
 	}
 }

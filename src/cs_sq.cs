@@ -111,8 +111,8 @@ public class cs_sq : MonoBehaviour
 
         if (behavior == "idle" && Random.Range(0, 2) == 1)
         {
-            // Starts at 1, so the first waypoint child is never chosen.
-            int tmp_x = Random.Range(1, wp_array.Count);
+            // Starts at 1, so the first waypoint child is chosen only when it is the only one.
+            int tmp_x = Random.Range(1, wp_array.Count) % wp_array.Count;
             Vector3 dest = wp_array[tmp_x].position;
             NavMeshHit hit_point;
             NavMesh.SamplePosition(dest, out hit_point, 5.0f, 1);

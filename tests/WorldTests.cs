@@ -173,6 +173,18 @@ public class WorldTests : GameTest
 		Engine.Run(seconds(30));
 		Assert.False(drop.GetComponent<Renderer>().enabled);
 	}
+
+	[Fact]
+	public void a_pet_with_one_waypoint_walks_to_it()
+	{
+		Play.game("scene_school");
+		cs_sq_spawn spawn = GameObject.Find("sq_spawn").GetComponent<cs_sq_spawn>();
+		GameObject wp = Build.obj("wp0", Build.obj("all_wp", spawn.gameObject), spawn.transform.position + new Vector3(4, 0, 0));
+		spawn.f_spawn("1", true);
+		NavMeshAgent pet = spawn.GetComponentsInChildren<NavMeshAgent>().Last();
+		Assert.True(Engine.RunUntil(() => pet.destination == wp.transform.position, seconds(60)));
+	}
+
 	[Fact]
 	public void the_partner_follows_sits_beside_the_player_and_eats_what_she_holds()
 	{

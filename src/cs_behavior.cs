@@ -555,9 +555,9 @@ public class cs_behavior : MonoBehaviour
 						}
 						else
 						{
-							cs_chara.behavior = "wait";
-							// With no matching furniture or gui state, the spot is cleared so that
-							// the next check falls through to follow.
+							cs_chara.behavior = "follow";
+							// With no matching furniture or gui state, the spot is cleared and the
+							// companion follows again.
 							cs_main.walk_spot = null;
 						}
 					}
@@ -604,8 +604,8 @@ public class cs_behavior : MonoBehaviour
 					Rigidbody swing_body = base.transform.parent.transform.parent.GetComponent<Rigidbody>();
 					float swing_speed = swing_body.velocity.magnitude;
 					// f_swing is triggered only once the swing has almost stopped: its speed is
-					// under 0.25 and the body tilt is under 1 degree.
-					if (swing_speed < 0.25f && tilt < 1f)
+					// under 0.25 and the body tilts less than 1 degree either way.
+					if (swing_speed < 0.25f && Mathf.Abs(tilt) < 1f)
 					{
 						GetComponent<cs_chara>().f_swing();
 					}

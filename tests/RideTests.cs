@@ -120,6 +120,22 @@ public class RideTests : GameTest
 	}
 
 	[Fact]
+	public void the_partner_pushes_her_swing_only_once_it_hangs_upright()
+	{
+		Park.game(9);
+		Rigidbody swing = GameObject.Find("obj_swing/anchor1/obj_buranko1").GetComponent<Rigidbody>();
+		Park.sit("obj_swing/anchor/obj_buranko1/trigger_swing");
+		Assert.True(Engine.RunUntil(() => cs_chara.sit_state == 9, 1000));
+		// The swing stops at the top of its arc with her leaning back.
+		swing.velocity = Vector3.zero;
+		swing.transform.rotation = Quaternion.Euler(30, 0, 0);
+		Engine.Run(60);
+		Assert.Equal(0f, swing.velocity.magnitude);
+		swing.transform.rotation = Quaternion.identity;
+		Assert.True(Engine.RunUntil(() => swing.velocity.magnitude > 1f, 200));
+	}
+
+	[Fact]
 	public void the_see_saw_needs_somebody_and_tilts_with_the_partner_on_the_other_end()
 	{
 		Park.game(0);

@@ -81,7 +81,7 @@ public class cs_npc : MonoBehaviour {
 		// Kinematic bodies are driven by code (sitting, rotating, waiting). Interpolation is off
 		// so snapped poses are not smoothed.
 		if (rb_comp == null) return;
-		rb_comp.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
+		rb_comp.collisionDetectionMode = CollisionDetectionMode.ContinuousSpeculative;
 		rb_comp.isKinematic = true;
 		rb_comp.interpolation = RigidbodyInterpolation.None;
 	}
@@ -276,12 +276,12 @@ public class cs_npc : MonoBehaviour {
 	private List<Transform> f_array_shuffle(List<Transform> array)
 	{
 		// Starts at Count - 2 and stops before index 0, so the first and last waypoints keep their
-		// places and only the middle ones are shuffled. Random.Range(0, i) excludes i, so an
-		// element never stays in place on its own swap step. With fewer than three waypoints the
-		// loop does not run.
+		// places and only the middle ones are shuffled. Random.Range(1, i) excludes i, so an
+		// element above index 1 never stays in place on its own swap step. With fewer than three
+		// waypoints the loop does not run.
 		for (int i = array.Count - 2; i > 0; i--)
 		{
-			int rnd = UnityEngine.Random.Range(0, i);
+			int rnd = UnityEngine.Random.Range(1, i);
 
 			var tempGO = array[i];
 			array[i] = array[rnd];

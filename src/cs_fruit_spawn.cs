@@ -49,6 +49,8 @@ public class cs_fruit_spawn : MonoBehaviour
 	public void f_grow ()
 	{
 		f_activate();
+		// Without a house place (no parent) there is no storage entry to grow.
+		if (house_id < 0) {return;}
         
         if (pf_fruit != null)
 		{

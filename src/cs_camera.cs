@@ -1002,8 +1002,6 @@ public class cs_camera : MonoBehaviour
             camera_y_current = Mathf.LerpAngle(camera_y_current, camera_y_target, Time.deltaTime * 5);
 
             //clamps the camera away from walls
-            int min_angle_fix = 0;
-            Quaternion rayRotation2 = Quaternion.Euler(0, 0, 0);
             if (camera_lock == 0 || camera_lock == 1 || camera_lock == 2 || camera_lock == 4)
             {
                 if (cs_main.gui_state != "phone_zoom" && cs_main.gui_state != "phone_selfie")

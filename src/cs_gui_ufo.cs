@@ -78,9 +78,7 @@ public class cs_gui_ufo : MonoBehaviour {
 		}else if(credits < 99){
 			cs_sfx.f_gui_sfx("sfx_cash");
 			cs_main.f_money_update(-1 * ufo_price);
-			if(credits < 99){
-				credits++;
-			}
+			credits++;
 			obj_credits_text.GetComponent<Text>().text = credits.ToString();
 		}
 	}

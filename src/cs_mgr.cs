@@ -133,8 +133,9 @@ public class cs_mgr : MonoBehaviour
 
             // Moves the camera at the platform's own rate (0.2 per step, 0.1 past 350 degrees) so
             // the view turns with the ride.
-            Camera.main.GetComponent<cs_camera>().camera_x_target += this.rot_y > 350f ? 0.1f : 0.2f;
-            Camera.main.GetComponent<cs_camera>().camera_x_current += this.rot_y > 350f ? 0.1f : 0.2f;
+            float cam_step = this.rot_y > 350f ? 0.1f : 0.2f;
+            Camera.main.GetComponent<cs_camera>().camera_x_target += cam_step;
+            Camera.main.GetComponent<cs_camera>().camera_x_current += cam_step;
             // About 1850 fixed steps reach 360 degrees and end the ride.
             if (this.rot_y >= 360)
             {

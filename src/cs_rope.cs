@@ -42,11 +42,11 @@ public class cs_rope : MonoBehaviour
             // The least curve factor, so the step never drops to nothing and each swing reaches
             // its target.
             float curve_tmp = 0.1f;
-            if (swing_full != 0.0f && Mathf.Abs(curve.Evaluate(tmp / swing_full)) > curve_tmp)
+            if (swing_full != 0.0f)
             {
                 // Example: start at 0, target -8, swing_full 8, so the first step evaluates the
                 // curve at 8/8 = 1.
-                curve_tmp = Mathf.Abs(curve.Evaluate(tmp / swing_full));
+                curve_tmp = Mathf.Max(curve_tmp, Mathf.Abs(curve.Evaluate(tmp / swing_full)));
             }
             if (rope_angle_target == 0)
             {

@@ -310,6 +310,7 @@ namespace UnityEngine
 
 		public static float Abs(float f) { return MathF.Abs(f); }
 		public static int Abs(int v) { return Math.Abs(v); }
+		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static float Sin(float f) { return MathF.Sin(f); }
 		// to even on .5, as the engine does
 		public static float Round(float f) { return MathF.Round(f); }

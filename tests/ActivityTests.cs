@@ -234,25 +234,14 @@ public class ActivityTests : GameTest
 		GameObject partner = GameObject.Find("obj_chara");
 		Transform spot = GameObject.Find("obj_hs/trigger_hs").transform;
 		Assert.Contains(Enumerable.Range(1, 3), i => Vector3.Distance(spot.Find("trigger_cspot" + i).position, partner.transform.position) < 0.1f);
-		Engine.Run(seconds(15));
+		// Found in the last seconds, the win stays and no fail follows.
+		Assert.True(Engine.RunUntil(() => Hand.text("gui_vr/gui_name") != "..." && Park.text("gui_vr") == "2", seconds(100)));
 		Program.contact(partner, GameObject.Find("obj_player"), "OnCollisionEnter");
+		Engine.Run(seconds(2));
 		Assert.Equal(Park.say("hswin"), Park.text("gui_message"));
 		Assert.Equal(5f, cs_main.girls[9].score);
 		Assert.Equal(0, cs_main.vr);
 		Assert.Equal("follow", cs_chara.behavior);
-	}
-
-	[Fact]
-	public void hide_and_seek_found_in_its_last_seconds_stays_won()
-	{
-		Park.game(9);
-		Play.use(GameObject.Find("obj_hs/trigger_hs"));
-		Park.yes();
-		Assert.True(Engine.RunUntil(() => Hand.text("gui_vr/gui_name") != "..." && Park.text("gui_vr") == "2", seconds(100)));
-		Program.contact(GameObject.Find("obj_chara"), GameObject.Find("obj_player"), "OnCollisionEnter");
-		Engine.Run(seconds(2));
-		Assert.Equal(Park.say("hswin"), Park.text("gui_message"));
-		Assert.Equal(5f, cs_main.girls[9].score);
 	}
 
 	[Fact]

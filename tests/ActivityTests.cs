@@ -41,7 +41,8 @@ public static class Park
 	}
 }
 
-// J14, J23 and the events that a spot asks for: J28 to J31.
+// The activity spots and the date, and the events that a spot asks for: the VR battle, hide and
+// seek, the 100 m dash and the leaf job.
 public class ActivityTests : GameTest
 {
 	static readonly string[] arrows = { "left", "down", "up", "right" };

@@ -3,7 +3,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// J32: the café job: customers order, the player cooks and serves, and five customers end it.
+// The café job: customers order, the player cooks and serves, and five customers end it.
 public class CafeTests : GameTest
 {
 	static cs_screen[] screens { get { return new[] { 0, 1 }.Select(i => GameObject.Find("obj_cafe").transform.Find("obj_table" + i + "/obj_screen").GetComponent<cs_screen>()).ToArray(); } }

@@ -61,7 +61,7 @@ public static class Play
 	public static string text(GameObject panel, string path) { return panel.transform.Find(path).GetComponent<Text>().text; }
 }
 
-// J08 and J09: the night and the morning, the week's failure and the day-8 endings.
+// The night and the morning, the week's failure and the day-8 endings.
 public class DayTests : GameTest
 {
 	static GameObject loader { get { return GameObject.Find("Main"); } }

@@ -3,7 +3,7 @@ using UnityEngine;
 using TMPro;
 using Xunit;
 
-// J27, J33, J35 and J36: the claw machine, the piano, the PC game and tennis.
+// The claw machine, the piano, the PC game and tennis.
 public class GameMiniTests : GameTest
 {
 	static readonly string[] piano_keys = { "a", "s", "d", "f", "g", "h", "j", "k" };

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J18 and J21: the home's places, the kitchen, dinner at the table, food overnight and the fruit tree.
+// The home's places, the kitchen, dinner at the table, food overnight and the fruit tree.
 public class HomeTests : GameTest
 {
 	static Transform place(int i) { return GameObject.Find("house_array").transform.Find("obj_spawn_top" + i); }

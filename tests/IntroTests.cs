@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J07: the train intro of scene_intro.
+// The train intro of scene_intro.
 public class IntroTests : GameTest
 {
 	[Fact]

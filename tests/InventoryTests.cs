@@ -43,7 +43,7 @@ public static class Hand
 	public static void bag(params string[] items) { items.CopyTo(cs_main.storage.inventory, 0); }
 }
 
-// J15: the bag and the equipment of the player and the partner.
+// The bag and the equipment of the player and the partner.
 public class InventoryTests : GameTest
 {
 	[Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The claw machine's nudge rule (J27), on the stand-in alone.
+// The claw machine's nudge rule, on the stand-in alone.
 public class MachineTests : GameTest
 {
 	[Fact]

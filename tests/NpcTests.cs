@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J24 to J26: the people of the school and the shrine, the guard, and the school day.
+// The people of the school and the shrine, the guard, and the school day.
 public class NpcTests : GameTest
 {
 	static cs_npc[] npcs(string group) { return GameObject.Find("npc_creator/" + group).GetComponentsInChildren<cs_npc>(); }

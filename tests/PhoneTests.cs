@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J19 and J34: the phone's camera and photos, and the drawing asked for at the home desk.
+// The phone's camera and photos, and the drawing asked for at the home desk.
 public class PhoneTests : GameTest
 {
 	// The phone as its toolbar button opens it: shown, then f_appear.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J13: the props of the home and the shrine that react to the player and the partner.
+// The props of the home and the shrine that react to the player and the partner.
 public class PropTests : GameTest
 {
 	[Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J37 to J40: the park's rides and the playground.
+// The park's rides and the playground.
 public class RideTests : GameTest
 {
 	[Fact]

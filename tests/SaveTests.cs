@@ -4,7 +4,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// J04 to J06: saving from the phone and loading from the title, the settings and the language, the
+// Saving from the phone and loading from the title, the settings and the language, the
 // phone's help, update log and quit, and the premium card on the billing stand-in.
 public class SaveTests : GameTest
 {

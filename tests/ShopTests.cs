@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J16 and J17: the town's shop, capsule machine, sell counters and hair salon.
+// The town's shop, capsule machine, sell counters and hair salon.
 public class ShopTests : GameTest
 {
 	static cs_gui_inv inv { get { return Hand.main.gui_inv.GetComponent<cs_gui_inv>(); } }

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J01 to J03: the boot, the title menu and a new game, through the example's rig and input.
+// The boot, the title menu and a new game, through the example's rig and input.
 public class StartTests : GameTest
 {
 	static cs_gui_title title() { return Play.title().gui_title.GetComponent<cs_gui_title>(); }

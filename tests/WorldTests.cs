@@ -4,7 +4,7 @@ using UnityEngine.AI;
 using UnityEngine.UI;
 using Xunit;
 
-// J10 to J12, J20 and J22: the camera, the notices, the bodies, the finds and pets, the partner.
+// The camera, the notices, the bodies, the finds and pets, the partner.
 public class WorldTests : GameTest
 {
 	[Fact]

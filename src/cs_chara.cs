@@ -231,13 +231,13 @@ public class cs_chara : MonoBehaviour
         if (kind == "heart" || kind == "bubble" || kind == "zzz") {
             if (ico_spawn_counter == 5 && UnityEngine.Random.Range(0,2) == 1) {
                 GameObject ico_alert;
-                ico_alert = Instantiate(pf_ico_alert, new Vector3(obj_h_dummy.transform.position.x + UnityEngine.Random.Range(-0.1f,0.1f), obj_h_dummy.transform.position.y + 0.2f, obj_h_dummy.transform.position.z + UnityEngine.Random.Range(-0.1f,0.1f)), this.transform.rotation) as GameObject;
+                ico_alert = Instantiate(pf_ico_alert, new Vector3(obj_h_dummy.transform.position.x + UnityEngine.Random.Range(-0.1f,0.1f), obj_h_dummy.transform.position.y + 0.2f, obj_h_dummy.transform.position.z + UnityEngine.Random.Range(-0.1f,0.1f)), this.transform.rotation);
                 ico_alert.GetComponent<cs_ico_alert>().kind = kind;
             }
         }
         if (kind == "chuu") {
             GameObject ico_alert;
-            ico_alert = Instantiate(pf_ico_alert, head_bone.transform.forward*0.1f + new Vector3(head_bone.transform.position.x + UnityEngine.Random.Range(-0.1f,0.1f), head_bone.transform.position.y + 0.3f, head_bone.transform.position.z + UnityEngine.Random.Range(-0.1f,0.1f)), this.transform.rotation) as GameObject;
+            ico_alert = Instantiate(pf_ico_alert, head_bone.transform.forward*0.1f + new Vector3(head_bone.transform.position.x + UnityEngine.Random.Range(-0.1f,0.1f), head_bone.transform.position.y + 0.3f, head_bone.transform.position.z + UnityEngine.Random.Range(-0.1f,0.1f)), this.transform.rotation);
             ico_alert.GetComponent<cs_ico_alert>().kind = kind;
         }
     }
@@ -1112,7 +1112,7 @@ public class cs_chara : MonoBehaviour
             }
 
             GameObject obj_ico_alert;
-            obj_ico_alert = Instantiate(pf_ico_alert, new Vector3(obj_h_dummy.transform.position.x, obj_h_dummy.transform.position.y + 0.3f, obj_h_dummy.transform.position.z), transform.rotation) as GameObject;
+            obj_ico_alert = Instantiate(pf_ico_alert, new Vector3(obj_h_dummy.transform.position.x, obj_h_dummy.transform.position.y + 0.3f, obj_h_dummy.transform.position.z), transform.rotation);
             obj_ico_alert.transform.parent = this.transform;
             obj_ico_alert.GetComponent<cs_ico_alert>().item_id = tmp_food;
             obj_ico_alert.GetComponent<cs_ico_alert>().kind = "food";
@@ -2144,8 +2144,7 @@ public class cs_chara : MonoBehaviour
         if ((cs_weather.weather > 2 && cs_weather.weather < 5 && !cs_weather.under_roof) || (sea_level > 0f && sea_level < 0.3f)) {
             if (sit_state == 0 && walk_state == "run") {
                 if (pf_ground_splash == null) {
-                    GameObject tmp_ground_splash = cs_weather.pf_ground_splash;
-                    pf_ground_splash = Instantiate(tmp_ground_splash, transform.position, transform.rotation) as GameObject;
+                    pf_ground_splash = Instantiate(cs_weather.pf_ground_splash, transform.position, transform.rotation);
                     pf_ground_splash.transform.parent = this.gameObject.transform;
                 }
                 float normalized_time = Mathf.Repeat(animator_comp.GetCurrentAnimatorStateInfo(0).normalizedTime,1f);

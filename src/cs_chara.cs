@@ -1317,7 +1317,7 @@ public class cs_chara : MonoBehaviour
     /// shoes_offset moves 0.0005 toward 0.015 (30 calls), or toward 0 when seated or barefoot.
     /// </summary>
     public void f_fix_height (bool instant) {
-        bool afe = false;
+        bool offsets_changed = false;
         if (sit_state == 1 || sit_state == 5 || sit_state == 6 || sit_state == 8 || sit_state == 9)
         {
             if (scale_offset != bscale/2f) {
@@ -1331,7 +1331,7 @@ public class cs_chara : MonoBehaviour
                 if (Mathf.Abs(scale_offset - bscale/2f) < 0.005) {
                     scale_offset = bscale/2f;
                 }
-                afe = true;
+                offsets_changed = true;
             }
         }
         else if (sit_state == 0)
@@ -1341,27 +1341,27 @@ public class cs_chara : MonoBehaviour
                 if (scale_offset < 0f) {
                     scale_offset = 0f;
                 }
-                afe = true;
+                offsets_changed = true;
             }
         }
 
-        string hand_name = cs_main.girls[cs_main.player.gfref].equip[3].ToString();
-        if (sit_state == 1 || sit_state == 5 || sit_state == 6 || sit_state == 8 || sit_state == 9 || sit_state == 11 || sit_state == 13 || sit_state == 15 || hand_name == "0") {
+        string shoes_id = cs_main.girls[cs_main.player.gfref].equip[3].ToString();
+        if (sit_state == 1 || sit_state == 5 || sit_state == 6 || sit_state == 8 || sit_state == 9 || sit_state == 11 || sit_state == 13 || sit_state == 15 || shoes_id == "0") {
             if (shoes_offset > 0) {
                 shoes_offset -= 0.0005f;
                 if (shoes_offset < 0f) {
                     shoes_offset = 0f;
                 }
-                afe = true;
+                offsets_changed = true;
             }
             if (instant) {
                 shoes_offset = 0f;
             }
         }
-        else if (hand_name != "0") {
+        else if (shoes_id != "0") {
             if (shoes_offset < 0.015f) {
                 shoes_offset += 0.0005f;
-                afe = true;
+                offsets_changed = true;
             }
             if (instant) {
                 shoes_offset = 0.015f;
@@ -1370,7 +1370,7 @@ public class cs_chara : MonoBehaviour
 
         // While adjusting, drag is kept at 5 and the floor lock is deferred 60 frames. The capsule
         // centre drops by the same amount the agent rises, e.g. 0.8 - 0.015 - 0.5 = 0.285.
-        if (afe) {
+        if (offsets_changed) {
             rb_lock_counter = 60;
             rb_comp.drag = 5f;
             navmesh_comp.baseOffset = shoes_offset + scale_offset;

@@ -1300,7 +1300,7 @@ public class cs_chara : MonoBehaviour
             behavior = "beachup";
             cs_main.walk_spot = target_bench;
             navmesh_comp.enabled = true;
-            NavMesh.SamplePosition(transform.position + -1f*Vector3.forward*3f + transform.up*1f, out hit, 2f, -1);
+            NavMesh.SamplePosition(transform.position + -1f*Vector3.forward*3f + transform.up*1f, out hit, 2f, NavMesh.AllAreas);
             navmesh_comp.destination = hit.position;
             navmesh_comp.stoppingDistance = 0f;
             yield return new WaitForSeconds(3f);
@@ -1440,7 +1440,7 @@ public class cs_chara : MonoBehaviour
         // turn it.
         rb_comp.inertiaTensor = new Vector3(0.1f,2.4f,0.1f);
         navmesh_comp.baseOffset = shoes_offset + scale_offset;
-        GetComponent<CapsuleCollider>().center = new Vector3(0f,0.8f - shoes_offset - scale_offset,0f);
+        GetComponent<CapsuleCollider>().center = new Vector3(0f,caps_center - shoes_offset - scale_offset,0f);
     }
 
     /// <summary>

@@ -1803,27 +1803,27 @@ public class cs_chara : MonoBehaviour
         {
             if (cs_main.gui_state != "date" && cs_main.gui_state != "kiss" && sit_state != 99) {
                 string pose_shape_rem = this.GetComponent<cs_customize>().pose_shape;
-                bool gurume_na = cs_main.f_check_hungry(25);
-                bool gurume_na2 = false;
+                bool mood_hungry = cs_main.f_check_hungry(25);
+                bool mood_overeat = false;
                 if (cs_main.girls[cs_main.player.gfref].food > 100f || cs_main.girls[cs_main.player.gfref].drink > 100f) {
-                    if (gurume_na == false) {
-                        gurume_na2 = true;
+                    if (mood_hungry == false) {
+                        mood_overeat = true;
                     }
                 }
-                bool gurume_angry = false;
+                bool mood_angry = false;
                 if (cs_main.girls[cs_main.player.gfref].dayscore < 0f) {
-                    gurume_angry = true;
+                    mood_angry = true;
                 }
-                bool cutieee = false;
+                bool mood_kiss = false;
                 // First-time readiness opens a 7200 fixed-step kiss window.
                 if (cs_main.girls[cs_main.player.gfref].kissready == 0 && cs_main.girls[cs_main.player.gfref].dayscore > 15f && cs_main.girls[cs_main.player.gfref].score > 100f) {
                     cs_main.girls[cs_main.player.gfref].kissready = 1;
                     cs_main.kiss_counter = 7200;
                 }
                 if (cs_main.kiss_counter > 1) {
-                    cutieee = true;
+                    mood_kiss = true;
                 }
-                bool gurume_camera = false;
+                bool mood_camera = false;
                 if (cs_main.gui_state == "phone_zoom") {
                     // Camera mood is set only when a 3.5 ray from the camera hits the head block,
                     // ignoring layers 2 and 17.
@@ -1831,23 +1831,23 @@ public class cs_chara : MonoBehaviour
                     RaycastHit hit; 
                     Physics.Raycast(Camera.main.transform.position, Camera.main.transform.forward, out hit, 3.5f, ray_layer, QueryTriggerInteraction.Ignore);
                     if (hit.collider != null && hit.collider.gameObject.name == "obj_chara_block") {
-                        gurume_camera = true;
+                        mood_camera = true;
                     }
                 }
                 // Mood priority: kiss, hungry, angry, camera, overeat, std.
-                if (cutieee) {
+                if (mood_kiss) {
                     mood = "kiss";
                 }
-                else if (gurume_na) {
+                else if (mood_hungry) {
                     mood = "hungry";
                 }
-                else if (gurume_angry) {
+                else if (mood_angry) {
                     mood = "angry";
                 }
-                else if (gurume_camera) {
+                else if (mood_camera) {
                     mood = "camera";
                 }
-                else if (gurume_na2) {
+                else if (mood_overeat) {
                     mood = "overeat";
                 }
                 else {

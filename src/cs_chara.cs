@@ -453,11 +453,11 @@ public class cs_chara : MonoBehaviour
                 // Heights are rounded to millimetres, so the character sits only when all four
                 // hits agree to within rounding. A probe that hits nothing reads y 0 and breaks
                 // the match unless the floor is also at 0.
-                float tmp_hy = Mathf.Round(hit_fw.point.y * 1000f) / 1000f;
-                float tmp_hy1 = Mathf.Round(hit_bw.point.y * 1000f) / 1000f;
-                float tmp_hy2 = Mathf.Round(hit_r.point.y * 1000f) / 1000f;
-                float tmp_hy3 = Mathf.Round(hit_l.point.y * 1000f) / 1000f;
-                if (tmp_hy == tmp_hy1 && tmp_hy1 == tmp_hy2 && tmp_hy2 == tmp_hy3) {
+                float height_fw = Mathf.Round(hit_fw.point.y * 1000f) / 1000f;
+                float height_bw = Mathf.Round(hit_bw.point.y * 1000f) / 1000f;
+                float height_r = Mathf.Round(hit_r.point.y * 1000f) / 1000f;
+                float height_l = Mathf.Round(hit_l.point.y * 1000f) / 1000f;
+                if (height_fw == height_bw && height_bw == height_r && height_r == height_l) {
                     f_ground_down();
                 }
             }

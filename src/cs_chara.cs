@@ -2355,7 +2355,7 @@ public class cs_chara : MonoBehaviour
             // Positive when the water surface is above the feet.
             sea_level = other.gameObject.transform.position.y - transform.position.y;
             // Swim depth threshold falls with size: bscale 0.7 needs deeper than 0.5.
-            float tmp_bscale = 1.2f - bscale;
+            float swim_depth = 1.2f - bscale;
             if (sea_level > 0) {
                 GetComponent<Buoyancy>().sea_delay = 90;
             }
@@ -2377,17 +2377,17 @@ public class cs_chara : MonoBehaviour
                 tmp_parts.SetParticles(particles, particles.Length);
             }
 
-            if (sea_level > tmp_bscale && behavior != "swimup") {
+            if (sea_level > swim_depth && behavior != "swimup") {
                 if (sit_state < 50 || sit_state > 56 || behavior != "swim") {
                     f_swim_down();
                 }
                 GetComponent<Buoyancy>().water_float = true;
             }
-            else if (sea_level < tmp_bscale - 0.1f && sit_state == 50) {
+            else if (sea_level < swim_depth - 0.1f && sit_state == 50) {
                 StartCoroutine(f_swim_cancel());
                 GetComponent<Buoyancy>().water_float = false;
             }
-            else if (sea_level < tmp_bscale && sit_state != 21 && sit_state != 0 && sit_state != 3 && sit_state < 50) {
+            else if (sea_level < swim_depth && sit_state != 21 && sit_state != 0 && sit_state != 3 && sit_state < 50) {
                 StartCoroutine(f_swim_cancel());
                 GetComponent<Buoyancy>().water_float = false;
             }

@@ -302,7 +302,7 @@ public class cs_chara : MonoBehaviour
     /// <summary>
     /// Puts the character straight into sleep pose on the given bed, with no walk-in.
     /// </summary>
-    public void f_instant_sleep (GameObject target_bench) {
+    public void f_instant_sleep (GameObject bed) {
         // Skips while already asleep (58), getting up (59), standing up from a seat (7) or
         // mid-move.
         if (sit_state == 7 || sit_state == 58 || sit_state == 59 || target_pos_counter > 0) {
@@ -321,10 +321,10 @@ public class cs_chara : MonoBehaviour
         this.GetComponent<cs_customize>().f_emotion("sleep");
         animator_comp.Play("metarig|SleepIdle",0);
         f_enable_kinematic();
-        transform.rotation = target_bench.transform.rotation;
+        transform.rotation = bed.transform.rotation;
         // Height above the bed scales with body size. For example, bscale 1.1 gives 1.1/2.2 = 0.5
         // along the bed's up axis.
-        transform.position = target_bench.transform.position + target_bench.transform.up*bscale/2.2f;
+        transform.position = bed.transform.position + bed.transform.up*bscale/2.2f;
         sit_state = 58;
     }
 
@@ -1237,7 +1237,7 @@ public class cs_chara : MonoBehaviour
     /// Polls every 0.1 s until the climb animation passes 99 %, then snaps to the exit and restores
     /// physics. The hold is restored one step later, before the forward push.
     /// </summary>
-    IEnumerator f_swim_up_after (Vector3 target_pos) {
+    IEnumerator f_swim_up_after (Vector3 exit_pos) {
         while (true) {
             yield return new WaitForSeconds(0.1f);
             if (animator_comp.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.99f)
@@ -1245,7 +1245,7 @@ public class cs_chara : MonoBehaviour
                 GetComponent<Buoyancy>().water_float = false;
                 sea_level = 0f;
                 sit_state = 0;
-                transform.position = target_pos;
+                transform.position = exit_pos;
                 animator_comp.Play("metarig|AAAIdle",0);
                 f_disable_kinematic();
                 yield return new WaitForSeconds(0.1f);

@@ -177,8 +177,8 @@ public class cs_weather : MonoBehaviour
             if (weather == 4 && rain_rate > 0)
             {
                 rain_rate -= 5;
-                var emission_ = rain_ps.emission;
-                emission_.rateOverTime = (float)rain_rate;
+                var emission = rain_ps.emission;
+                emission.rateOverTime = (float)rain_rate;
             }
             // Rain is cleared only once particles, sound, fog and clouds have all faded back.
             if (weather == 4 && rain_rate < 1 && audio_rain.volume < 0.01f && sky_comp.Atmosphere.Fogginess < 0.0001f && sky_comp.Clouds.Coverage <= clouds_default)

@@ -71,7 +71,7 @@ public class cs_weather : MonoBehaviour
             audio_thunder.Play();
             audio_rain.volume = 0;
             var emission = rain_ps.emission;
-            emission.rateOverTime = (float)rain_rate;
+            emission.rateOverTime = rain_rate;
             rain_ps.Play();
         }
     }
@@ -156,7 +156,7 @@ public class cs_weather : MonoBehaviour
                 // At 5 per frame, emission reaches 2000 after 400 frames.
                 rain_rate += 5;
                 var emission = rain_ps.emission;
-                emission.rateOverTime = (float)rain_rate;
+                emission.rateOverTime = rain_rate;
             }
             if (weather == 2 && rain_rate > 1999 && sky_comp.Clouds.Coverage >= clouds_max)
             {
@@ -178,7 +178,7 @@ public class cs_weather : MonoBehaviour
             {
                 rain_rate -= 5;
                 var emission = rain_ps.emission;
-                emission.rateOverTime = (float)rain_rate;
+                emission.rateOverTime = rain_rate;
             }
             // Rain is cleared only once particles, sound, fog and clouds have all faded back.
             if (weather == 4 && rain_rate < 1 && audio_rain.volume < 0.01f && sky_comp.Atmosphere.Fogginess < 0.0001f && sky_comp.Clouds.Coverage <= clouds_default)

@@ -36,7 +36,7 @@ public class cs_alerter : MonoBehaviour
 		}
 		int effect_value = 1;
 		if (kind != "item") {
-			effect_value = Mathf.FloorToInt((float)int.Parse(item_id));
+			effect_value = Mathf.FloorToInt(int.Parse(item_id));
 		}
 		// Waits while an earlier alert still exists, so only one of these alerts is on screen at a
 		// time.

@@ -100,11 +100,11 @@ public class cs_ufo : MonoBehaviour
     /// </summary>
     private void f_catch_toy()
     {
-        for (int z = 0; z < toy_array.Length; z++)
+        for (int i = 0; i < toy_array.Length; i++)
         {
-            if (toy_array[z] != null && new_toy == null)
+            if (toy_array[i] != null && new_toy == null)
             {
-                GameObject toy_ref = toy_array[z];
+                GameObject toy_ref = toy_array[i];
                 if (Vector3.Distance(toy_ref.transform.position, obj_ufo_clawr.transform.position) < 0.25f && Random.Range(0, 2) == 0)
                 {
                     toy_ref.transform.SetParent(obj_ufo_crane_b.transform);

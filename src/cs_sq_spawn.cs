@@ -13,9 +13,9 @@ public class cs_sq_spawn : MonoBehaviour
 
     public void f_spawn(string sq_id, bool obtain)
     {
-        NavMeshAgent[] navmesh_tmp_ary = GetComponentsInChildren<NavMeshAgent>();
+        NavMeshAgent[] child_agents = GetComponentsInChildren<NavMeshAgent>();
         // Counts existing child agents; with three already there no more are made.
-        if (navmesh_tmp_ary.Length > 2)
+        if (child_agents.Length > 2)
         {
             return;
         }

@@ -231,13 +231,13 @@ public class cs_chara : MonoBehaviour
         if (kind == "heart" || kind == "bubble" || kind == "zzz") {
             if (ico_spawn_counter == 5 && UnityEngine.Random.Range(0,2) == 1) {
                 GameObject ico_alert;
-                ico_alert = Instantiate(pf_ico_alert, new Vector3(obj_h_dummy.transform.position.x + UnityEngine.Random.Range(-0.1f,0.1f), obj_h_dummy.transform.position.y + 0.2f, obj_h_dummy.transform.position.z + UnityEngine.Random.Range(-0.1f,0.1f)), this.transform.rotation) as GameObject;
+                ico_alert = Instantiate(pf_ico_alert, new Vector3(obj_h_dummy.transform.position.x + UnityEngine.Random.Range(-0.1f,0.1f), obj_h_dummy.transform.position.y + 0.2f, obj_h_dummy.transform.position.z + UnityEngine.Random.Range(-0.1f,0.1f)), this.transform.rotation);
                 ico_alert.GetComponent<cs_ico_alert>().kind = kind;
             }
         }
         if (kind == "chuu") {
             GameObject ico_alert;
-            ico_alert = Instantiate(pf_ico_alert, head_bone.transform.forward*0.1f + new Vector3(head_bone.transform.position.x + UnityEngine.Random.Range(-0.1f,0.1f), head_bone.transform.position.y + 0.3f, head_bone.transform.position.z + UnityEngine.Random.Range(-0.1f,0.1f)), this.transform.rotation) as GameObject;
+            ico_alert = Instantiate(pf_ico_alert, head_bone.transform.forward*0.1f + new Vector3(head_bone.transform.position.x + UnityEngine.Random.Range(-0.1f,0.1f), head_bone.transform.position.y + 0.3f, head_bone.transform.position.z + UnityEngine.Random.Range(-0.1f,0.1f)), this.transform.rotation);
             ico_alert.GetComponent<cs_ico_alert>().kind = kind;
         }
     }
@@ -302,7 +302,7 @@ public class cs_chara : MonoBehaviour
     /// <summary>
     /// Puts the character straight into sleep pose on the given bed, with no walk-in.
     /// </summary>
-    public void f_instant_sleep (GameObject target_bench) {
+    public void f_instant_sleep (GameObject bed) {
         // Skips while already asleep (58), getting up (59), standing up from a seat (7) or
         // mid-move.
         if (sit_state == 7 || sit_state == 58 || sit_state == 59 || target_pos_counter > 0) {
@@ -321,10 +321,10 @@ public class cs_chara : MonoBehaviour
         this.GetComponent<cs_customize>().f_emotion("sleep");
         animator_comp.Play("metarig|SleepIdle",0);
         f_enable_kinematic();
-        transform.rotation = target_bench.transform.rotation;
+        transform.rotation = bed.transform.rotation;
         // Height above the bed scales with body size. For example, bscale 1.1 gives 1.1/2.2 = 0.5
         // along the bed's up axis.
-        transform.position = target_bench.transform.position + target_bench.transform.up*bscale/2.2f;
+        transform.position = bed.transform.position + bed.transform.up*bscale/2.2f;
         sit_state = 58;
     }
 
@@ -453,11 +453,11 @@ public class cs_chara : MonoBehaviour
                 // Heights are rounded to millimetres, so the character sits only when all four
                 // hits agree to within rounding. A probe that hits nothing reads y 0 and breaks
                 // the match unless the floor is also at 0.
-                float tmp_hy = Mathf.Round(hit_fw.point.y * 1000f) / 1000f;
-                float tmp_hy1 = Mathf.Round(hit_bw.point.y * 1000f) / 1000f;
-                float tmp_hy2 = Mathf.Round(hit_r.point.y * 1000f) / 1000f;
-                float tmp_hy3 = Mathf.Round(hit_l.point.y * 1000f) / 1000f;
-                if (tmp_hy == tmp_hy1 && tmp_hy1 == tmp_hy2 && tmp_hy2 == tmp_hy3) {
+                float height_fw = Mathf.Round(hit_fw.point.y * 1000f) / 1000f;
+                float height_bw = Mathf.Round(hit_bw.point.y * 1000f) / 1000f;
+                float height_r = Mathf.Round(hit_r.point.y * 1000f) / 1000f;
+                float height_l = Mathf.Round(hit_l.point.y * 1000f) / 1000f;
+                if (height_fw == height_bw && height_bw == height_r && height_r == height_l) {
                     f_ground_down();
                 }
             }
@@ -1112,7 +1112,7 @@ public class cs_chara : MonoBehaviour
             }
 
             GameObject obj_ico_alert;
-            obj_ico_alert = Instantiate(pf_ico_alert, new Vector3(obj_h_dummy.transform.position.x, obj_h_dummy.transform.position.y + 0.3f, obj_h_dummy.transform.position.z), transform.rotation) as GameObject;
+            obj_ico_alert = Instantiate(pf_ico_alert, new Vector3(obj_h_dummy.transform.position.x, obj_h_dummy.transform.position.y + 0.3f, obj_h_dummy.transform.position.z), transform.rotation);
             obj_ico_alert.transform.parent = this.transform;
             obj_ico_alert.GetComponent<cs_ico_alert>().item_id = tmp_food;
             obj_ico_alert.GetComponent<cs_ico_alert>().kind = "food";
@@ -1237,7 +1237,7 @@ public class cs_chara : MonoBehaviour
     /// Polls every 0.1 s until the climb animation passes 99 %, then snaps to the exit and restores
     /// physics. The hold is restored one step later, before the forward push.
     /// </summary>
-    IEnumerator f_swim_up_after (Vector3 target_pos) {
+    IEnumerator f_swim_up_after (Vector3 exit_pos) {
         while (true) {
             yield return new WaitForSeconds(0.1f);
             if (animator_comp.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.99f)
@@ -1245,7 +1245,7 @@ public class cs_chara : MonoBehaviour
                 GetComponent<Buoyancy>().water_float = false;
                 sea_level = 0f;
                 sit_state = 0;
-                transform.position = target_pos;
+                transform.position = exit_pos;
                 animator_comp.Play("metarig|AAAIdle",0);
                 f_disable_kinematic();
                 yield return new WaitForSeconds(0.1f);
@@ -1300,7 +1300,7 @@ public class cs_chara : MonoBehaviour
             behavior = "beachup";
             cs_main.walk_spot = target_bench;
             navmesh_comp.enabled = true;
-            NavMesh.SamplePosition(transform.position + -1f*Vector3.forward*3f + transform.up*1f, out hit, 2f, -1);
+            NavMesh.SamplePosition(transform.position + -1f*Vector3.forward*3f + transform.up*1f, out hit, 2f, NavMesh.AllAreas);
             navmesh_comp.destination = hit.position;
             navmesh_comp.stoppingDistance = 0f;
             yield return new WaitForSeconds(3f);
@@ -1317,7 +1317,7 @@ public class cs_chara : MonoBehaviour
     /// shoes_offset moves 0.0005 toward 0.015 (30 calls), or toward 0 when seated or barefoot.
     /// </summary>
     public void f_fix_height (bool instant) {
-        bool afe = false;
+        bool offsets_changed = false;
         if (sit_state == 1 || sit_state == 5 || sit_state == 6 || sit_state == 8 || sit_state == 9)
         {
             if (scale_offset != bscale/2f) {
@@ -1331,7 +1331,7 @@ public class cs_chara : MonoBehaviour
                 if (Mathf.Abs(scale_offset - bscale/2f) < 0.005) {
                     scale_offset = bscale/2f;
                 }
-                afe = true;
+                offsets_changed = true;
             }
         }
         else if (sit_state == 0)
@@ -1341,27 +1341,27 @@ public class cs_chara : MonoBehaviour
                 if (scale_offset < 0f) {
                     scale_offset = 0f;
                 }
-                afe = true;
+                offsets_changed = true;
             }
         }
 
-        string hand_name = cs_main.girls[cs_main.player.gfref].equip[3].ToString();
-        if (sit_state == 1 || sit_state == 5 || sit_state == 6 || sit_state == 8 || sit_state == 9 || sit_state == 11 || sit_state == 13 || sit_state == 15 || hand_name == "0") {
+        string shoes_id = cs_main.girls[cs_main.player.gfref].equip[3].ToString();
+        if (sit_state == 1 || sit_state == 5 || sit_state == 6 || sit_state == 8 || sit_state == 9 || sit_state == 11 || sit_state == 13 || sit_state == 15 || shoes_id == "0") {
             if (shoes_offset > 0) {
                 shoes_offset -= 0.0005f;
                 if (shoes_offset < 0f) {
                     shoes_offset = 0f;
                 }
-                afe = true;
+                offsets_changed = true;
             }
             if (instant) {
                 shoes_offset = 0f;
             }
         }
-        else if (hand_name != "0") {
+        else if (shoes_id != "0") {
             if (shoes_offset < 0.015f) {
                 shoes_offset += 0.0005f;
-                afe = true;
+                offsets_changed = true;
             }
             if (instant) {
                 shoes_offset = 0.015f;
@@ -1370,7 +1370,7 @@ public class cs_chara : MonoBehaviour
 
         // While adjusting, drag is kept at 5 and the floor lock is deferred 60 frames. The capsule
         // centre drops by the same amount the agent rises, e.g. 0.8 - 0.015 - 0.5 = 0.285.
-        if (afe) {
+        if (offsets_changed) {
             rb_lock_counter = 60;
             rb_comp.drag = 5f;
             navmesh_comp.baseOffset = shoes_offset + scale_offset;
@@ -1440,7 +1440,7 @@ public class cs_chara : MonoBehaviour
         // turn it.
         rb_comp.inertiaTensor = new Vector3(0.1f,2.4f,0.1f);
         navmesh_comp.baseOffset = shoes_offset + scale_offset;
-        GetComponent<CapsuleCollider>().center = new Vector3(0f,0.8f - shoes_offset - scale_offset,0f);
+        GetComponent<CapsuleCollider>().center = new Vector3(0f,caps_center - shoes_offset - scale_offset,0f);
     }
 
     /// <summary>
@@ -1803,27 +1803,27 @@ public class cs_chara : MonoBehaviour
         {
             if (cs_main.gui_state != "date" && cs_main.gui_state != "kiss" && sit_state != 99) {
                 string pose_shape_rem = this.GetComponent<cs_customize>().pose_shape;
-                bool gurume_na = cs_main.f_check_hungry(25);
-                bool gurume_na2 = false;
+                bool mood_hungry = cs_main.f_check_hungry(25);
+                bool mood_overeat = false;
                 if (cs_main.girls[cs_main.player.gfref].food > 100f || cs_main.girls[cs_main.player.gfref].drink > 100f) {
-                    if (gurume_na == false) {
-                        gurume_na2 = true;
+                    if (mood_hungry == false) {
+                        mood_overeat = true;
                     }
                 }
-                bool gurume_angry = false;
+                bool mood_angry = false;
                 if (cs_main.girls[cs_main.player.gfref].dayscore < 0f) {
-                    gurume_angry = true;
+                    mood_angry = true;
                 }
-                bool cutieee = false;
+                bool mood_kiss = false;
                 // First-time readiness opens a 7200 fixed-step kiss window.
                 if (cs_main.girls[cs_main.player.gfref].kissready == 0 && cs_main.girls[cs_main.player.gfref].dayscore > 15f && cs_main.girls[cs_main.player.gfref].score > 100f) {
                     cs_main.girls[cs_main.player.gfref].kissready = 1;
                     cs_main.kiss_counter = 7200;
                 }
                 if (cs_main.kiss_counter > 1) {
-                    cutieee = true;
+                    mood_kiss = true;
                 }
-                bool gurume_camera = false;
+                bool mood_camera = false;
                 if (cs_main.gui_state == "phone_zoom") {
                     // Camera mood is set only when a 3.5 ray from the camera hits the head block,
                     // ignoring layers 2 and 17.
@@ -1831,23 +1831,23 @@ public class cs_chara : MonoBehaviour
                     RaycastHit hit; 
                     Physics.Raycast(Camera.main.transform.position, Camera.main.transform.forward, out hit, 3.5f, ray_layer, QueryTriggerInteraction.Ignore);
                     if (hit.collider != null && hit.collider.gameObject.name == "obj_chara_block") {
-                        gurume_camera = true;
+                        mood_camera = true;
                     }
                 }
                 // Mood priority: kiss, hungry, angry, camera, overeat, std.
-                if (cutieee) {
+                if (mood_kiss) {
                     mood = "kiss";
                 }
-                else if (gurume_na) {
+                else if (mood_hungry) {
                     mood = "hungry";
                 }
-                else if (gurume_angry) {
+                else if (mood_angry) {
                     mood = "angry";
                 }
-                else if (gurume_camera) {
+                else if (mood_camera) {
                     mood = "camera";
                 }
-                else if (gurume_na2) {
+                else if (mood_overeat) {
                     mood = "overeat";
                 }
                 else {
@@ -2144,8 +2144,7 @@ public class cs_chara : MonoBehaviour
         if ((cs_weather.weather > 2 && cs_weather.weather < 5 && !cs_weather.under_roof) || (sea_level > 0f && sea_level < 0.3f)) {
             if (sit_state == 0 && walk_state == "run") {
                 if (pf_ground_splash == null) {
-                    GameObject tmp_ground_splash = cs_weather.pf_ground_splash;
-                    pf_ground_splash = Instantiate(tmp_ground_splash, transform.position, transform.rotation) as GameObject;
+                    pf_ground_splash = Instantiate(cs_weather.pf_ground_splash, transform.position, transform.rotation);
                     pf_ground_splash.transform.parent = this.gameObject.transform;
                 }
                 float normalized_time = Mathf.Repeat(animator_comp.GetCurrentAnimatorStateInfo(0).normalizedTime,1f);
@@ -2356,7 +2355,7 @@ public class cs_chara : MonoBehaviour
             // Positive when the water surface is above the feet.
             sea_level = other.gameObject.transform.position.y - transform.position.y;
             // Swim depth threshold falls with size: bscale 0.7 needs deeper than 0.5.
-            float tmp_bscale = 1.2f - bscale;
+            float swim_depth = 1.2f - bscale;
             if (sea_level > 0) {
                 GetComponent<Buoyancy>().sea_delay = 90;
             }
@@ -2378,17 +2377,17 @@ public class cs_chara : MonoBehaviour
                 tmp_parts.SetParticles(particles, particles.Length);
             }
 
-            if (sea_level > tmp_bscale && behavior != "swimup") {
+            if (sea_level > swim_depth && behavior != "swimup") {
                 if (sit_state < 50 || sit_state > 56 || behavior != "swim") {
                     f_swim_down();
                 }
                 GetComponent<Buoyancy>().water_float = true;
             }
-            else if (sea_level < tmp_bscale - 0.1f && sit_state == 50) {
+            else if (sea_level < swim_depth - 0.1f && sit_state == 50) {
                 StartCoroutine(f_swim_cancel());
                 GetComponent<Buoyancy>().water_float = false;
             }
-            else if (sea_level < tmp_bscale && sit_state != 21 && sit_state != 0 && sit_state != 3 && sit_state < 50) {
+            else if (sea_level < swim_depth && sit_state != 21 && sit_state != 0 && sit_state != 3 && sit_state < 50) {
                 StartCoroutine(f_swim_cancel());
                 GetComponent<Buoyancy>().water_float = false;
             }

@@ -273,22 +273,22 @@ public class cs_npc : MonoBehaviour {
 	 * VISITOR
 	 *************************/
 
-	private List<Transform> f_array_shuffle(List<Transform> array)
+	private List<Transform> f_array_shuffle(List<Transform> waypoints)
 	{
 		// Starts at Count - 2 and stops before index 0, so the first and last waypoints keep their
 		// places and only the middle ones are shuffled. Random.Range(1, i) excludes i, so an
 		// element above index 1 never stays in place on its own swap step. With fewer than three
 		// waypoints the loop does not run.
-		for (int i = array.Count - 2; i > 0; i--)
+		for (int i = waypoints.Count - 2; i > 0; i--)
 		{
 			int rnd = UnityEngine.Random.Range(1, i);
 
-			var tempGO = array[i];
-			array[i] = array[rnd];
-			array[rnd] = tempGO;
+			var swap = waypoints[i];
+			waypoints[i] = waypoints[rnd];
+			waypoints[rnd] = swap;
 		}
 
-		return array;
+		return waypoints;
 	}
 
 	public void f_hand()

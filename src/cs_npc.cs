@@ -222,14 +222,14 @@ public class cs_npc : MonoBehaviour {
 				{
 					if (colls.GetComponent<cs_door>())
 					{
-						cs_door tmp_com = colls.GetComponent<cs_door>();
-						if (tmp_com.door_state == 0 || tmp_com.door_state == 3)
+						cs_door door = colls.GetComponent<cs_door>();
+						if (door.door_state == 0 || door.door_state == 3)
 						{
-							if (tmp_com.move_target != 0 && tmp_com.door_lock == "0")
+							if (door.move_target != 0 && door.door_lock == "0")
 							{
-								AudioClip sfx_key = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_door;
-								audio_src.PlayOneShot(sfx_key, 1f);
-								tmp_com.f_door();
+								AudioClip sfx_door = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_door;
+								audio_src.PlayOneShot(sfx_door, 1f);
+								door.f_door();
 							}
 						}
 					}
@@ -338,8 +338,8 @@ public class cs_npc : MonoBehaviour {
 		f_hand();
 		yield return new WaitForSeconds(1f);
 
-		AudioClip sfx_impact = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_cash;
-		audio_src.PlayOneShot(sfx_impact, 1f);
+		AudioClip sfx_cash = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_cash;
+		audio_src.PlayOneShot(sfx_cash, 1f);
 
 		if (wp_name == "wp_shop_drinks")
 		{
@@ -1222,8 +1222,8 @@ public class cs_npc : MonoBehaviour {
 				obj_pos.GetComponent<cs_spawn_top>().f_spawn_top();
 
 				//sfx
-				AudioClip sfx_impact = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_knock;
-				audio_src.PlayOneShot(sfx_impact, 1f);
+				AudioClip sfx_knock = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_knock;
+				audio_src.PlayOneShot(sfx_knock, 1f);
 
 				//Cleanout
 				serve_food = "0";

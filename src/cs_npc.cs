@@ -1189,10 +1189,10 @@ public class cs_npc : MonoBehaviour {
 
 	//===================================================================
 
-	public void f_serve_start(string id, Transform bench_id)
+	public void f_serve_start(string id, Transform bench)
 	{
 		serve_food = id;
-		serve_bench = bench_id;
+		serve_bench = bench;
 		f_navmesh_enable();
 		sub_behavior = "serve";
 		GetComponent<cs_customize>().f_emotion("std");
@@ -1212,14 +1212,14 @@ public class cs_npc : MonoBehaviour {
 		sub_behavior = "disable";
 		if (serve_food != "0")
 		{
-			Transform obj_pos = serve_bench.parent.Find("obj_spawn_top");
+			Transform spawn_top = serve_bench.parent.Find("obj_spawn_top");
 
-			if (obj_pos != null)
+			if (spawn_top != null)
 			{
 				//Add food
-				int array_id = obj_pos.GetComponent<cs_spawn_top>().array_id;
+				int array_id = spawn_top.GetComponent<cs_spawn_top>().array_id;
 				cs_cafe.cafe_array[array_id] = serve_food;
-				obj_pos.GetComponent<cs_spawn_top>().f_spawn_top();
+				spawn_top.GetComponent<cs_spawn_top>().f_spawn_top();
 
 				//sfx
 				AudioClip sfx_knock = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_knock;
@@ -1685,7 +1685,7 @@ public class cs_npc : MonoBehaviour {
 			{
 				if (behavior == "customer" && sit_state == 6 && bench_spot != null)
 				{
-					Transform screen_pos = bench_spot.transform.parent.Find("obj_screen");
+					Transform screen = bench_spot.transform.parent.Find("obj_screen");
 					Transform spawn_top = bench_spot.transform.parent.Find("obj_spawn_top");
 					if (spawn_top != null) { 
 						int array_id = spawn_top.GetComponent<cs_spawn_top>().array_id;
@@ -1754,7 +1754,7 @@ public class cs_npc : MonoBehaviour {
 							// An empty table only sends the customer away once the screen shows no
 							// pending order and the customer is in the "order" phase, i.e. after
 							// the order was served or cancelled.
-							if (screen_pos.GetComponent<cs_screen>().order_id == "0" && sub_behavior == "order") StartCoroutine(f_bench_up());
+							if (screen.GetComponent<cs_screen>().order_id == "0" && sub_behavior == "order") StartCoroutine(f_bench_up());
 						}
 					}
 				}

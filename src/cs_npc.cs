@@ -1464,10 +1464,10 @@ public class cs_npc : MonoBehaviour {
 			nav_counter += 1;
 			if (nav_counter > 30) nav_counter = 0;
 
-			string yeah = "idle";
+			string walk_state = "idle";
 			// Walking footsteps follow cs_walk. In "wait" the sound is always stopped.
-			if (sub_behavior != "wait") yeah = GetComponent<cs_walk>().walk_state;
-			if (yeah != "idle")
+			if (sub_behavior != "wait") walk_state = GetComponent<cs_walk>().walk_state;
+			if (walk_state != "idle")
 			{
 				if (!audio_fsteps.isPlaying) audio_fsteps.Play();
 			}
@@ -1476,8 +1476,8 @@ public class cs_npc : MonoBehaviour {
 				if (audio_fsteps.isPlaying) audio_fsteps.Stop();
 			}
 
-			if (yeah == "walk") audio_fsteps.pitch = 1.5f;
-			else if (yeah == "run") audio_fsteps.pitch = 2.0f;
+			if (walk_state == "walk") audio_fsteps.pitch = 1.5f;
+			else if (walk_state == "run") audio_fsteps.pitch = 2.0f;
 			else audio_fsteps.pitch = 1.5f;
 		}
 

@@ -1858,28 +1858,28 @@ public class cs_npc : MonoBehaviour {
 		}
 
 		//ROTATION AROUND H-PLAYER
-		int intconst = 50;
+		int turn_angle = 50;
 		if (sit_state == 0 && cs_main.gui_state == "npcgirl" && cs_main.interact_spot == obj_h_dummy && obj_player != null)
 		{
 			Vector3 vecToTarget = (obj_player.transform.position - transform.position);
 			Quaternion myRot = Quaternion.LookRotation(vecToTarget, Vector3.up);
-			float oneup = myRot.eulerAngles.y - transform.eulerAngles.y;
+			float player_yaw = myRot.eulerAngles.y - transform.eulerAngles.y;
 
-			if (oneup > 180.0f)
+			if (player_yaw > 180.0f)
 			{
-				oneup -= 360.0f;
+				player_yaw -= 360.0f;
 			}
-			else if (oneup < -180.0f)
+			else if (player_yaw < -180.0f)
 			{
-				oneup += 360.0f;
+				player_yaw += 360.0f;
 			}
 			// The player must be more than 50° off-axis while talking before torque turns the body
 			// toward them. Torque is divided by 1 + 2*bscale, so larger bodies turn more gently.
-			if (oneup >= intconst)
+			if (player_yaw >= turn_angle)
 			{
 				rb_comp.AddTorque(transform.up * 38f / (1 + bscale * 2));
 			}
-			else if (oneup <= -1 * intconst)
+			else if (player_yaw <= -1 * turn_angle)
 			{
 				rb_comp.AddTorque(transform.up * -38f / (1 + bscale * 2));
 			}

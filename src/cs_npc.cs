@@ -1137,11 +1137,11 @@ public class cs_npc : MonoBehaviour {
 			// Integer Range excludes the maximum, so sleep yaw is -2..1 and free idle uses -12..11
 			// pitch and -15..14 yaw. The chest follows two thirds of the yaw and the eyes follow
 			// 1/200 of the angles.
-			head_rot_target = new Vector3(0f, (float)UnityEngine.Random.Range(-2, 2), 0f);
+			head_rot_target = new Vector3(0f, UnityEngine.Random.Range(-2, 2), 0f);
 		}
 		else
 		{
-			head_rot_target = new Vector3((float)UnityEngine.Random.Range(-12, 12), (float)UnityEngine.Random.Range(-15, 15), 0f);
+			head_rot_target = new Vector3(UnityEngine.Random.Range(-12, 12), UnityEngine.Random.Range(-15, 15), 0f);
 			chest_rot_target = new Vector3(0, head_rot_target.y/1.5f, 0f);
 			eye_target = new Vector2(head_rot_target.y/200f, head_rot_target.x/200f);
 		}

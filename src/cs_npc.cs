@@ -530,8 +530,7 @@ public class cs_npc : MonoBehaviour {
 	private void f_deck_simple()
 	{
 		f_enable_kinematic();
-		float tmp_yminus = bscale / 3f;
-		transform.position = new Vector3(transform.position.x, transform.position.y + tmp_yminus, transform.position.z);
+		transform.position = new Vector3(transform.position.x, transform.position.y + bscale / 3f, transform.position.z);
 		sit_state = 53;
 		GetComponent<cs_clothes>().f_hide_tail();
 		animator_comp.Play("metarig|SitDeckIdle", 0);
@@ -541,8 +540,7 @@ public class cs_npc : MonoBehaviour {
 	private void f_bench_simple()
 	{
 		f_enable_kinematic();
-		float tmp_yminus = bscale / 2f;
-		transform.position = new Vector3(transform.position.x, transform.position.y + tmp_yminus, transform.position.z);
+		transform.position = new Vector3(transform.position.x, transform.position.y + bscale / 2f, transform.position.z);
 		sit_state = 1;
 		GetComponent<cs_clothes>().f_hide_tail();
 		animator_comp.Play("metarig|SitBenchIdle", 0);
@@ -551,8 +549,7 @@ public class cs_npc : MonoBehaviour {
 	private void f_desk_simple()
 	{
 		f_enable_kinematic();
-		float tmp_yminus = bscale / 2f;
-		transform.position = new Vector3(transform.position.x, transform.position.y + tmp_yminus, transform.position.z) + transform.forward * 0.2f - transform.forward * bscale / 3f;
+		transform.position = new Vector3(transform.position.x, transform.position.y + bscale / 2f, transform.position.z) + transform.forward * 0.2f - transform.forward * bscale / 3f;
 		sit_state = 6;
 		GetComponent<cs_clothes>().f_hide_tail();
 		animator_comp.Play("metarig|SitCafeIdle", 0);

@@ -479,8 +479,7 @@ public class cs_npc : MonoBehaviour {
 			cs_cafe.npc_active--;
 			if (cs_cafe.cafe_orders > 4)
 			{
-				GameObject tmp_spot = GameObject.Find("trigger_arubaito");
-				tmp_spot.GetComponentInParent<cs_cafe>().f_event_end();
+				GameObject.Find("trigger_arubaito").GetComponentInParent<cs_cafe>().f_event_end();
 			}
 		}
 

@@ -35,7 +35,7 @@ public class cs_fw : MonoBehaviour
 		}
 		else
 		{
-			m_lastFramerate = (float)m_frameCounter/m_timeCounter;
+			m_lastFramerate = m_frameCounter/m_timeCounter;
 			m_frameCounter = 0;
 			m_timeCounter = 0.0f;
 		}

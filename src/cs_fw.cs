@@ -44,8 +44,7 @@ public class cs_fw : MonoBehaviour
         if (m_lastFramerate < 30f){m_lastFramerate = 30f;} 
         // Scales rotation to framerate: at 60 fps it's 0.01 degrees per frame, and at 120 fps
         // 0.005, so speed stays steady.
-        float temp_speed = fw_speed / (m_lastFramerate / 60);
-        rot_x += temp_speed;
+        rot_x += fw_speed / (m_lastFramerate / 60);
         transform.localRotation = Quaternion.Euler(rot_x, 0f, 0f);
 
         for (int i = 0; i < 16; i++)

@@ -33,11 +33,11 @@ public class cs_box_cat : MonoBehaviour
                     // between the two torsos count as blocking sight.
                     int layer_mask = ~((1 << 8) | (1 << 15) | (1 << 18));
 
-                    bool raycast = Physics.Linecast(obj_player.transform.position + (transform.up * .5f), transform.position + (transform.up * .5f), out tmp_hit, layer_mask, QueryTriggerInteraction.Ignore); // cast from player's torso to enemy's torso.
+                    bool sight_blocked = Physics.Linecast(obj_player.transform.position + (transform.up * .5f), transform.position + (transform.up * .5f), out tmp_hit, layer_mask, QueryTriggerInteraction.Ignore); // cast from player's torso to enemy's torso.
 
                     // Follows when sight is blocked or the player is beyond 10 units; otherwise
                     // the agent is switched off so the enemy stands still and turns in Update.
-                    if (raycast || player_dist > 10)
+                    if (sight_blocked || player_dist > 10)
                     {
                         navmesh_comp.enabled = true;
 
@@ -59,7 +59,7 @@ public class cs_box_cat : MonoBehaviour
 
                     // Fires only with clear sight within 15 units; f_attack sets cooldown to 1, so
                     // later ticks cannot start another attack for 5 seconds.
-                    if (!raycast && cooldown == 0 && player_dist < 15 && hp > 0)
+                    if (!sight_blocked && cooldown == 0 && player_dist < 15 && hp > 0)
                     {
                         StartCoroutine(f_attack());
                     }

@@ -122,9 +122,9 @@ public class cs_gui_btns : MonoBehaviour {
 		gui_language.SetActive (false);
 	}
 
-	public void f_set_lang (GameObject id) {
-		cs_main.sett.lang = id.GetComponent<cs_plang>().lang_code;
-		cs_main.sett.langfull = id.GetComponent<cs_plang>().language;
+	public void f_set_lang (GameObject lang_btn) {
+		cs_main.sett.lang = lang_btn.GetComponent<cs_plang>().lang_code;
+		cs_main.sett.langfull = lang_btn.GetComponent<cs_plang>().language;
 		f_set_color ();
 	}
 

@@ -357,17 +357,17 @@ public class cs_gui_btns : MonoBehaviour {
 			items = cs_main.xml_system.SelectNodes (path + "/text");
 		}
 		
-		string w = string.Empty;
+		string weekday_names = string.Empty;
 		
 		// Only six weekday names are shown, one per line.
 		for (i = 0; i < 6; i++) {
-			w += items [i].InnerText.ToString ();
+			weekday_names += items [i].InnerText.ToString ();
 			if (i < 5) {
-				w += "\n";		
+				weekday_names += "\n";		
 			}
 		}
 		
-		scoreview_weekdays.GetComponent<Text>().text = w;
+		scoreview_weekdays.GetComponent<Text>().text = weekday_names;
 		
 		//点数表示
 		string s_point = string.Empty;
@@ -404,8 +404,8 @@ public class cs_gui_btns : MonoBehaviour {
 				}
 				
 				s_point = s_point + total.ToString () + "/50点";
-				Transform gui_scores1 = grades.Find ("gui_scores" + i.ToString ());
-				gui_scores1.GetComponent<Text>().text = s_point;
+				Transform gui_scores = grades.Find ("gui_scores" + i.ToString ());
+				gui_scores.GetComponent<Text>().text = s_point;
 			}
 		}		
 	}

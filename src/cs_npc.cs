@@ -222,14 +222,14 @@ public class cs_npc : MonoBehaviour {
 				{
 					if (colls.GetComponent<cs_door>())
 					{
-						cs_door tmp_com = colls.GetComponent<cs_door>();
-						if (tmp_com.door_state == 0 || tmp_com.door_state == 3)
+						cs_door door = colls.GetComponent<cs_door>();
+						if (door.door_state == 0 || door.door_state == 3)
 						{
-							if (tmp_com.move_target != 0 && tmp_com.door_lock == "0")
+							if (door.move_target != 0 && door.door_lock == "0")
 							{
-								AudioClip sfx_key = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_door;
-								audio_src.PlayOneShot(sfx_key, 1f);
-								tmp_com.f_door();
+								AudioClip sfx_door = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_door;
+								audio_src.PlayOneShot(sfx_door, 1f);
+								door.f_door();
 							}
 						}
 					}
@@ -273,22 +273,22 @@ public class cs_npc : MonoBehaviour {
 	 * VISITOR
 	 *************************/
 
-	private List<Transform> f_array_shuffle(List<Transform> array)
+	private List<Transform> f_array_shuffle(List<Transform> waypoints)
 	{
 		// Starts at Count - 2 and stops before index 0, so the first and last waypoints keep their
 		// places and only the middle ones are shuffled. Random.Range(1, i) excludes i, so an
 		// element above index 1 never stays in place on its own swap step. With fewer than three
 		// waypoints the loop does not run.
-		for (int i = array.Count - 2; i > 0; i--)
+		for (int i = waypoints.Count - 2; i > 0; i--)
 		{
 			int rnd = UnityEngine.Random.Range(1, i);
 
-			var tempGO = array[i];
-			array[i] = array[rnd];
-			array[rnd] = tempGO;
+			var swap = waypoints[i];
+			waypoints[i] = waypoints[rnd];
+			waypoints[rnd] = swap;
 		}
 
-		return array;
+		return waypoints;
 	}
 
 	public void f_hand()
@@ -338,8 +338,8 @@ public class cs_npc : MonoBehaviour {
 		f_hand();
 		yield return new WaitForSeconds(1f);
 
-		AudioClip sfx_impact = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_cash;
-		audio_src.PlayOneShot(sfx_impact, 1f);
+		AudioClip sfx_cash = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_cash;
+		audio_src.PlayOneShot(sfx_cash, 1f);
 
 		if (wp_name == "wp_shop_drinks")
 		{
@@ -479,8 +479,7 @@ public class cs_npc : MonoBehaviour {
 			cs_cafe.npc_active--;
 			if (cs_cafe.cafe_orders > 4)
 			{
-				GameObject tmp_spot = GameObject.Find("trigger_arubaito");
-				tmp_spot.GetComponentInParent<cs_cafe>().f_event_end();
+				GameObject.Find("trigger_arubaito").GetComponentInParent<cs_cafe>().f_event_end();
 			}
 		}
 
@@ -530,8 +529,7 @@ public class cs_npc : MonoBehaviour {
 	private void f_deck_simple()
 	{
 		f_enable_kinematic();
-		float tmp_yminus = bscale / 3f;
-		transform.position = new Vector3(transform.position.x, transform.position.y + tmp_yminus, transform.position.z);
+		transform.position = new Vector3(transform.position.x, transform.position.y + bscale / 3f, transform.position.z);
 		sit_state = 53;
 		GetComponent<cs_clothes>().f_hide_tail();
 		animator_comp.Play("metarig|SitDeckIdle", 0);
@@ -541,8 +539,7 @@ public class cs_npc : MonoBehaviour {
 	private void f_bench_simple()
 	{
 		f_enable_kinematic();
-		float tmp_yminus = bscale / 2f;
-		transform.position = new Vector3(transform.position.x, transform.position.y + tmp_yminus, transform.position.z);
+		transform.position = new Vector3(transform.position.x, transform.position.y + bscale / 2f, transform.position.z);
 		sit_state = 1;
 		GetComponent<cs_clothes>().f_hide_tail();
 		animator_comp.Play("metarig|SitBenchIdle", 0);
@@ -551,8 +548,7 @@ public class cs_npc : MonoBehaviour {
 	private void f_desk_simple()
 	{
 		f_enable_kinematic();
-		float tmp_yminus = bscale / 2f;
-		transform.position = new Vector3(transform.position.x, transform.position.y + tmp_yminus, transform.position.z) + transform.forward * 0.2f - transform.forward * bscale / 3f;
+		transform.position = new Vector3(transform.position.x, transform.position.y + bscale / 2f, transform.position.z) + transform.forward * 0.2f - transform.forward * bscale / 3f;
 		sit_state = 6;
 		GetComponent<cs_clothes>().f_hide_tail();
 		animator_comp.Play("metarig|SitCafeIdle", 0);
@@ -1137,11 +1133,11 @@ public class cs_npc : MonoBehaviour {
 			// Integer Range excludes the maximum, so sleep yaw is -2..1 and free idle uses -12..11
 			// pitch and -15..14 yaw. The chest follows two thirds of the yaw and the eyes follow
 			// 1/200 of the angles.
-			head_rot_target = new Vector3(0f, (float)UnityEngine.Random.Range(-2, 2), 0f);
+			head_rot_target = new Vector3(0f, UnityEngine.Random.Range(-2, 2), 0f);
 		}
 		else
 		{
-			head_rot_target = new Vector3((float)UnityEngine.Random.Range(-12, 12), (float)UnityEngine.Random.Range(-15, 15), 0f);
+			head_rot_target = new Vector3(UnityEngine.Random.Range(-12, 12), UnityEngine.Random.Range(-15, 15), 0f);
 			chest_rot_target = new Vector3(0, head_rot_target.y/1.5f, 0f);
 			eye_target = new Vector2(head_rot_target.y/200f, head_rot_target.x/200f);
 		}
@@ -1189,10 +1185,10 @@ public class cs_npc : MonoBehaviour {
 
 	//===================================================================
 
-	public void f_serve_start(string id, Transform bench_id)
+	public void f_serve_start(string id, Transform bench)
 	{
 		serve_food = id;
-		serve_bench = bench_id;
+		serve_bench = bench;
 		f_navmesh_enable();
 		sub_behavior = "serve";
 		GetComponent<cs_customize>().f_emotion("std");
@@ -1212,18 +1208,18 @@ public class cs_npc : MonoBehaviour {
 		sub_behavior = "disable";
 		if (serve_food != "0")
 		{
-			Transform obj_pos = serve_bench.parent.Find("obj_spawn_top");
+			Transform spawn_top = serve_bench.parent.Find("obj_spawn_top");
 
-			if (obj_pos != null)
+			if (spawn_top != null)
 			{
 				//Add food
-				int array_id = obj_pos.GetComponent<cs_spawn_top>().array_id;
+				int array_id = spawn_top.GetComponent<cs_spawn_top>().array_id;
 				cs_cafe.cafe_array[array_id] = serve_food;
-				obj_pos.GetComponent<cs_spawn_top>().f_spawn_top();
+				spawn_top.GetComponent<cs_spawn_top>().f_spawn_top();
 
 				//sfx
-				AudioClip sfx_impact = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_knock;
-				audio_src.PlayOneShot(sfx_impact, 1f);
+				AudioClip sfx_knock = cs_sfx.gui_sfx_ref.GetComponent<cs_sfx>().sfx_knock;
+				audio_src.PlayOneShot(sfx_knock, 1f);
 
 				//Cleanout
 				serve_food = "0";
@@ -1464,10 +1460,10 @@ public class cs_npc : MonoBehaviour {
 			nav_counter += 1;
 			if (nav_counter > 30) nav_counter = 0;
 
-			string yeah = "idle";
+			string walk_state = "idle";
 			// Walking footsteps follow cs_walk. In "wait" the sound is always stopped.
-			if (sub_behavior != "wait") yeah = GetComponent<cs_walk>().walk_state;
-			if (yeah != "idle")
+			if (sub_behavior != "wait") walk_state = GetComponent<cs_walk>().walk_state;
+			if (walk_state != "idle")
 			{
 				if (!audio_fsteps.isPlaying) audio_fsteps.Play();
 			}
@@ -1476,8 +1472,8 @@ public class cs_npc : MonoBehaviour {
 				if (audio_fsteps.isPlaying) audio_fsteps.Stop();
 			}
 
-			if (yeah == "walk") audio_fsteps.pitch = 1.5f;
-			else if (yeah == "run") audio_fsteps.pitch = 2.0f;
+			if (walk_state == "walk") audio_fsteps.pitch = 1.5f;
+			else if (walk_state == "run") audio_fsteps.pitch = 2.0f;
 			else audio_fsteps.pitch = 1.5f;
 		}
 
@@ -1685,7 +1681,7 @@ public class cs_npc : MonoBehaviour {
 			{
 				if (behavior == "customer" && sit_state == 6 && bench_spot != null)
 				{
-					Transform screen_pos = bench_spot.transform.parent.Find("obj_screen");
+					Transform screen = bench_spot.transform.parent.Find("obj_screen");
 					Transform spawn_top = bench_spot.transform.parent.Find("obj_spawn_top");
 					if (spawn_top != null) { 
 						int array_id = spawn_top.GetComponent<cs_spawn_top>().array_id;
@@ -1754,7 +1750,7 @@ public class cs_npc : MonoBehaviour {
 							// An empty table only sends the customer away once the screen shows no
 							// pending order and the customer is in the "order" phase, i.e. after
 							// the order was served or cancelled.
-							if (screen_pos.GetComponent<cs_screen>().order_id == "0" && sub_behavior == "order") StartCoroutine(f_bench_up());
+							if (screen.GetComponent<cs_screen>().order_id == "0" && sub_behavior == "order") StartCoroutine(f_bench_up());
 						}
 					}
 				}
@@ -1858,28 +1854,28 @@ public class cs_npc : MonoBehaviour {
 		}
 
 		//ROTATION AROUND H-PLAYER
-		int intconst = 50;
+		int turn_angle = 50;
 		if (sit_state == 0 && cs_main.gui_state == "npcgirl" && cs_main.interact_spot == obj_h_dummy && obj_player != null)
 		{
 			Vector3 vecToTarget = (obj_player.transform.position - transform.position);
 			Quaternion myRot = Quaternion.LookRotation(vecToTarget, Vector3.up);
-			float oneup = myRot.eulerAngles.y - transform.eulerAngles.y;
+			float player_yaw = myRot.eulerAngles.y - transform.eulerAngles.y;
 
-			if (oneup > 180.0f)
+			if (player_yaw > 180.0f)
 			{
-				oneup -= 360.0f;
+				player_yaw -= 360.0f;
 			}
-			else if (oneup < -180.0f)
+			else if (player_yaw < -180.0f)
 			{
-				oneup += 360.0f;
+				player_yaw += 360.0f;
 			}
 			// The player must be more than 50° off-axis while talking before torque turns the body
 			// toward them. Torque is divided by 1 + 2*bscale, so larger bodies turn more gently.
-			if (oneup >= intconst)
+			if (player_yaw >= turn_angle)
 			{
 				rb_comp.AddTorque(transform.up * 38f / (1 + bscale * 2));
 			}
-			else if (oneup <= -1 * intconst)
+			else if (player_yaw <= -1 * turn_angle)
 			{
 				rb_comp.AddTorque(transform.up * -38f / (1 + bscale * 2));
 			}

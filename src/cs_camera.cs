@@ -452,7 +452,7 @@ public class cs_camera : MonoBehaviour
             float y = 10f;
             float z = 3.3f;
             float offset = 0f;
-            player_pos = new Vector3((float)camera_target.transform.position.x, (float)camera_target.transform.position.y + check_height, (float)camera_target.transform.position.z);
+            player_pos = new Vector3(camera_target.transform.position.x, camera_target.transform.position.y + check_height, camera_target.transform.position.z);
             Quaternion rayRotation = Quaternion.Euler(y, camera_x_current + offset, 0);
             Vector3 endPos = rayRotation * new Vector3(0f, 0f, -z) + player_pos;
             ray_check = Physics.Linecast(player_pos, endPos, 2, QueryTriggerInteraction.Ignore);
@@ -560,7 +560,7 @@ public class cs_camera : MonoBehaviour
                 camera_dist_target = 3.3f;
                 camera_lock = id;
                 transform.position = cam3_pos.transform.position;
-                player_pos = new Vector3((float)camera_target.transform.position.x, (float)camera_target.transform.position.y + current_height, (float)camera_target.transform.position.z);
+                player_pos = new Vector3(camera_target.transform.position.x, camera_target.transform.position.y + current_height, camera_target.transform.position.z);
                 transform.LookAt(player_pos);
             }
         }
@@ -646,7 +646,7 @@ public class cs_camera : MonoBehaviour
             camera_angled = 6;
             camera_lock = 6;
             camera_rot = Quaternion.Euler(camera_y_current, camera_x_current, 0);
-            player_pos = new Vector3((float)camera_target.transform.position.x, (float)camera_target.transform.position.y + target_height, (float)camera_target.transform.position.z);
+            player_pos = new Vector3(camera_target.transform.position.x, camera_target.transform.position.y + target_height, camera_target.transform.position.z);
             transform.position = camera_rot * new Vector3(0, 0, -camera_dist_target) + player_pos;
         }
         else if (id == 7)
@@ -682,7 +682,7 @@ public class cs_camera : MonoBehaviour
             target_height = 0.2f;
             camera_lock = id;
             camera_rot = Quaternion.Euler(camera_y_target, camera_x_target, 0);
-            player_pos = new Vector3((float)camera_target.transform.position.x, (float)camera_target.transform.position.y + target_height, (float)camera_target.transform.position.z);
+            player_pos = new Vector3(camera_target.transform.position.x, camera_target.transform.position.y + target_height, camera_target.transform.position.z);
             transform.position = (camera_rot * new Vector3(0, 0, -camera_dist_target) + player_pos) + (camera_target.transform.right * 0.25f);
             transform.rotation = camera_rot;
             transform.parent = new_target.transform;
@@ -716,7 +716,7 @@ public class cs_camera : MonoBehaviour
 
             current_height = default_height;
             target_height = default_height;
-            player_pos = new Vector3((float)camera_target.transform.position.x, (float)camera_target.transform.position.y + target_height, (float)camera_target.transform.position.z);
+            player_pos = new Vector3(camera_target.transform.position.x, camera_target.transform.position.y + target_height, camera_target.transform.position.z);
             transform.position = camera_rot * new Vector3(0, 0, -camera_dist_current) + player_pos;
             transform.rotation = camera_rot;
             f_default_height();
@@ -823,7 +823,7 @@ public class cs_camera : MonoBehaviour
 
             if (camera_target != null)
             {
-                player_pos = new Vector3((float)camera_target.transform.position.x, (float)camera_target.transform.position.y + current_height, (float)camera_target.transform.position.z);
+                player_pos = new Vector3(camera_target.transform.position.x, camera_target.transform.position.y + current_height, camera_target.transform.position.z);
             }
 
             float mouse_scroll = CnControls.CnInputManager.GetAxis("Mouse ScrollWheel");

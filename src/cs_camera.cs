@@ -178,8 +178,8 @@ public class cs_camera : MonoBehaviour
 
         if (res_offset > 1)
         {
-            float tx = 1080f * (res_ratio / resolution_ratio);
-            gui_main.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, tx);
+            float ref_height = 1080f * (res_ratio / resolution_ratio);
+            gui_main.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, ref_height);
         }
 
         if (res_ratio >= 16f / 9f)
@@ -238,18 +238,18 @@ public class cs_camera : MonoBehaviour
         }
 
         float adj_dif = 0f;
-        GameObject npc_head = obj_player.GetComponent<cs_body>().obj_h_dummy;
+        GameObject player_head = obj_player.GetComponent<cs_body>().obj_h_dummy;
         if (new_spot.GetComponent<cs_npc>())
         {
             GameObject src_head = new_spot.GetComponent<cs_npc>().obj_h_dummy;
-            adj_dif = npc_head.transform.position.y - obj_player.transform.position.y - (src_head.transform.position.y - new_spot.transform.position.y);
+            adj_dif = player_head.transform.position.y - obj_player.transform.position.y - (src_head.transform.position.y - new_spot.transform.position.y);
         }
         if (cs_main.gui_state == "date" || cs_main.gui_state == "final")
         {
             if (obj_chara != null && cs_main.player.gfref != 8)
             {
                 GameObject src_head = obj_chara.GetComponent<cs_chara>().obj_h_dummy;
-                adj_dif = npc_head.transform.position.y - obj_player.transform.position.y - (src_head.transform.position.y - obj_chara.transform.position.y);
+                adj_dif = player_head.transform.position.y - obj_player.transform.position.y - (src_head.transform.position.y - obj_chara.transform.position.y);
             }
         }
         adj_dif = Mathf.Clamp(adj_dif, -0.2f, 0.2f);
@@ -309,10 +309,10 @@ public class cs_camera : MonoBehaviour
 
     public void f_player_hide()
     {
-        Renderer[] obj_list = obj_player.GetComponentsInChildren<Renderer>();
-        foreach (Renderer obj_sub in obj_list)
+        Renderer[] renderers = obj_player.GetComponentsInChildren<Renderer>();
+        foreach (Renderer rend in renderers)
         {
-            obj_sub.GetComponent<Renderer>().enabled = false;
+            rend.GetComponent<Renderer>().enabled = false;
         }
         if (obj_player.GetComponent<cs_clothes>().obj_hat != null)
         {
@@ -325,10 +325,10 @@ public class cs_camera : MonoBehaviour
     public void f_player_unhide()
     {
         obj_player.GetComponent<cs_clothes>().f_restore_hat();
-        Renderer[] obj_list = obj_player.GetComponentsInChildren<Renderer>();
-        foreach (Renderer obj_sub in obj_list)
+        Renderer[] renderers = obj_player.GetComponentsInChildren<Renderer>();
+        foreach (Renderer rend in renderers)
         {
-            obj_sub.GetComponent<Renderer>().enabled = true;
+            rend.GetComponent<Renderer>().enabled = true;
         }
         obj_player.GetComponent<Rigidbody>().isKinematic = false;
         obj_player.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
@@ -918,8 +918,8 @@ public class cs_camera : MonoBehaviour
                         new_camera_y = Mathf.Clamp(new_camera_y, min_angle, max_angle);
 
                         //update real values
-                        Quaternion temp_pos = Quaternion.Euler(new_camera_y, new_camera_x, 0);
-                        Vector3 temp_end = temp_pos * new Vector3(0, 0, -camera_dist_current) + player_pos;
+                        Quaternion temp_rot = Quaternion.Euler(new_camera_y, new_camera_x, 0);
+                        Vector3 temp_end = temp_rot * new Vector3(0, 0, -camera_dist_current) + player_pos;
                         ray_check = Physics.Linecast(player_pos, temp_end, mask_no_camblock, QueryTriggerInteraction.Ignore);
                         sphere_check = Physics.CheckSphere(temp_end, 0.2f, mask_no_player, QueryTriggerInteraction.Ignore);
 
@@ -944,7 +944,7 @@ public class cs_camera : MonoBehaviour
                             while (ray_dist > min_dist && (ray_check || sphere_check))
                             {
                                 ray_dist = Mathf.Clamp(ray_dist - 0.1f, min_dist, max_dist);
-                                endPos = temp_pos * new Vector3(0, 0, -ray_dist) + player_pos;
+                                endPos = temp_rot * new Vector3(0, 0, -ray_dist) + player_pos;
                                 ray_check = Physics.Linecast(player_pos, endPos, mask_no_camblock, QueryTriggerInteraction.Ignore);
                                 sphere_check = Physics.CheckSphere(endPos, 0.2f, mask_no_player, QueryTriggerInteraction.Ignore);
                             }
@@ -960,7 +960,7 @@ public class cs_camera : MonoBehaviour
                         {
                             ray_dist = camera_dist_target;
                             ray_dist = Mathf.Clamp(ray_dist + 0.25f, camera_dist_target, camera_dist_remember);
-                            endPos = temp_pos * new Vector3(0, 0, -ray_dist) + player_pos;
+                            endPos = temp_rot * new Vector3(0, 0, -ray_dist) + player_pos;
                             ray_check = Physics.Linecast(player_pos, endPos, mask_no_camblock, QueryTriggerInteraction.Ignore);
                             sphere_check = Physics.CheckSphere(endPos, 0.2f, mask_no_player, QueryTriggerInteraction.Ignore);
                             if (!ray_check && !sphere_check)
@@ -1006,16 +1006,16 @@ public class cs_camera : MonoBehaviour
             {
                 if (cs_main.gui_state != "phone_zoom" && cs_main.gui_state != "phone_selfie")
                 {
-                    int yes_obj_player = mask_no_player;
+                    int sphere_mask = mask_no_player;
                     if (camera_lock == 1)
                     {
-                        yes_obj_player = -9984;
+                        sphere_mask = -9984;
                     }
 
                     Quaternion rayRotation = Quaternion.Euler(camera_y_current, camera_x_current, 0);
                     Vector3 endPos = rayRotation * new Vector3(0, 0, -camera_dist_current) + player_pos;
                     ray_check = Physics.Linecast(player_pos, endPos, mask_no_camblock, QueryTriggerInteraction.Ignore);
-                    sphere_check = Physics.CheckSphere(endPos, 0.2f, yes_obj_player, QueryTriggerInteraction.Ignore);
+                    sphere_check = Physics.CheckSphere(endPos, 0.2f, sphere_mask, QueryTriggerInteraction.Ignore);
 
                     if (ray_check || sphere_check)
                     {
@@ -1030,7 +1030,7 @@ public class cs_camera : MonoBehaviour
                             GetComponent<Camera>().transform.position = camera_rot * new Vector3(0, 0, -camera_dist_current) + player_pos;
 
                             ray_check = Physics.Linecast(player_pos, GetComponent<Camera>().transform.position, mask_no_camblock, QueryTriggerInteraction.Ignore);
-                            sphere_check = Physics.CheckSphere(GetComponent<Camera>().transform.position, 0.2f, yes_obj_player, QueryTriggerInteraction.Ignore);
+                            sphere_check = Physics.CheckSphere(GetComponent<Camera>().transform.position, 0.2f, sphere_mask, QueryTriggerInteraction.Ignore);
 
                             if (offset_x > 0)
                             {
@@ -1051,7 +1051,7 @@ public class cs_camera : MonoBehaviour
                             camera_dist_target = camera_dist_current;
                             GetComponent<Camera>().transform.position = camera_rot * new Vector3(0, 0, -camera_dist_current) + player_pos;
                             ray_check = Physics.Linecast(player_pos, GetComponent<Camera>().transform.position, mask_no_camblock, QueryTriggerInteraction.Ignore);
-                            sphere_check = Physics.CheckSphere(GetComponent<Camera>().transform.position, 0.2f, yes_obj_player, QueryTriggerInteraction.Ignore);
+                            sphere_check = Physics.CheckSphere(GetComponent<Camera>().transform.position, 0.2f, sphere_mask, QueryTriggerInteraction.Ignore);
                         }
                     }
                     if (ray_check || sphere_check)
@@ -1063,20 +1063,20 @@ public class cs_camera : MonoBehaviour
                             camera_dist_target = camera_dist_current;
                             GetComponent<Camera>().transform.position = camera_rot * new Vector3(0, 0, -camera_dist_current) + player_pos;
                             ray_check = Physics.Linecast(player_pos, GetComponent<Camera>().transform.position, mask_no_camblock, QueryTriggerInteraction.Ignore);
-                            sphere_check = Physics.CheckSphere(GetComponent<Camera>().transform.position, 0.2f, yes_obj_player, QueryTriggerInteraction.Ignore);
+                            sphere_check = Physics.CheckSphere(GetComponent<Camera>().transform.position, 0.2f, sphere_mask, QueryTriggerInteraction.Ignore);
                         }
                     }
                     if (ray_check || sphere_check)
                     {
-                        int max_height = 30;
-                        Quaternion fallback_rot = Quaternion.Euler(max_height, camera_x_current, 0);
+                        int fallback_pitch = 30;
+                        Quaternion fallback_rot = Quaternion.Euler(fallback_pitch, camera_x_current, 0);
                         Vector3 endPos2 = fallback_rot * new Vector3(0, 0, -camera_dist_current) + player_pos;
                         ray_check = Physics.Linecast(player_pos, endPos2, mask_no_camblock, QueryTriggerInteraction.Ignore);
-                        sphere_check = Physics.CheckSphere(endPos2, 0.2f, yes_obj_player, QueryTriggerInteraction.Ignore);
+                        sphere_check = Physics.CheckSphere(endPos2, 0.2f, sphere_mask, QueryTriggerInteraction.Ignore);
                         if (!ray_check && !sphere_check)
                         {
-                            camera_y_current = max_height;
-                            camera_y_target = max_height;
+                            camera_y_current = fallback_pitch;
+                            camera_y_target = fallback_pitch;
                             camera_rot = fallback_rot;
                             GetComponent<Camera>().transform.position = endPos2;
                         }
@@ -1102,12 +1102,12 @@ public class cs_camera : MonoBehaviour
                     {
                         cam_inv_target = new GameObject("cam_inv_target");
                     }
-                    Vector3 tempho = Camera.main.ScreenToViewportPoint(Input.mousePosition);
-                    tempho.x = Mathf.Clamp(tempho.x, 0, 1) - 0.5f;
-                    tempho.y = Mathf.Clamp(tempho.y, 0, 1) - 0.5f;
-                    cam_inv_target.transform.position = transform.position + transform.right * tempho.x + transform.up * (tempho.y - 0.1f);
-                    mouse_pos_x = tempho.x;
-                    mouse_pos_y = tempho.y;
+                    Vector3 mouse_view = Camera.main.ScreenToViewportPoint(Input.mousePosition);
+                    mouse_view.x = Mathf.Clamp(mouse_view.x, 0, 1) - 0.5f;
+                    mouse_view.y = Mathf.Clamp(mouse_view.y, 0, 1) - 0.5f;
+                    cam_inv_target.transform.position = transform.position + transform.right * mouse_view.x + transform.up * (mouse_view.y - 0.1f);
+                    mouse_pos_x = mouse_view.x;
+                    mouse_pos_y = mouse_view.y;
                 }
                 else if (cam_inv_target != null)
                 {

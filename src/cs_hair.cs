@@ -264,11 +264,11 @@ public class cs_hair : MonoBehaviour
         // NavMeshAgent takes precedence over Rigidbody for forward speed.
         if (this.navmesh_comp != null)
        {
-           float vec_val = Vector3.Project(navmesh_comp.desiredVelocity, this.transform.forward).magnitude;
+           float desired_speed = Vector3.Project(navmesh_comp.desiredVelocity, this.transform.forward).magnitude;
            this.body_vel = transform.InverseTransformDirection(this.navmesh_comp.velocity).z;
            // When the agent wants no forward motion, leftover velocity is ignored so the hair
            // settles at once.
-           if (vec_val == 0) this.body_vel = 0f;
+           if (desired_speed == 0) this.body_vel = 0f;
        }
        else if (this.rb_comp != null)
        {
@@ -414,22 +414,22 @@ public class cs_hair : MonoBehaviour
        }
 
        // front_fix styles turn the side tails the opposite way when rotating.
-       int ac_ter = 1;
-       if (this.front_fix) ac_ter = -1;
+       int turn_sign = 1;
+       if (this.front_fix) turn_sign = -1;
        if (this.tail_bone_left1 != null && back_enable)
        {
-           this.back_bone3.localRotation = Quaternion.Euler(bone_y + this.angle_diff / 1.2f + tmp_velf * 1.5f, this.h_rot_y / 2, -1 * bone_y + h_rot_z_dly / 5 + tmp_velr_dly * -1 * ac_ter);
-           this.tail_bone_left1.localRotation = Quaternion.Euler(tmp_velf * 1.5f, 0, h_rot_z_dly / 5 + tmp_velr_dly * -2 * ac_ter);
-           this.tail_bone_left2.localRotation = Quaternion.Euler(-1 * bone_y + tmp_velf * 1.5f, 0, bone_y + h_rot_z_dly / 5 + tmp_velr_dly * -3 * ac_ter);
-           this.tail_bone_left3.localRotation = Quaternion.Euler(this.angle_diff / 4 + tmp_velf * 1.5f, 0, h_rot_z_dly / 5 + tmp_velr_dly * -4 * ac_ter);
+           this.back_bone3.localRotation = Quaternion.Euler(bone_y + this.angle_diff / 1.2f + tmp_velf * 1.5f, this.h_rot_y / 2, -1 * bone_y + h_rot_z_dly / 5 + tmp_velr_dly * -1 * turn_sign);
+           this.tail_bone_left1.localRotation = Quaternion.Euler(tmp_velf * 1.5f, 0, h_rot_z_dly / 5 + tmp_velr_dly * -2 * turn_sign);
+           this.tail_bone_left2.localRotation = Quaternion.Euler(-1 * bone_y + tmp_velf * 1.5f, 0, bone_y + h_rot_z_dly / 5 + tmp_velr_dly * -3 * turn_sign);
+           this.tail_bone_left3.localRotation = Quaternion.Euler(this.angle_diff / 4 + tmp_velf * 1.5f, 0, h_rot_z_dly / 5 + tmp_velr_dly * -4 * turn_sign);
 
        }
        if (this.tail_bone_right1 != null && back_enable)
        {
-           this.back_bone1.localRotation = Quaternion.Euler(bone_y2 + this.angle_diff / 1.2f + tmp_velf * 1.5f, this.h_rot_y / 2, bone_y2 + h_rot_z_dly / 5 + tmp_velr_dly * -1f * ac_ter);
-           this.tail_bone_right1.localRotation = Quaternion.Euler(tmp_velf * 1.5f, 0, h_rot_z_dly / 5 + tmp_velr_dly * -2 * ac_ter);
-           this.tail_bone_right2.localRotation = Quaternion.Euler(-1 * bone_y2 + tmp_velf * 1.5f, 0, -1 * bone_y2 + h_rot_z_dly / 5 + tmp_velr_dly * -3 * ac_ter);
-           this.tail_bone_right3.localRotation = Quaternion.Euler(this.angle_diff / 4 + tmp_velf * 1.5f, 0, h_rot_z_dly / 5 + tmp_velr_dly * -4 * ac_ter);
+           this.back_bone1.localRotation = Quaternion.Euler(bone_y2 + this.angle_diff / 1.2f + tmp_velf * 1.5f, this.h_rot_y / 2, bone_y2 + h_rot_z_dly / 5 + tmp_velr_dly * -1f * turn_sign);
+           this.tail_bone_right1.localRotation = Quaternion.Euler(tmp_velf * 1.5f, 0, h_rot_z_dly / 5 + tmp_velr_dly * -2 * turn_sign);
+           this.tail_bone_right2.localRotation = Quaternion.Euler(-1 * bone_y2 + tmp_velf * 1.5f, 0, -1 * bone_y2 + h_rot_z_dly / 5 + tmp_velr_dly * -3 * turn_sign);
+           this.tail_bone_right3.localRotation = Quaternion.Euler(this.angle_diff / 4 + tmp_velf * 1.5f, 0, h_rot_z_dly / 5 + tmp_velr_dly * -4 * turn_sign);
 
        }
 

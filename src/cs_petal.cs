@@ -61,18 +61,18 @@ public class cs_petal : MonoBehaviour
         {
             // The player and NPCs alike need a Rigidbody here; for NPCs the agent velocity
             // replaces it.
-            Vector3 pos_a = coll.gameObject.GetComponent<Rigidbody>().velocity;
+            Vector3 coll_velocity = coll.gameObject.GetComponent<Rigidbody>().velocity;
             if (coll_navmesh)
             {
-                pos_a = coll_navmesh.velocity;
+                coll_velocity = coll_navmesh.velocity;
             }
-            if (pos_a.magnitude > 0.1f)
+            if (coll_velocity.magnitude > 0.1f)
             {
                 step = 1;
                 // Layer 2 is Unity's Ignore Raycast layer, used while the petal is flying.
                 this.gameObject.layer = 2;
-                this.GetComponent<Rigidbody>().AddForce(Vector3.up * Random.Range(1f,2f) * pos_a.magnitude);
-                this.GetComponent<Rigidbody>().AddForce(pos_a * Random.Range(0.5f,2f));
+                this.GetComponent<Rigidbody>().AddForce(Vector3.up * Random.Range(1f,2f) * coll_velocity.magnitude);
+                this.GetComponent<Rigidbody>().AddForce(coll_velocity * Random.Range(0.5f,2f));
                 this.GetComponent<Rigidbody>().AddTorque(this.transform.up * Random.Range(-3f,3f));
                 this.GetComponent<Rigidbody>().AddTorque(this.transform.right * Random.Range(-3f,3f));
                 StartCoroutine(f_stop());

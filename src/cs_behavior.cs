@@ -659,8 +659,7 @@ public class cs_behavior : MonoBehaviour
 						GetComponent<cs_chara>().target_bench = nearest_swimup.gameObject;
 						// The exit's trigger_spot becomes the steering target. target_bench
 						// records which exit was chosen.
-						Vector3 exit_spot = nearest_swimup.Find("trigger_spot").position;
-						swim_target = exit_spot;
+						swim_target = nearest_swimup.Find("trigger_spot").position;
 						cs_chara.behavior = "swimup";
 					}
 				}

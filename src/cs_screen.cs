@@ -29,8 +29,7 @@ public class cs_screen : MonoBehaviour
             }
             if (cs_main.vr == 5 && customer_ref.GetComponent<cs_npc>())
             {
-                GameObject spot_tmp = customer_ref.GetComponent<cs_npc>().obj_h_dummy;
-                cs_main.npc_spot = spot_tmp;
+                cs_main.npc_spot = customer_ref.GetComponent<cs_npc>().obj_h_dummy;
                 cs_message.f_gui_message("npcleave");
                 cs_main.npc_spot = null;
                 cs_cafe.cafe_score -= 200;
@@ -131,9 +130,8 @@ public class cs_screen : MonoBehaviour
         Transform obj_spawn_top = transform.parent.Find("obj_spawn_top");
         if (obj_spawn_top != null)
         {
-            int tmp_id = obj_spawn_top.GetComponent<cs_spawn_top>().array_id;
             // Frees this seat's slot in the café array before a new top spawn is made.
-            cs_cafe.cafe_array[tmp_id] = "0";
+            cs_cafe.cafe_array[obj_spawn_top.GetComponent<cs_spawn_top>().array_id] = "0";
             obj_spawn_top.GetComponent<cs_spawn_top>().f_spawn_top();
         }
         

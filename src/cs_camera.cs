@@ -441,10 +441,10 @@ public class cs_camera : MonoBehaviour
 
         if (id == 1 || id == 11) //invespect
         {
-            bool info_type = false;
+            bool other_target = false;
             if (new_target != obj_player && new_target != obj_chara)
             {
-                info_type = true;
+                other_target = true;
                 new_target = obj_player;
             }
             camera_target = new_target;
@@ -489,7 +489,7 @@ public class cs_camera : MonoBehaviour
                 {
                     gui_main.GetComponent<cs_main>().f_inv_success("inv_chara");
                 }
-                else if (id == 11 && info_type == true)
+                else if (id == 11 && other_target == true)
                 {
                     gui_main.GetComponent<cs_main>().f_stats_success("stats_pillow");
                     gui_main.GetComponent<cs_main>().f_pillow_stats();

@@ -77,18 +77,18 @@ public class cs_loader : MonoBehaviour
 	// This function returns the individual scores of each class.
 	string f_get_grades()
 	{
-		string text_value = string.Empty;
+		string lang_path = string.Empty;
 		string index_db = "index/item[uid='weekday']";
 
 		// Check if the language is not English.
 		if(cs_main.sett.lang != "en")
 		{
 			// Add a slash in front of the language text.
-			text_value = "/" + cs_main.sett.lang;
+			lang_path = "/" + cs_main.sett.lang;
 		}
 
 		// Find data in the selected language.
-		XmlNodeList node_list = cs_main.xml_system.SelectNodes(index_db + text_value + "/text");
+		XmlNodeList node_list = cs_main.xml_system.SelectNodes(index_db + lang_path + "/text");
 
 		// If the number of class names is less than seven,
 		if(node_list.Count < 7 && cs_main.sett.lang != "en")
@@ -97,27 +97,27 @@ public class cs_loader : MonoBehaviour
 			node_list = cs_main.xml_system.SelectNodes(index_db + "/text");
 		}
 
-		int num = 0;
-		string byline = string.Empty;
+		int grades_sum = 0;
+		string grades_text = string.Empty;
 
 		// Only the first six grade slots are listed and summed, although the grade arrays are
 		// created with seven slots.
 		for(int i = 0;i < 6;i++)		// for [1] ~ [6]
 		{
 			// Format the text that shows mathematics, Chinese, English, Science, Tech, and Moral.
-			byline += node_list[i].InnerText + " : " + cs_main.player.grades[i];
-			byline += "\n";
+			grades_text += node_list[i].InnerText + " : " + cs_main.player.grades[i];
+			grades_text += "\n";
 
 			// Counter that is used to check total score of all classes.
-			num += cs_main.player.grades[i];
+			grades_sum += cs_main.player.grades[i];
 		}
 
-		byline += "--------------------\n";
+		grades_text += "--------------------\n";
 		// The total is shown against 50, the same threshold f_wait_night uses for expulsion.
-		byline += cs_message.f_gui_string("score").ToUpper()+ " : " + num + "/50点";
+		grades_text += cs_message.f_gui_string("score").ToUpper()+ " : " + grades_sum + "/50点";
 
 		// Return the end text.
-		return byline;
+		return grades_text;
 	}
 
 	// This function shows game over and fades a camera.

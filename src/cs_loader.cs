@@ -532,9 +532,9 @@ public class cs_loader : MonoBehaviour
 	}
 
 	// This function corrupts edible items in the array.
-	string[] f_food_corrupt(string[] tmp_array, int array_id) // called by "void f_day_update()".
+	string[] f_food_corrupt(string[] items, int array_id) // called by "void f_day_update()".
 	{
-		int array_max = tmp_array.Length;
+		int array_max = items.Length;
 
 		// array_id is a rack index, or -1 for the inventory and equip slots, which have no rack
 		// entry in storage.house.
@@ -561,15 +561,15 @@ public class cs_loader : MonoBehaviour
 		// Check array of item cookie.
 		for(int i = 0;i < array_max;i++)
 		{
-			string tmp_item = tmp_array[i].ToString();
+			string item = items[i].ToString();
 			string food_id = "0";
 
 			// Empty slots hold "0". Any other value needs at least three characters here and at
 			// least five for the rewrite below.
-			if(tmp_array[i] != "0")
+			if(items[i] != "0")
 			{
 				// Extract the first three letters (item id).
-				food_id = tmp_item.Substring(0,3);
+				food_id = item.Substring(0,3);
 			}
 
 			// Check for seal packs.
@@ -586,10 +586,10 @@ public class cs_loader : MonoBehaviour
 
 				// Items are stored as a five-character id, then "/life/rate", for example
 				// "32200/70/5". The "0" prefix makes an empty field parse as 0.
-				if(tmp_item.Length > 5)
+				if(item.Length > 5)
 				{
 					// Extract life value and corrupt amount from cookie.
-					string[] food_value = tmp_item.Split("/"[0]);
+					string[] food_value = item.Split("/"[0]);
 
 					if(food_value.Length > 1)
 					{
@@ -612,12 +612,12 @@ public class cs_loader : MonoBehaviour
 				pack_life = Mathf.Clamp(pack_life,10,100);
 
 				// Apply the corruption amount to the array.
-				tmp_array[i] = tmp_item.Substring(0 , 5) + "/" + pack_life + "/" + corrupt_value;
+				items[i] = item.Substring(0 , 5) + "/" + pack_life + "/" + corrupt_value;
 			}
 		}
 
 		// Return the result.
-		return tmp_array;
+		return items;
 	}
 
 	// This function updates environment information every morning. (ex. Item corruption)

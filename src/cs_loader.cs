@@ -1000,36 +1000,36 @@ public class cs_loader : MonoBehaviour
 		// Show final scene.
 		if(cs_main.player.daycount == 8 && cs_main.player.mode == 2)
 		{
-			int gfrand = 0;
-			float tmp_score = 0;
+			int top_girl = 0;
+			float top_score = 0;
 
 			// If at SUNDAY 8PM, initialize girl index.
 			for(int i = 0;i < cs_main.girls.Length;i++)
 			{
 				// The comparison is strictly greater, so on a tie the lower index wins. If every
-				// score is 0 or less, gfrand stays 0.
-				if(cs_main.girls[i].score > tmp_score)
+				// score is 0 or less, top_girl stays 0.
+				if(cs_main.girls[i].score > top_score)
 				{
-					tmp_score = cs_main.girls[i].score;
-					gfrand = i;
+					top_score = cs_main.girls[i].score;
+					top_girl = i;
 				}
 			}
 
 			// Check the highest value of girls[i].score and store that in player.gfref cookie. 150 is that minumun value.
-			switch(gfrand)
+			switch(top_girl)
 			{
 				case 0:							// If the highest is index 0...
 					cs_main.player.gfref = 0;	// ...store 0 in the gfref.
 					break;
-				case 9:							// If tmp_score is the miscellaneous character...
+				case 9:							// If top_girl is the miscellaneous character...
 					cs_main.player.gfref = 0;	// ...store 0 in the gfref.
 					break;
 				default:
 					// A partner is chosen only with a score of 150 or more, and only for indexes
 					// other than 0 and 9. Otherwise the shrine ending is used.
-					if(tmp_score >= 150)						// If score is more than 150...
+					if(top_score >= 150)						// If score is more than 150...
 					{
-						cs_main.player.gfref = gfrand;			// ...store the relevant index.
+						cs_main.player.gfref = top_girl;			// ...store the relevant index.
 					}
 					else										// If score is less than 150...
 					{

@@ -282,23 +282,23 @@ public void f_save_preview (string preview_filename)
 	{
 	int tw = 640;
 	int th = 320;
-	RenderTexture tempp;
+	RenderTexture capture_tex;
 	if (SystemInfo.SupportsRenderTextureFormat (RenderTextureFormat.Default))
-		{tempp = new RenderTexture (tw,th,24, RenderTextureFormat.Default);}	
+		{capture_tex = new RenderTexture (tw,th,24, RenderTextureFormat.Default);}	
 	else
-		{tempp = new RenderTexture (tw,th,24, RenderTextureFormat.ARGBHalf);}	
-	tempp.antiAliasing = 4;
-	camera_phone.GetComponent<Camera>().targetTexture = tempp;
+		{capture_tex = new RenderTexture (tw,th,24, RenderTextureFormat.ARGBHalf);}	
+	capture_tex.antiAliasing = 4;
+	camera_phone.GetComponent<Camera>().targetTexture = capture_tex;
 	
 	Destroy (save_photo);
 	save_photo = new Texture2D (tw,th, TextureFormat.RGB24, false);
 	camera_phone.GetComponent<Camera>().Render();
-	RenderTexture.active = tempp;
+	RenderTexture.active = capture_tex;
 	save_photo.ReadPixels(new Rect(0, 0, tw, th), 0, 0);
 	camera_phone.GetComponent<Camera>().targetTexture = null;
 	RenderTexture.active = null;
-	tempp.Release();
-	Destroy (tempp);
+	capture_tex.Release();
+	Destroy (capture_tex);
 	
 	//SAVE TO FILE
 	byte[] bytes = save_photo.EncodeToPNG();
@@ -336,29 +336,29 @@ public void f_take_photo ()
 			//CAMERA RENDER
 			int tw = 1280;
 			int th = 720;
-			RenderTexture tempp;
+			RenderTexture capture_tex;
 			if (SystemInfo.SupportsRenderTextureFormat (RenderTextureFormat.Default))
-				{tempp = new RenderTexture (tw,th,24, RenderTextureFormat.Default);}	
+				{capture_tex = new RenderTexture (tw,th,24, RenderTextureFormat.Default);}	
 			else
-				{tempp = new RenderTexture (tw,th,24, RenderTextureFormat.ARGBHalf);}	
-			tempp.antiAliasing = 4;
-			camera_phone.GetComponent<Camera>().targetTexture = tempp;
+				{capture_tex = new RenderTexture (tw,th,24, RenderTextureFormat.ARGBHalf);}	
+			capture_tex.antiAliasing = 4;
+			camera_phone.GetComponent<Camera>().targetTexture = capture_tex;
 			
 			// Each photo is read into a new texture, and the one save_photo held before is destroyed
 			// first.
 			Destroy (save_photo);
 			save_photo = new Texture2D (tw,th, TextureFormat.RGB24, false);
-			// Render must run while tempp is the camera target and before ReadPixels, which reads
+			// Render must run while capture_tex is the camera target and before ReadPixels, which reads
 			// from whichever RenderTexture is active at that moment.
 			camera_phone.GetComponent<Camera>().Render();
-			RenderTexture.active = tempp;
+			RenderTexture.active = capture_tex;
 			save_photo.ReadPixels(new Rect(0, 0, tw, th), 0, 0);
-			// The target and active texture are cleared before tempp is released and destroyed, so
+			// The target and active texture are cleared before capture_tex is released and destroyed, so
 			// neither still points at a freed texture.
 			camera_phone.GetComponent<Camera>().targetTexture = null;
 			RenderTexture.active = null;
-			tempp.Release();
-			Destroy (tempp);
+			capture_tex.Release();
+			Destroy (capture_tex);
 			
 			//FINAL RENDER
 			camera_phone.GetComponent<Camera>().targetTexture = render_tex;

@@ -65,16 +65,16 @@ public class cs_crayon : MonoBehaviour
 	{
 		int tw = (int)canvas_size.x;
 		int th = (int)canvas_size.y;
-		RenderTexture tempp = new RenderTexture(tw, th, 24, RenderTextureFormat.Default);
-		camera_crayon.targetTexture = tempp;
+		RenderTexture capture_tex = new RenderTexture(tw, th, 24, RenderTextureFormat.Default);
+		camera_crayon.targetTexture = capture_tex;
 		Texture2D draw_tex = new Texture2D(tw, th, TextureFormat.RGB24, false);
 		camera_crayon.Render();
-		RenderTexture.active = tempp;
+		RenderTexture.active = capture_tex;
 		draw_tex.ReadPixels(new Rect(0, 0, tw, th), 0, 0);
 		camera_crayon.targetTexture = null;
 		RenderTexture.active = null;
-		tempp.Release();
-		Destroy(tempp);
+		capture_tex.Release();
+		Destroy(capture_tex);
 		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "sc3d_draw.png"), draw_tex.EncodeToPNG());
 		Destroy(draw_tex);
 

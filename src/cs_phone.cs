@@ -203,8 +203,7 @@ public void f_selfie ()
 		{
 		// A selfie is refused when f_player_space_forward reports true, and the view stays in
 		// photo mode.
-		bool tbool = cs_main.gui_ref.GetComponent<cs_main>().f_player_space_forward();
-		if (tbool == true)
+		if (cs_main.gui_ref.GetComponent<cs_main>().f_player_space_forward() == true)
 			{
 			cs_message.f_gui_message ("poslock");
 			return;
@@ -413,9 +412,7 @@ void Update ()
 	// Eases the phone rotation toward 0 or 90 degrees; the speed follows frame time, not frame
 	// count.
 	rot_current = Mathf.Lerp(rot_current, rot_target, Time.deltaTime * 5f);
-	RectTransform rtrans = GetComponent<RectTransform>();
-	Quaternion targetRotation = Quaternion.Euler(0, 0, rot_current);
-	rtrans.localRotation = targetRotation;
+	GetComponent<RectTransform>().localRotation = Quaternion.Euler(0, 0, rot_current);
 	
 	if (cs_main.gui_state == "phone_zoom" || cs_main.gui_state == "phone_selfie")
 		{

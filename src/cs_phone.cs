@@ -135,9 +135,9 @@ public void f_quit_btn ()
 
 public void f_change_zoom ()
 	{
-	float tempf = Camera.main.GetComponent<Camera>().fieldOfView;
+	float fov = Camera.main.GetComponent<Camera>().fieldOfView;
 	// Toggles between the two fields of view: anything under 20 goes back to 30, otherwise to 10.
-	if (tempf < 20f) 
+	if (fov < 20f) 
 		{Camera.main.GetComponent<Camera>().fieldOfView = 30f;}
 	else
 		{Camera.main.GetComponent<Camera>().fieldOfView = 10f;}
@@ -431,13 +431,13 @@ void Update ()
 				{phone_overlay.SetActive (false);}
 			}
 		//zoom ui
-		float tempf = Camera.main.GetComponent<Camera>().fieldOfView;
+		float zoom = Camera.main.GetComponent<Camera>().fieldOfView;
 		// Maps field of view to the zoom label: 30 gives (20-(15-5))/10 = 1, 10 gives
 		// (20-(5-5))/10 = 2, so the two zoom states read "X 1" and "X 2".
-		tempf = tempf/2f - 5f;
-		tempf = (20 - tempf)/10;
-		tempf = Mathf.Round(tempf * 10f) / 10f;
-		pbtn_zoom.GetComponent<Text>().text = "zoom\nX "+tempf.ToString(); 
+		zoom = zoom/2f - 5f;
+		zoom = (20 - zoom)/10;
+		zoom = Mathf.Round(zoom * 10f) / 10f;
+		pbtn_zoom.GetComponent<Text>().text = "zoom\nX "+zoom.ToString(); 
 		}
 	}
 	

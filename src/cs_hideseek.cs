@@ -108,8 +108,8 @@ public class cs_hideseek : MonoBehaviour {
 		obj_chara = GameObject.Find ("obj_chara");
 
 
-		float rndfloat = 0;
-		int rndint = 2;
+		float spot_roll = 0;
+		int spot_limit = 2;
 		Transform target_ts;
 
 		Transform trigger_cspot1 = cs_main.date_spot.transform.Find ("trigger_cspot1");
@@ -118,30 +118,30 @@ public class cs_hideseek : MonoBehaviour {
 		Transform trigger_cspot4 = cs_main.date_spot.transform.Find ("trigger_cspot4");
 		Transform trigger_cspot5 = cs_main.date_spot.transform.Find ("trigger_cspot5");
 
-		// rndint starts at 2 so that with only spot1 the range is 1..1 and spot1 is always chosen.
+		// spot_limit starts at 2 so that with only spot1 the range is 1..1 and spot1 is always chosen.
 		if (trigger_cspot2 != null) {
-			rndint++;
+			spot_limit++;
 		}
 		if (trigger_cspot3 != null) {
-			rndint++;
+			spot_limit++;
 		}
 		if (trigger_cspot4 != null) {
-			rndint++;
+			spot_limit++;
 		}
 		if (trigger_cspot5 != null) {
-			rndint++;
+			spot_limit++;
 		}
 
-		// Unity's integer Random.Range excludes the upper bound, so this yields 1..rndint-1; with
-		// spots 2 to 5 all present rndint is 6 and picks range over 1..5.
-		rndfloat = Random.Range (1, rndint);
-		if (rndfloat == 5) {
+		// Unity's integer Random.Range excludes the upper bound, so this yields 1..spot_limit-1; with
+		// spots 2 to 5 all present spot_limit is 6 and picks range over 1..5.
+		spot_roll = Random.Range (1, spot_limit);
+		if (spot_roll == 5) {
 			target_ts = trigger_cspot5;
-		} else if (rndfloat == 4) {
+		} else if (spot_roll == 4) {
 			target_ts = trigger_cspot4;
-		} else if (rndfloat == 3) {
+		} else if (spot_roll == 3) {
 			target_ts = trigger_cspot3;
-		} else if (rndfloat == 2) {
+		} else if (spot_roll == 2) {
 			target_ts = trigger_cspot2;
 		} else {
 			target_ts = trigger_cspot1;

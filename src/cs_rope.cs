@@ -38,15 +38,15 @@ public class cs_rope : MonoBehaviour
     {
         if (rope_swing > 0)
         {
-            float tmp = Mathf.Abs(rope_angle - rope_angle_target);
+            float dist_left = Mathf.Abs(rope_angle - rope_angle_target);
             // The least curve factor, so the step never drops to nothing and each swing reaches
             // its target.
-            float curve_tmp = 0.1f;
+            float curve_factor = 0.1f;
             if (swing_full != 0.0f)
             {
                 // Example: start at 0, target -8, swing_full 8, so the first step evaluates the
                 // curve at 8/8 = 1.
-                curve_tmp = Mathf.Max(curve_tmp, Mathf.Abs(curve.Evaluate(tmp / swing_full)));
+                curve_factor = Mathf.Max(curve_factor, Mathf.Abs(curve.Evaluate(dist_left / swing_full)));
             }
             if (rope_angle_target == 0)
             {
@@ -71,11 +71,11 @@ public class cs_rope : MonoBehaviour
             {
                 // Step size scales with the swings left, so early swings move faster than late
                 // ones.
-                rope_angle -= 1 * rope_speed * rope_swing * curve_tmp;
+                rope_angle -= 1 * rope_speed * rope_swing * curve_factor;
             }
             else if (rope_angle_target > 0 && rope_angle < rope_angle_target)
             {
-                rope_angle += 1 * rope_speed * rope_swing * curve_tmp;
+                rope_angle += 1 * rope_speed * rope_swing * curve_factor;
             }
             else
             {

@@ -58,10 +58,10 @@ public class cs_sq_simple : MonoBehaviour
             GetComponentInChildren<Renderer>().material.SetTexture("_MainTex2", sq_cute);
             blink_count = 0;
             blink_state = 0;
-            GameObject alert_tmp = Instantiate(pf_ico_alert,
+            GameObject ico_alert = Instantiate(pf_ico_alert,
                 new Vector3(transform.position.x + Random.Range(-0.1f, 0.1f), transform.position.y + 0.1f, transform.position.z + Random.Range(-0.1f, 0.1f)),
                 transform.rotation);
-            alert_tmp.GetComponent<cs_ico_alert>().kind = "heart";
+            ico_alert.GetComponent<cs_ico_alert>().kind = "heart";
             if (transform.root.gameObject.name == "obj_chara")
             {
                 if (cs_chara.mood == "angry" || cs_chara.mood == "hungry")
@@ -185,9 +185,8 @@ public class cs_sq_simple : MonoBehaviour
                 {
                     target_y = start_y;
                 }
-                float tmp_y = transform.localPosition.y;
-                float tmp_y2 = Mathf.Lerp(tmp_y, target_y, Time.deltaTime * 16.0f);
-                transform.localPosition = new Vector3(transform.localPosition.x, tmp_y2, transform.localPosition.z);
+                float new_y = Mathf.Lerp(transform.localPosition.y, target_y, Time.deltaTime * 16.0f);
+                transform.localPosition = new Vector3(transform.localPosition.x, new_y, transform.localPosition.z);
 
                 // Snaps back to the exact start height at the end so easing leaves no drift.
                 if (jump_cooldown <= 1)

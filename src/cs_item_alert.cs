@@ -36,24 +36,24 @@ public class cs_item_alert : MonoBehaviour {
 	void FixedUpdate () {
         if (counter<counter_target) {
 
-            Color tmp_col = gameObject.GetComponent<UnityEngine.UI.Image>().color;
-            Color tmp_col2 = add_img.GetComponent<UnityEngine.UI.Image>().color;
-            Color tmp_col3 = add_text.GetComponent<UnityEngine.UI.Text>().color;
+            Color panel_col = gameObject.GetComponent<UnityEngine.UI.Image>().color;
+            Color img_col = add_img.GetComponent<UnityEngine.UI.Image>().color;
+            Color text_col = add_text.GetComponent<UnityEngine.UI.Text>().color;
 
             // Ticks 0-9 raise alpha by 0.1 each, reaching 1.0; for a target of 100, ticks 90-99
             // lower it by 0.1 each.
             if (counter<10) {
-                tmp_col.a+=0.1f;
-                tmp_col2.a+=0.1f;
-                tmp_col3.a+=0.1f;
+                panel_col.a+=0.1f;
+                img_col.a+=0.1f;
+                text_col.a+=0.1f;
             } else if (counter>=counter_target-10) {
-                tmp_col.a-=0.1f;
-                tmp_col2.a-=0.1f;
-                tmp_col3.a-=0.1f;
+                panel_col.a-=0.1f;
+                img_col.a-=0.1f;
+                text_col.a-=0.1f;
             }
-            gameObject.GetComponent<UnityEngine.UI.Image>().color = tmp_col;
-            add_img.GetComponent<UnityEngine.UI.Image>().color = tmp_col2;
-            add_text.GetComponent<UnityEngine.UI.Text>().color = tmp_col3;
+            gameObject.GetComponent<UnityEngine.UI.Image>().color = panel_col;
+            add_img.GetComponent<UnityEngine.UI.Image>().color = img_col;
+            add_text.GetComponent<UnityEngine.UI.Text>().color = text_col;
 
 
 

@@ -77,18 +77,18 @@ public class cs_loader : MonoBehaviour
 	// This function returns the individual scores of each class.
 	string f_get_grades()
 	{
-		string text_value = string.Empty;
+		string lang_path = string.Empty;
 		string index_db = "index/item[uid='weekday']";
 
 		// Check if the language is not English.
 		if(cs_main.sett.lang != "en")
 		{
 			// Add a slash in front of the language text.
-			text_value = "/" + cs_main.sett.lang;
+			lang_path = "/" + cs_main.sett.lang;
 		}
 
 		// Find data in the selected language.
-		XmlNodeList node_list = cs_main.xml_system.SelectNodes(index_db + text_value + "/text");
+		XmlNodeList node_list = cs_main.xml_system.SelectNodes(index_db + lang_path + "/text");
 
 		// If the number of class names is less than seven,
 		if(node_list.Count < 7 && cs_main.sett.lang != "en")
@@ -97,27 +97,27 @@ public class cs_loader : MonoBehaviour
 			node_list = cs_main.xml_system.SelectNodes(index_db + "/text");
 		}
 
-		int num = 0;
-		string byline = string.Empty;
+		int grades_sum = 0;
+		string grades_text = string.Empty;
 
 		// Only the first six grade slots are listed and summed, although the grade arrays are
 		// created with seven slots.
 		for(int i = 0;i < 6;i++)		// for [1] ~ [6]
 		{
 			// Format the text that shows mathematics, Chinese, English, Science, Tech, and Moral.
-			byline += node_list[i].InnerText + " : " + cs_main.player.grades[i];
-			byline += "\n";
+			grades_text += node_list[i].InnerText + " : " + cs_main.player.grades[i];
+			grades_text += "\n";
 
 			// Counter that is used to check total score of all classes.
-			num += cs_main.player.grades[i];
+			grades_sum += cs_main.player.grades[i];
 		}
 
-		byline += "--------------------\n";
+		grades_text += "--------------------\n";
 		// The total is shown against 50, the same threshold f_wait_night uses for expulsion.
-		byline += cs_message.f_gui_string("score").ToUpper()+ " : " + num + "/50点";
+		grades_text += cs_message.f_gui_string("score").ToUpper()+ " : " + grades_sum + "/50点";
 
 		// Return the end text.
-		return byline;
+		return grades_text;
 	}
 
 	// This function shows game over and fades a camera.
@@ -532,9 +532,9 @@ public class cs_loader : MonoBehaviour
 	}
 
 	// This function corrupts edible items in the array.
-	string[] f_food_corrupt(string[] tmp_array, int array_id) // called by "void f_day_update()".
+	string[] f_food_corrupt(string[] items, int array_id) // called by "void f_day_update()".
 	{
-		int array_max = tmp_array.Length;
+		int array_max = items.Length;
 
 		// array_id is a rack index, or -1 for the inventory and equip slots, which have no rack
 		// entry in storage.house.
@@ -561,15 +561,15 @@ public class cs_loader : MonoBehaviour
 		// Check array of item cookie.
 		for(int i = 0;i < array_max;i++)
 		{
-			string tmp_item = tmp_array[i].ToString();
+			string item = items[i].ToString();
 			string food_id = "0";
 
 			// Empty slots hold "0". Any other value needs at least three characters here and at
 			// least five for the rewrite below.
-			if(tmp_array[i] != "0")
+			if(items[i] != "0")
 			{
 				// Extract the first three letters (item id).
-				food_id = tmp_item.Substring(0,3);
+				food_id = item.Substring(0,3);
 			}
 
 			// Check for seal packs.
@@ -586,10 +586,10 @@ public class cs_loader : MonoBehaviour
 
 				// Items are stored as a five-character id, then "/life/rate", for example
 				// "32200/70/5". The "0" prefix makes an empty field parse as 0.
-				if(tmp_item.Length > 5)
+				if(item.Length > 5)
 				{
 					// Extract life value and corrupt amount from cookie.
-					string[] food_value = tmp_item.Split("/"[0]);
+					string[] food_value = item.Split("/"[0]);
 
 					if(food_value.Length > 1)
 					{
@@ -612,12 +612,12 @@ public class cs_loader : MonoBehaviour
 				pack_life = Mathf.Clamp(pack_life,10,100);
 
 				// Apply the corruption amount to the array.
-				tmp_array[i] = tmp_item.Substring(0 , 5) + "/" + pack_life + "/" + corrupt_value;
+				items[i] = item.Substring(0 , 5) + "/" + pack_life + "/" + corrupt_value;
 			}
 		}
 
 		// Return the result.
-		return tmp_array;
+		return items;
 	}
 
 	// This function updates environment information every morning. (ex. Item corruption)
@@ -1000,36 +1000,36 @@ public class cs_loader : MonoBehaviour
 		// Show final scene.
 		if(cs_main.player.daycount == 8 && cs_main.player.mode == 2)
 		{
-			int gfrand = 0;
-			float tmp_score = 0;
+			int top_girl = 0;
+			float top_score = 0;
 
 			// If at SUNDAY 8PM, initialize girl index.
 			for(int i = 0;i < cs_main.girls.Length;i++)
 			{
 				// The comparison is strictly greater, so on a tie the lower index wins. If every
-				// score is 0 or less, gfrand stays 0.
-				if(cs_main.girls[i].score > tmp_score)
+				// score is 0 or less, top_girl stays 0.
+				if(cs_main.girls[i].score > top_score)
 				{
-					tmp_score = cs_main.girls[i].score;
-					gfrand = i;
+					top_score = cs_main.girls[i].score;
+					top_girl = i;
 				}
 			}
 
 			// Check the highest value of girls[i].score and store that in player.gfref cookie. 150 is that minumun value.
-			switch(gfrand)
+			switch(top_girl)
 			{
 				case 0:							// If the highest is index 0...
 					cs_main.player.gfref = 0;	// ...store 0 in the gfref.
 					break;
-				case 9:							// If tmp_score is the miscellaneous character...
+				case 9:							// If top_girl is the miscellaneous character...
 					cs_main.player.gfref = 0;	// ...store 0 in the gfref.
 					break;
 				default:
 					// A partner is chosen only with a score of 150 or more, and only for indexes
 					// other than 0 and 9. Otherwise the shrine ending is used.
-					if(tmp_score >= 150)						// If score is more than 150...
+					if(top_score >= 150)						// If score is more than 150...
 					{
-						cs_main.player.gfref = gfrand;			// ...store the relevant index.
+						cs_main.player.gfref = top_girl;			// ...store the relevant index.
 					}
 					else										// If score is less than 150...
 					{

@@ -135,9 +135,9 @@ public void f_quit_btn ()
 
 public void f_change_zoom ()
 	{
-	float tempf = Camera.main.GetComponent<Camera>().fieldOfView;
+	float fov = Camera.main.GetComponent<Camera>().fieldOfView;
 	// Toggles between the two fields of view: anything under 20 goes back to 30, otherwise to 10.
-	if (tempf < 20f) 
+	if (fov < 20f) 
 		{Camera.main.GetComponent<Camera>().fieldOfView = 30f;}
 	else
 		{Camera.main.GetComponent<Camera>().fieldOfView = 10f;}
@@ -203,8 +203,7 @@ public void f_selfie ()
 		{
 		// A selfie is refused when f_player_space_forward reports true, and the view stays in
 		// photo mode.
-		bool tbool = cs_main.gui_ref.GetComponent<cs_main>().f_player_space_forward();
-		if (tbool == true)
+		if (cs_main.gui_ref.GetComponent<cs_main>().f_player_space_forward() == true)
 			{
 			cs_message.f_gui_message ("poslock");
 			return;
@@ -282,23 +281,23 @@ public void f_save_preview (string preview_filename)
 	{
 	int tw = 640;
 	int th = 320;
-	RenderTexture tempp;
+	RenderTexture capture_tex;
 	if (SystemInfo.SupportsRenderTextureFormat (RenderTextureFormat.Default))
-		{tempp = new RenderTexture (tw,th,24, RenderTextureFormat.Default);}	
+		{capture_tex = new RenderTexture (tw,th,24, RenderTextureFormat.Default);}	
 	else
-		{tempp = new RenderTexture (tw,th,24, RenderTextureFormat.ARGBHalf);}	
-	tempp.antiAliasing = 4;
-	camera_phone.GetComponent<Camera>().targetTexture = tempp;
+		{capture_tex = new RenderTexture (tw,th,24, RenderTextureFormat.ARGBHalf);}	
+	capture_tex.antiAliasing = 4;
+	camera_phone.GetComponent<Camera>().targetTexture = capture_tex;
 	
 	Destroy (save_photo);
 	save_photo = new Texture2D (tw,th, TextureFormat.RGB24, false);
 	camera_phone.GetComponent<Camera>().Render();
-	RenderTexture.active = tempp;
+	RenderTexture.active = capture_tex;
 	save_photo.ReadPixels(new Rect(0, 0, tw, th), 0, 0);
 	camera_phone.GetComponent<Camera>().targetTexture = null;
 	RenderTexture.active = null;
-	tempp.Release();
-	Destroy (tempp);
+	capture_tex.Release();
+	Destroy (capture_tex);
 	
 	//SAVE TO FILE
 	byte[] bytes = save_photo.EncodeToPNG();
@@ -336,29 +335,29 @@ public void f_take_photo ()
 			//CAMERA RENDER
 			int tw = 1280;
 			int th = 720;
-			RenderTexture tempp;
+			RenderTexture capture_tex;
 			if (SystemInfo.SupportsRenderTextureFormat (RenderTextureFormat.Default))
-				{tempp = new RenderTexture (tw,th,24, RenderTextureFormat.Default);}	
+				{capture_tex = new RenderTexture (tw,th,24, RenderTextureFormat.Default);}	
 			else
-				{tempp = new RenderTexture (tw,th,24, RenderTextureFormat.ARGBHalf);}	
-			tempp.antiAliasing = 4;
-			camera_phone.GetComponent<Camera>().targetTexture = tempp;
+				{capture_tex = new RenderTexture (tw,th,24, RenderTextureFormat.ARGBHalf);}	
+			capture_tex.antiAliasing = 4;
+			camera_phone.GetComponent<Camera>().targetTexture = capture_tex;
 			
 			// Each photo is read into a new texture, and the one save_photo held before is destroyed
 			// first.
 			Destroy (save_photo);
 			save_photo = new Texture2D (tw,th, TextureFormat.RGB24, false);
-			// Render must run while tempp is the camera target and before ReadPixels, which reads
+			// Render must run while capture_tex is the camera target and before ReadPixels, which reads
 			// from whichever RenderTexture is active at that moment.
 			camera_phone.GetComponent<Camera>().Render();
-			RenderTexture.active = tempp;
+			RenderTexture.active = capture_tex;
 			save_photo.ReadPixels(new Rect(0, 0, tw, th), 0, 0);
-			// The target and active texture are cleared before tempp is released and destroyed, so
+			// The target and active texture are cleared before capture_tex is released and destroyed, so
 			// neither still points at a freed texture.
 			camera_phone.GetComponent<Camera>().targetTexture = null;
 			RenderTexture.active = null;
-			tempp.Release();
-			Destroy (tempp);
+			capture_tex.Release();
+			Destroy (capture_tex);
 			
 			//FINAL RENDER
 			camera_phone.GetComponent<Camera>().targetTexture = render_tex;
@@ -413,9 +412,7 @@ void Update ()
 	// Eases the phone rotation toward 0 or 90 degrees; the speed follows frame time, not frame
 	// count.
 	rot_current = Mathf.Lerp(rot_current, rot_target, Time.deltaTime * 5f);
-	RectTransform rtrans = GetComponent<RectTransform>();
-	Quaternion targetRotation = Quaternion.Euler(0, 0, rot_current);
-	rtrans.localRotation = targetRotation;
+	GetComponent<RectTransform>().localRotation = Quaternion.Euler(0, 0, rot_current);
 	
 	if (cs_main.gui_state == "phone_zoom" || cs_main.gui_state == "phone_selfie")
 		{
@@ -434,13 +431,13 @@ void Update ()
 				{phone_overlay.SetActive (false);}
 			}
 		//zoom ui
-		float tempf = Camera.main.GetComponent<Camera>().fieldOfView;
+		float zoom = Camera.main.GetComponent<Camera>().fieldOfView;
 		// Maps field of view to the zoom label: 30 gives (20-(15-5))/10 = 1, 10 gives
 		// (20-(5-5))/10 = 2, so the two zoom states read "X 1" and "X 2".
-		tempf = tempf/2f - 5f;
-		tempf = (20 - tempf)/10;
-		tempf = Mathf.Round(tempf * 10f) / 10f;
-		pbtn_zoom.GetComponent<Text>().text = "zoom\nX "+tempf.ToString(); 
+		zoom = zoom/2f - 5f;
+		zoom = (20 - zoom)/10;
+		zoom = Mathf.Round(zoom * 10f) / 10f;
+		pbtn_zoom.GetComponent<Text>().text = "zoom\nX "+zoom.ToString(); 
 		}
 	}
 	

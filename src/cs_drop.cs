@@ -17,7 +17,7 @@ public class cs_drop : MonoBehaviour
 
         foreach (Transform child in transform)
         {
-            spawns.Add((GameObject)child.gameObject);
+            spawns.Add(child.gameObject);
             child.gameObject.SetActive(false);
         }
 

@@ -537,7 +537,7 @@ public class cs_customize : MonoBehaviour {
 
 // =============================================================================
   public void f_hair_type(string id) {
-    TextAsset xmlItems_hair = cs_main.gui_ref.GetComponent<cs_main>().xml_hair as TextAsset;
+    TextAsset xmlItems_hair = cs_main.gui_ref.GetComponent<cs_main>().xml_hair;
 
     XmlDocument xmlDoc = new XmlDocument();
     xmlDoc.LoadXml(xmlItems_hair.text);
@@ -559,7 +559,7 @@ public class cs_customize : MonoBehaviour {
     tex_hair = Resources.Load(node_tex_xml, typeof(Texture)) as Texture;
 
     head_bone = transform.Find("body/metarig/hips/spine/chest/neck/head");
-    obj_hair = (GameObject)Instantiate(hair_obj, head_bone.transform.position, head_bone.transform.rotation);
+    obj_hair = Instantiate(hair_obj, head_bone.transform.position, head_bone.transform.rotation);
     // The head scale is reset to 1 before the hair is attached. LateUpdate sets it back to 1 +
     // bscale.
     head_bone.localScale = new Vector3(1, 1, 1);

@@ -544,9 +544,9 @@ public class cs_customize : MonoBehaviour {
 
     // id must match a uid in the hair XML. Otherwise SelectSingleNode returns null and reading
     // InnerText throws.
-    string node1 = "/index/item[uid='" + id + "']";
-    XmlNode node_tex = xmlDoc.SelectSingleNode(node1 + "/tex");
-    XmlNode node_file = xmlDoc.SelectSingleNode(node1 + "/file");
+    string item_path = "/index/item[uid='" + id + "']";
+    XmlNode node_tex = xmlDoc.SelectSingleNode(item_path + "/tex");
+    XmlNode node_file = xmlDoc.SelectSingleNode(item_path + "/file");
 
     string node_file_xml = node_file.InnerText;
     string node_tex_xml = node_tex.InnerText;
@@ -899,8 +899,8 @@ public class cs_customize : MonoBehaviour {
           if (sit_state == 9 && trigger_name == "trigger_rc" && transform.parent != null) {
             // This expects the trigger to sit three levels under an object carrying cs_cart. Arms
             // bend only at cart steps 2 and 3.
-            int current_equip_pos = transform.parent.parent.parent.gameObject.GetComponent<cs_cart>().cart_step;
-            if (current_equip_pos == 2 || current_equip_pos == 3) {
+            int cart_step = transform.parent.parent.parent.gameObject.GetComponent<cs_cart>().cart_step;
+            if (cart_step == 2 || cart_step == 3) {
               armr_bone.Rotate(hands_angle_current, 0f, 0f);
               arml_bone.Rotate(hands_angle_current, 0f, 0f);
             }
@@ -1128,27 +1128,27 @@ public class cs_customize : MonoBehaviour {
         else if (cs_gui_kiss.kiss_mode == 0) {
           // height_diff must be exactly ±0.1 or ±0.05 to pick a branch. Any other value leaves the
           // default spine and head lean with arms at kiss_angle / 7.
-          float bscale_ref = cs_body.kiss_angle;
+          float kiss_angle = cs_body.kiss_angle;
           arms_add = cs_body.kiss_angle/7f;
           if (cs_main.height_diff == -0.1f && gameObject.name == "obj_player" || cs_main.height_diff == 0.1f && gameObject.name == "obj_chara") {
-            spine_add = bscale_ref * 2.1f;
+            spine_add = kiss_angle * 2.1f;
             head_add = -2.5f * cs_body.kiss_angle;
             neck_add = cs_body.kiss_angle;
             arms_add = cs_body.kiss_angle/1.5f;
           }
           else if (cs_main.height_diff == -0.05f && gameObject.name == "obj_player" || cs_main.height_diff == 0.05f && gameObject.name == "obj_chara") {
-            spine_add = bscale_ref * 1.43f;
+            spine_add = kiss_angle * 1.43f;
             head_add = -2.3f * cs_body.kiss_angle;
             neck_add = cs_body.kiss_angle/1.5f;
             arms_add = cs_body.kiss_angle/3f;
           }
           else if (cs_main.height_diff == 0.1f && gameObject.name == "obj_player" || cs_main.height_diff == -0.1f && gameObject.name == "obj_chara") {
-            spine_add = bscale_ref / 5f;
+            spine_add = kiss_angle / 5f;
             head_add = -2.4f * cs_body.kiss_angle;
             neck_add = -1*cs_body.kiss_angle;
           }
           else if (cs_main.height_diff == 0.05f && gameObject.name == "obj_player" || cs_main.height_diff == -0.05f && gameObject.name == "obj_chara") {
-            spine_add = bscale_ref / 1.5f;
+            spine_add = kiss_angle / 1.5f;
             neck_add = -1 * cs_body.kiss_angle / 1.5f;
             head_add = -2.2f * cs_body.kiss_angle;
             if (bscale == 0.1f) {

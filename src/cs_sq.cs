@@ -112,8 +112,8 @@ public class cs_sq : MonoBehaviour
         if (behavior == "idle" && Random.Range(0, 2) == 1)
         {
             // Starts at 1, so the first waypoint child is chosen only when it is the only one.
-            int tmp_x = Random.Range(1, wp_array.Count) % wp_array.Count;
-            Vector3 dest = wp_array[tmp_x].position;
+            int wp_index = Random.Range(1, wp_array.Count) % wp_array.Count;
+            Vector3 dest = wp_array[wp_index].position;
             NavMeshHit hit_point;
             NavMesh.SamplePosition(dest, out hit_point, 5.0f, 1);
             navmesh_comp.destination = hit_point.position;
@@ -135,10 +135,10 @@ public class cs_sq : MonoBehaviour
             if (sq_spawn.transform.Find("all_wp"))
             {
                 wp_array.Clear();
-                Transform wp_tmp_ary = sq_spawn.transform.Find("all_wp");
-                foreach (Transform wp_tmp in wp_tmp_ary.transform)
+                Transform all_wp = sq_spawn.transform.Find("all_wp");
+                foreach (Transform wp in all_wp.transform)
                 {
-                    wp_array.Add(wp_tmp);
+                    wp_array.Add(wp);
                 }
             }
         }

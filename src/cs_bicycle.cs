@@ -89,17 +89,17 @@ public class cs_bicycle : MonoBehaviour {
 			
 			// Speed in units per second drives the rolling sound. It starts above 0.1, stops below
 			// 0.1, and reaches full volume at 5 (2.5 gives 0.5).
-			float enginePitch = Mathf.Abs(GetComponent<Rigidbody>().velocity.magnitude);
+			float speed = Mathf.Abs(GetComponent<Rigidbody>().velocity.magnitude);
 
-			if (enginePitch > 0.1f && !audio_src.isPlaying) {
+			if (speed > 0.1f && !audio_src.isPlaying) {
 				audio_src.Play();
 			}
-			else if (enginePitch < 0.1f && audio_src.isPlaying) {
+			else if (speed < 0.1f && audio_src.isPlaying) {
 				audio_src.Stop();
 			}
 
 			if (audio_src.isPlaying) {
-				audio_src.volume = Mathf.Clamp((enginePitch / 5.0f), 0.0f, 1.0f);
+				audio_src.volume = Mathf.Clamp((speed / 5.0f), 0.0f, 1.0f);
 			}
 		}
 	}

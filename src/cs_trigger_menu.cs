@@ -9,8 +9,8 @@ public class cs_trigger_menu : MonoBehaviour {
 		if (cs_main.bench_spot == null) {
 			return;
 		}
-		GameObject p = cs_main.gui_ref.GetComponent<cs_main>().obj_player;
-		GameObject head = p.GetComponent<cs_body>().head_bone.gameObject;
+		GameObject obj_player = cs_main.gui_ref.GetComponent<cs_main>().obj_player;
+		GameObject head = obj_player.GetComponent<cs_body>().head_bone.gameObject;
 		Transform chara = cs_main.bench_spot.transform.Find("obj_chara");
 		Transform pillow = cs_main.bench_spot.transform.Find("pf_pillow");
 		// These search the whole scene by name and return the first match. The lookups above
@@ -139,14 +139,14 @@ public class cs_trigger_menu : MonoBehaviour {
 		//cafe
 		else if (action == "cafe") {
 			cs_main.gui_ref.GetComponent<cs_main>().f_book_open("book_menu");
-			p.GetComponent<cs_clothes>().f_change_hold("90007");
+			obj_player.GetComponent<cs_clothes>().f_change_hold("90007");
 		}
 		//kanji
 		else if (action == "kanji") {
-			int wd = cs_main.f_check_weekday();
+			int weekday = cs_main.f_check_weekday();
 			// Allowed only when timecount is from 9 to 11 inclusive and the weekday is not 3, 6 or
 			// 7.
-			if (cs_main.player.timecount < 9.0f || cs_main.player.timecount > 11.0f || wd == 3 || wd == 6 || wd == 7) {
+			if (cs_main.player.timecount < 9.0f || cs_main.player.timecount > 11.0f || weekday == 3 || weekday == 6 || weekday == 7) {
 				cs_message.f_gui_message("notnow");
 				return;
 			}
@@ -179,7 +179,7 @@ public class cs_trigger_menu : MonoBehaviour {
 				if (spn == "obj_chair_piano" || spn == "obj_chair_piano1") {
 					ready = true;
 				}
-			} else if (cs_main.player.gfref != 8 && cs_main.player.gfref != 0 && target != null && cs_chara.behavior == "follow" && cs_chara.sit_state == 6 && Vector3.Distance(p.transform.position, target.transform.position) < 2) {
+			} else if (cs_main.player.gfref != 8 && cs_main.player.gfref != 0 && target != null && cs_chara.behavior == "follow" && cs_chara.sit_state == 6 && Vector3.Distance(obj_player.transform.position, target.transform.position) < 2) {
 				ready = true;
 			}
 			if (!ready) {

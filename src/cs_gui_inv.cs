@@ -42,9 +42,9 @@ public class cs_gui_inv : MonoBehaviour
         XmlDocument xmlHairDoc = new XmlDocument();
         xmlHairDoc.LoadXml(hair_index.text);
         XmlNodeList xml_h_list = xmlHairDoc.SelectNodes("index/item/uid");
-        for (int i_hl = 0; i_hl < xml_h_list.Count; i_hl++)
+        for (int i = 0; i < xml_h_list.Count; i++)
         {
-            string sUid = xml_h_list[i_hl].InnerText.ToString();
+            string sUid = xml_h_list[i].InnerText.ToString();
             hair_array.Add(sUid);
         }
         if (cs_main.gui_state == "hair_chara")
@@ -80,8 +80,8 @@ public class cs_gui_inv : MonoBehaviour
         }
         else
         {
-            GameObject DefaultChara = cs_main.gui_ref.GetComponent<cs_main>().obj_player;
-            DefaultChara.GetComponent<cs_customize>().f_hair_color(hex_color);
+            GameObject PlayerChara = cs_main.gui_ref.GetComponent<cs_main>().obj_player;
+            PlayerChara.GetComponent<cs_customize>().f_hair_color(hex_color);
         }
         hcolor_price = 1000;
         if (cs_main.gui_state == "hair_player" && hcolor_current == cs_main.player.hcolor) { hcolor_price = 0; }
@@ -176,12 +176,12 @@ public class cs_gui_inv : MonoBehaviour
                 }
                 else if (cs_main.gui_state == "hair_player")
                 {
-                    GameObject DefaultChara = cs_main.gui_ref.GetComponent<cs_main>().obj_player;
-                    if (hair_array[hair_current].ToString() != DefaultChara.GetComponent<cs_customize>().hair)
+                    GameObject PlayerChara = cs_main.gui_ref.GetComponent<cs_main>().obj_player;
+                    if (hair_array[hair_current].ToString() != PlayerChara.GetComponent<cs_customize>().hair)
                     {
-                        DefaultChara.GetComponent<cs_customize>().f_hair_type(hair_array[hair_current].ToString());
-                        DefaultChara.GetComponent<cs_customize>().f_hair_color(hcolor_current);
-                        if (cs_main.player.equip[11] != "0") { DefaultChara.GetComponent<cs_clothes>().f_change_acc(cs_main.player.equip[11]); }
+                        PlayerChara.GetComponent<cs_customize>().f_hair_type(hair_array[hair_current].ToString());
+                        PlayerChara.GetComponent<cs_customize>().f_hair_color(hcolor_current);
+                        if (cs_main.player.equip[11] != "0") { PlayerChara.GetComponent<cs_clothes>().f_change_acc(cs_main.player.equip[11]); }
                     }
                 }
                 hprice.GetComponentInChildren<Text>().text = (hair_price + hcolor_price) + " ¥";
@@ -944,10 +944,10 @@ public class cs_gui_inv : MonoBehaviour
     /// </summary>
     public void f_inv_disappear()
     {
-        GameObject[] go = GameObject.FindGameObjectsWithTag("tag_inv_cell");
-        foreach (GameObject go2 in go)
+        GameObject[] cells = GameObject.FindGameObjectsWithTag("tag_inv_cell");
+        foreach (GameObject cell in cells)
         {
-            Destroy(go2);
+            Destroy(cell);
         }
         drag_cell = null;
     }

@@ -98,8 +98,8 @@ public class cs_npc_create : MonoBehaviour
         tmp_npc.GetComponent<cs_npc>().clothes_array[7] = hat_array[Random.Range(0,hat_array.Length)];
         // A coin flip picks the look: long hair with the backpack cleared to "0", or short hair
         // keeping the backpack.
-        int rcode2 = Random.Range(0,2);
-        if (rcode2 == 0)
+        int look_roll = Random.Range(0,2);
+        if (look_roll == 0)
         {
             tmp_npc.GetComponent<cs_npc>().clothes_array[6] = "0";
             tmp_npc.GetComponent<cs_customize>().hair = hair_long_array[Random.Range(0,hair_long_array.Length)];

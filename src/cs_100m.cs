@@ -37,13 +37,13 @@ public class cs_100m : MonoBehaviour
 		cs_message.f_gui_announce("victory", 1);
 		// Under 12 seconds gains sports skill: 9.4 s gives floor(2.6) = 2, so skill +2 and grade
 		// +4. Clamped to -10..10.
-		int stat_seed = Mathf.FloorToInt(12f - counter);
-		stat_seed = Mathf.Clamp(stat_seed, -10, 10);
-		cs_main.f_skill_effect("sports", stat_seed);
-		int grade_seed = stat_seed * 2;
+		int skill_change = Mathf.FloorToInt(12f - counter);
+		skill_change = Mathf.Clamp(skill_change, -10, 10);
+		cs_main.f_skill_effect("sports", skill_change);
+		int grade_change = skill_change * 2;
 		// A slow run lowers skill but never lowers the grade.
-		if (grade_seed > 0) {
-			cs_main.f_grade_effect(grade_seed);
+		if (grade_change > 0) {
+			cs_main.f_grade_effect(grade_change);
 		}
 		f_clear();
 	}

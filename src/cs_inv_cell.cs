@@ -72,10 +72,10 @@ public class cs_inv_cell : MonoBehaviour {
 	//
 
 	IEnumerator f_set_spr(string id){
-		Transform child_i = transform.Find("cell_img");
-		Transform child_l = transform.Find("cell_lock");
+		Transform cell_img = transform.Find("cell_img");
+		Transform lock_img = transform.Find("cell_lock");
 
-        int itam_amount = 1;
+        int item_amount = 1;
         if (id.Length > 5)
         {
             string[] spl_id = id.Split("/"[0]);
@@ -83,24 +83,24 @@ public class cs_inv_cell : MonoBehaviour {
             {
                 // The "0" prefix makes an empty amount part parse as 0 instead of throwing. For
                 // example "90001/0/" gives 0, which then fails the "> 1" test below.
-                itam_amount = int.Parse("0" + spl_id[2]);
+                item_amount = int.Parse("0" + spl_id[2]);
             }
             // Only the five-character item id names the sprite resource, so the amount suffix is
             // dropped here.
             id = id.Substring(0, 5);
         }
 
-        string get_cat3 = string.Empty;
+        string item_cat = string.Empty;
         if (id != "0")
         {
-            get_cat3 = id.Substring(0, 3);
+            item_cat = id.Substring(0, 3);
         }
 
         // Slot 900 locks categories 300 and 310, and locks everything while the shown character is
         // seated.
         if (cell_slot[0] == "900")
         {
-            if(get_cat3 == "300" || get_cat3 == "310")
+            if(item_cat == "300" || item_cat == "310")
             {
                 cell_lock = 1;
             }
@@ -114,16 +114,16 @@ public class cs_inv_cell : MonoBehaviour {
             }
         }
 
-        if (cell_slot[0] == "903" && get_cat3 == "904"){
+        if (cell_slot[0] == "903" && item_cat == "904"){
 			cell_lock = 1;
 		}
 
-		if (child_l != null){
+		if (lock_img != null){
 			if(cell_lock == 1){
-				child_l.gameObject.SetActive(true);
+				lock_img.gameObject.SetActive(true);
 			}
 			else{
-				child_l.gameObject.SetActive(false);
+				lock_img.gameObject.SetActive(false);
 			}
 		}
 
@@ -134,17 +134,17 @@ public class cs_inv_cell : MonoBehaviour {
             GetComponentInChildren<Text>().alignment = TextAnchor.UpperRight;
             GetComponentInChildren<Text>().fontSize = 30;
 
-            if(itam_amount > 1 && System.Array.IndexOf(cs_main.stack_allow, get_cat3) > -1)
+            if(item_amount > 1 && System.Array.IndexOf(cs_main.stack_allow, item_cat) > -1)
             {
-                GetComponentInChildren<Text>().text = itam_amount.ToString();
+                GetComponentInChildren<Text>().text = item_amount.ToString();
             }
-            else if (get_cat3 == "909")
+            else if (item_cat == "909")
             {
-                GetComponentInChildren<Text>().text = itam_amount.ToString();
+                GetComponentInChildren<Text>().text = item_amount.ToString();
                 GetComponentInChildren<Text>().alignment = TextAnchor.MiddleCenter;
                 GetComponentInChildren<Text>().fontSize = 60;
             }
-            else if (System.Array.IndexOf(cs_main.zoom_allow, get_cat3) > -1 || System.Array.IndexOf(cs_main.zoom_allow, id) > -1)
+            else if (System.Array.IndexOf(cs_main.zoom_allow, item_cat) > -1 || System.Array.IndexOf(cs_main.zoom_allow, id) > -1)
             {
                 GetComponentInChildren<Text>().text = "◥";
             }
@@ -162,15 +162,15 @@ public class cs_inv_cell : MonoBehaviour {
 			Sprite spr = requestImage.asset as Sprite;
 
 			if (spr != null){
-				child_i.GetComponent<Image>().sprite = spr;
-				child_i.GetComponent<Image>().color = Color.white;
+				cell_img.GetComponent<Image>().sprite = spr;
+				cell_img.GetComponent<Image>().color = Color.white;
 
 			}
 			else{
 				// When no sprite exists, the placeholder is shown and the raw id is written as
 				// text so the item stays identifiable.
-				child_i.GetComponent<Image>().sprite = cs_main.gui_ref.GetComponent<cs_main>().spr_no_item;
-				child_i.GetComponent<Image>().color = Color.white;
+				cell_img.GetComponent<Image>().sprite = cs_main.gui_ref.GetComponent<cs_main>().spr_no_item;
+				cell_img.GetComponent<Image>().color = Color.white;
 
 				if(GetComponentInChildren<Text>() != null){
 					GetComponentInChildren<Text>().text = id;
@@ -179,10 +179,10 @@ public class cs_inv_cell : MonoBehaviour {
 		}
 		else{
 			// An empty cell hides the image through zero alpha and normalises cell_value to "0".
-			child_i.GetComponent<Image>().sprite = null;
-			Color empty_col = child_i.GetComponent<Image>().color;
+			cell_img.GetComponent<Image>().sprite = null;
+			Color empty_col = cell_img.GetComponent<Image>().color;
 			empty_col.a = 0;
-			child_i.GetComponent<Image>().color = empty_col;
+			cell_img.GetComponent<Image>().color = empty_col;
 			if(cell_value != "0"){
 				cell_value = "0";
 			}
@@ -442,23 +442,23 @@ public class cs_inv_cell : MonoBehaviour {
 			}
 			else if (cell_slot[0] != "0" && block == false){
 
-				bool ch_equip = false;
+				bool refuse = false;
 
 				if(cs_main.gui_state == "inv_player" || cs_main.gui_state == "inv_chara"){
 					//choker dress special
 					if(drop_cat == "100" && rec_item[0].ToString().Substring(0,3) == "120"){
-						ch_equip = true;
+						refuse = true;
 					}
 					//ring change
 					if(	cell_value != "0" && 
 						cs_gui_inv.drag_cell.GetComponent<cs_inv_cell>().cell_slot[0] != "0"){
-						ch_equip = true;
+						refuse = true;
 					}
 				}
 
 				//drop to equip the same item
 				if(cell_value != "0" && drop_id.Substring(0,5) == cell_value.Substring(0,5)){
-					ch_equip = true;
+					refuse = true;
 				}
 
 				string int_drop = drop_cat;
@@ -467,12 +467,12 @@ public class cs_inv_cell : MonoBehaviour {
 				   System.Array.IndexOf(cell_slot, drop_id) > -1){
 				}
 				else{
-					ch_equip = true;
+					refuse = true;
 				}
 
 				//panties special
-				if(ch_equip && drop_cat == "912" && this_cat == "902"){
-					ch_equip = false;
+				if(refuse && drop_cat == "912" && this_cat == "902"){
+					refuse = false;
 				}
 
 				//gacha open only on player category
@@ -496,8 +496,8 @@ public class cs_inv_cell : MonoBehaviour {
                                 // For 92000, the bag cell takes the current equip[11], equip[11]
                                 // takes the gacha result, and every 903 cell on screen is redrawn
                                 // with the new value.
-                                int dr_expen = cs_gui_inv.drag_cell.GetComponent<cs_inv_cell>().cell_ref;
-                                cs_main.storage.inventory[dr_expen] = cs_main.player.equip[11];
+                                int drag_ref = cs_gui_inv.drag_cell.GetComponent<cs_inv_cell>().cell_ref;
+                                cs_main.storage.inventory[drag_ref] = cs_main.player.equip[11];
                                 cs_gui_inv.drag_cell.GetComponent<cs_inv_cell>().cell_value = cs_main.player.equip[11];
                                 cs_gui_inv.drag_cell.GetComponent<cs_inv_cell>().f_set_sprite(cs_main.player.equip[11]);
 
@@ -534,18 +534,18 @@ public class cs_inv_cell : MonoBehaviour {
 
 				//drop to back on air
 				if(cell_slot[0] == "996"){
-					ch_equip = false;
+					refuse = false;
 				}
 
 				//drop to shelves only clothes
 				if(cell_slot[0] == "995" && System.Array.IndexOf(cs_main.house_allow, drop_cat) == -1 && 
 									System.Array.IndexOf(cs_main.shelf_disallow, drop_cat) == -1){
-					ch_equip = false;
+					refuse = false;
 				}
 
 				// Locked target slots never accept a drop.
 				if(cell_lock == 1 || cell_lock > 2){
-					ch_equip = true;
+					refuse = true;
 				}
 				
 				//ochrona przed drag&drop
@@ -568,12 +568,12 @@ public class cs_inv_cell : MonoBehaviour {
 						}
 						
 						if(cell_value != "0" && del_am > 1){
-							ch_equip = true;
+							refuse = true;
 						}
 					}
 				}
 
-				if (ch_equip == false) {
+				if (refuse == false) {
 					//store additional information about item on the next slot
 					string drag_cell_clear = cell_value;
 					

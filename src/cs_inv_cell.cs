@@ -461,9 +461,8 @@ public class cs_inv_cell : MonoBehaviour {
 					refuse = true;
 				}
 
-				string int_drop = drop_cat;
 				// An item is accepted only if the slot list contains its category or its exact id.
-				if(System.Array.IndexOf(cell_slot, int_drop) > -1 || 
+				if(System.Array.IndexOf(cell_slot, drop_cat) > -1 || 
 				   System.Array.IndexOf(cell_slot, drop_id) > -1){
 				}
 				else{
@@ -552,7 +551,7 @@ public class cs_inv_cell : MonoBehaviour {
 				if(cs_main.gui_state == "inv_player" || cs_main.gui_state == "inv_chara"){
 					// In the player or character screens, a stack of more than 1 cannot be dropped
 					// onto an occupied slot.
-					if (System.Array.IndexOf(cs_main.stack_allow, int_drop) > -1) {
+					if (System.Array.IndexOf(cs_main.stack_allow, drop_cat) > -1) {
 						
 						int del_am = 1;
 						if(drop_id.Length > 5){
@@ -582,7 +581,7 @@ public class cs_inv_cell : MonoBehaviour {
 
 					if(cs_main.gui_state == "inv_player" || cs_main.gui_state == "inv_chara"){
 						//stack_allow
-						if (System.Array.IndexOf(cs_main.stack_allow, int_drop) > -1) {
+						if (System.Array.IndexOf(cs_main.stack_allow, drop_cat) > -1) {
 							
 							string dr_id_rtf = drop_id;
 							

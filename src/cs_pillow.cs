@@ -171,23 +171,23 @@ public class cs_pillow : MonoBehaviour
 
             // Euler x is 0..360; values above 180 are shifted to -180..180 so the larger leg lift
             // can be compared.
-            float target = leg_l.transform.rotation.eulerAngles.x;
-            float target2 = leg_r.transform.rotation.eulerAngles.x;
-            if (target > 180f)
+            float leg_l_x = leg_l.transform.rotation.eulerAngles.x;
+            float leg_r_x = leg_r.transform.rotation.eulerAngles.x;
+            if (leg_l_x > 180f)
             {
-                target -=360f;
+                leg_l_x -=360f;
             }
-            if (target2 > 180f)
+            if (leg_r_x > 180f)
             {
-                target2 -=360f;
+                leg_r_x -=360f;
             }
-            if (target > target2)
+            if (leg_l_x > leg_r_x)
             {
-                lb_rot = -1f * target - 80f;
+                lb_rot = -1f * leg_l_x - 80f;
             }
             else
             {
-                lb_rot = -1f * target2 - 80f;
+                lb_rot = -1f * leg_r_x - 80f;
             }
             // The clamp keeps the pillow bone at -95 or lower, so it never rises past that.
             if (lb_rot > -95f)

@@ -46,11 +46,11 @@ public class cs_teleport : MonoBehaviour
 
     private void f_disappear()
     {
-        GameObject g = Instantiate(pf_prize, transform.position + transform.up * 1.25f, transform.rotation);
-        g.GetComponent<Rigidbody>().AddForce(transform.up * 25.0f, ForceMode.Impulse);
-        g.GetComponent<Rigidbody>().AddTorque(transform.up * 25.0f, ForceMode.Impulse);
+        GameObject prize = Instantiate(pf_prize, transform.position + transform.up * 1.25f, transform.rotation);
+        prize.GetComponent<Rigidbody>().AddForce(transform.up * 25.0f, ForceMode.Impulse);
+        prize.GetComponent<Rigidbody>().AddTorque(transform.up * 25.0f, ForceMode.Impulse);
         // The parent must have a child named "prizes".
-        g.transform.parent = transform.parent.Find("prizes");
+        prize.transform.parent = transform.parent.Find("prizes");
         obj_ico.SetActive(false);
 
         Transform obj_tele = transform.Find("ps_teleport");

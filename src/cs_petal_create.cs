@@ -23,17 +23,17 @@ public class cs_petal_create : MonoBehaviour
             }
             if (obj_player != null && Vector3.Distance(this.transform.position,obj_player.transform.position) < 75f && this.transform.childCount < 35)
             {
-                Vector3 pos_a = this.transform.position + this.transform.right * Random.Range(-3f,3f) + this.transform.forward * Random.Range(-3f,3f);
+                Vector3 petal_pos = this.transform.position + this.transform.right * Random.Range(-3f,3f) + this.transform.forward * Random.Range(-3f,3f);
                 // Kind 1 spreads petals over ±5 instead of ±3 and makes them larger.
                 if (kind == 1)
                 {
-                    pos_a = this.transform.position + this.transform.right * Random.Range(-5f,5f) + this.transform.forward * Random.Range(-5f,5f);
+                    petal_pos = this.transform.position + this.transform.right * Random.Range(-5f,5f) + this.transform.forward * Random.Range(-5f,5f);
                 }
-                GameObject petal1 = Instantiate(pf_petal, pos_a, this.transform.rotation);
-                petal1.GetComponent<Rigidbody>().AddForce(this.transform.forward * Random.Range(-2f,2f));
-                petal1.GetComponent<Rigidbody>().AddForce(this.transform.right * Random.Range(-2f,2f));
-                petal1.GetComponent<Rigidbody>().AddTorque(this.transform.up * Random.Range(-5f,5f));
-                petal1.GetComponent<Rigidbody>().AddTorque(this.transform.right * Random.Range(-5f,5f));
+                GameObject petal = Instantiate(pf_petal, petal_pos, this.transform.rotation);
+                petal.GetComponent<Rigidbody>().AddForce(this.transform.forward * Random.Range(-2f,2f));
+                petal.GetComponent<Rigidbody>().AddForce(this.transform.right * Random.Range(-2f,2f));
+                petal.GetComponent<Rigidbody>().AddTorque(this.transform.up * Random.Range(-5f,5f));
+                petal.GetComponent<Rigidbody>().AddTorque(this.transform.right * Random.Range(-5f,5f));
                 // Int Range gives 50..74, or 100..174 for kind 1; this is the raw localScale, so
                 // the prefab mesh is expected to be tiny.
                 int pscale = Random.Range(50,75); 
@@ -41,10 +41,10 @@ public class cs_petal_create : MonoBehaviour
                 {
                     pscale = Random.Range(100,175);
                 }
-                petal1.transform.localScale = new Vector3(pscale,pscale,pscale);
-                petal1.layer = 13;
+                petal.transform.localScale = new Vector3(pscale,pscale,pscale);
+                petal.layer = 13;
                 // Parenting to the spawner is what makes childCount enforce the 35 cap.
-                petal1.transform.parent = this.transform;
+                petal.transform.parent = this.transform;
             }
         }
     }

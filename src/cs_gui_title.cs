@@ -247,8 +247,8 @@ public class cs_gui_title : MonoBehaviour {
 		gui_achievements.SetActive(false);
 		gui_close.SetActive(false);
 
-		Transform gui_title = gui_sett_btn.transform.Find("gui_text");
-		gui_title.GetComponent<Text>().text = cs_message.f_gui_string("settings");
+		Transform sett_text = gui_sett_btn.transform.Find("gui_text");
+		sett_text.GetComponent<Text>().text = cs_message.f_gui_string("settings");
 
 		Transform gui_version = gui_main_menu.transform.Find("gui_title_version/gui_text");
 		gui_version.GetComponent<Text>().text = cs_main.version;
@@ -319,9 +319,9 @@ public class cs_gui_title : MonoBehaviour {
 		gui_create.SetActive(true);
 		gui_create_menu.SetActive(true);
 		GameObject menugirl = gui_create_menu.transform.Find("create_girl").gameObject;
-		GameObject menukitc = gui_create_menu.transform.Find("create_pillow").gameObject;
+		GameObject menupillow = gui_create_menu.transform.Find("create_pillow").gameObject;
 		menugirl.SetActive(true);
-		menukitc.SetActive(false);
+		menupillow.SetActive(false);
 		GameObject namelegend = gui_create.transform.Find("gui_cname/cname_legend_img/cname_legend").gameObject;
 		namelegend.GetComponent<Text>().text = cs_message.f_gui_string("myname");
 

@@ -88,9 +88,9 @@ public class cs_wg : MonoBehaviour
         NavMeshAgent[] all_cats = GetComponentsInChildren<NavMeshAgent>();
         if (all_cats.Length > 0)
         {
-            foreach (NavMeshAgent cat_object in all_cats)
+            foreach (NavMeshAgent cat_agent in all_cats)
             {
-                GameObject.Destroy(cat_object.transform.gameObject);
+                GameObject.Destroy(cat_agent.transform.gameObject);
             }
         }
         cs_main.gui_state = "announce";
@@ -137,11 +137,11 @@ public class cs_wg : MonoBehaviour
             NavMeshAgent[] all_cats = GetComponentsInChildren<NavMeshAgent>();
             if (all_cats.Length < 2)
             {
-                GameObject cat_object = pf_cat;
+                GameObject cat_prefab = pf_cat;
                 // A 1 in 7 chance of the second cat type.
                 if (Random.Range(0, 7) == 0)
                 {
-                    cat_object = pf_cat1;
+                    cat_prefab = pf_cat1;
                 }
                 int t_hp = teleport.GetComponent<cs_teleport>().hp;
                 int t1_hp = teleport1.GetComponent<cs_teleport>().hp;
@@ -204,7 +204,7 @@ public class cs_wg : MonoBehaviour
                         t_obj = teleport2;
                     }
 
-                    GameObject cat_go = Instantiate(cat_object, t_obj.transform.position, t_obj.transform.rotation);
+                    GameObject cat_go = Instantiate(cat_prefab, t_obj.transform.position, t_obj.transform.rotation);
                     // Parented so the agent counts and the defeat cleanup find it.
                     cat_go.transform.parent = transform;
                 }

@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class cs_grip : MonoBehaviour {
 	float lerp_time;
-	float target_x;
-    float current_x;
+	float target_z;
+    float current_z;
 
     void Start() {
-        target_x = 3.0f;
+        target_z = 3.0f;
     }
     
 	/// <summary>
@@ -14,16 +14,16 @@ public class cs_grip : MonoBehaviour {
 	/// up until it is within 0.2, then the target flips.
 	/// </summary>
 	void FixedUpdate() {
-		if (Mathf.Abs(target_x - current_x) > 0.2f) {
+		if (Mathf.Abs(target_z - current_z) > 0.2f) {
 			lerp_time += Time.deltaTime / 12.0f;
-			current_x = Mathf.Lerp(current_x, target_x, lerp_time);
-	         transform.localRotation = Quaternion.Euler(new Vector3(0, 0, current_x));
+			current_z = Mathf.Lerp(current_z, target_z, lerp_time);
+	         transform.localRotation = Quaternion.Euler(new Vector3(0, 0, current_z));
 		} else {
 			lerp_time = 0;
-			if (target_x == 3.0f) {
-				target_x = -3.0f;
+			if (target_z == 3.0f) {
+				target_z = -3.0f;
 			} else {
-				target_x = 3.0f;
+				target_z = 3.0f;
 			}
 		}
 	}

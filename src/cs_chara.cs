@@ -46,9 +46,9 @@ public class cs_chara : MonoBehaviour
     private Vector3 chest_rot_current = new Vector3(0,0,0);
     private Vector3 chest_rot_target = new Vector3(0,0,0);
     private float action_h_angle = 0f;
-    private Vector2 tmp_e_current = new Vector2(0,0);
-    private float tmp_e_target = 0f;
-    private float tmp_e_additional = 0f;
+    private Vector2 eye_current = new Vector2(0,0);
+    private float eye_x_target = 0f;
+    private float look_yaw = 0f;
     private Vector2 eye_target = new Vector2(0,0);
     private Vector2 eye_saccade_target = new Vector2(0,0);
     private Vector2 eye_saccade_current = new Vector2(0,0);
@@ -1010,7 +1010,7 @@ public class cs_chara : MonoBehaviour
     /// and is cancelled by right mouse. "sleep" gives small yaw, "head" moves the head only, and
     /// anything else also turns the chest.
     /// </summary>
-    public void f_idle_begin (string dir) {
+    public void f_idle_begin (string kind) {
         idle_state = 1; 
         if (cs_main.gui_state == "date") {
             if (cs_camera.mouse_rb_active) {
@@ -1047,13 +1047,13 @@ public class cs_chara : MonoBehaviour
                 chest_rot_target = new Vector3(0, -2f*head_rot_target.y, 0);
             }
         }
-        else if (dir == "sleep") {
+        else if (kind == "sleep") {
             head_rot_target = new Vector3(0,UnityEngine.Random.Range(-2,2),0);
             chest_rot_target = new Vector3(0,head_rot_target.y/1.5f,0);
         }
         else {
             head_rot_target = new Vector3(UnityEngine.Random.Range(-12,12), UnityEngine.Random.Range(-15,15),0); 
-            if (dir != "head") {
+            if (kind != "head") {
                 chest_rot_target = new Vector3(0,head_rot_target.y/1.5f,0);
             }
         }
@@ -2259,7 +2259,7 @@ public class cs_chara : MonoBehaviour
             else if (head_rot_target.y < -180f) {
                 head_rot_target.y = head_rot_target.y + 360f;
             }
-            tmp_e_additional = head_rot_target.y;
+            look_yaw = head_rot_target.y;
             if (head_rot_target.x > 180f) {
                 head_rot_target.x = head_rot_target.x - 360f;
             }
@@ -2278,7 +2278,7 @@ public class cs_chara : MonoBehaviour
             }
             else {
                 head_rot_target = Vector3.zero;
-                tmp_e_additional = 0f;
+                look_yaw = 0f;
                 look_target_lock = 0;
             }
         }
@@ -2286,7 +2286,7 @@ public class cs_chara : MonoBehaviour
             look_target_lock = 0;
             if (head_rot_target != Vector3.zero && idle_state == 0) {
                 head_rot_target = Vector3.zero;
-                tmp_e_additional = 0f;
+                look_yaw = 0f;
             }
         }
         if (cs_body.kiss_angle > 0f) {
@@ -2304,28 +2304,28 @@ public class cs_chara : MonoBehaviour
         if (look_target_lock != 0 && cs_main.gui_state != "date") {
             // Eyes cover the yaw the head can't. For example 44 degrees gives (44-20)/120 = 0.2,
             // clamped to 0.1.
-            if (tmp_e_additional < -20f || tmp_e_additional > 20f) {
-                if (tmp_e_additional < -20f) {
-                    tmp_e_additional = tmp_e_additional + 20f;
+            if (look_yaw < -20f || look_yaw > 20f) {
+                if (look_yaw < -20f) {
+                    look_yaw = look_yaw + 20f;
                 }
-                if (tmp_e_additional > 20f) {
-                    tmp_e_additional = tmp_e_additional - 20f;
+                if (look_yaw > 20f) {
+                    look_yaw = look_yaw - 20f;
                 }
-                tmp_e_target = tmp_e_additional / 120f;
-                tmp_e_target = Mathf.Clamp(tmp_e_target, -0.1f, 0.1f);
+                eye_x_target = look_yaw / 120f;
+                eye_x_target = Mathf.Clamp(eye_x_target, -0.1f, 0.1f);
             }
             else {
-                tmp_e_target = 0f;
+                eye_x_target = 0f;
             }
-            eye_target = new Vector2(tmp_e_target, 0f);
+            eye_target = new Vector2(eye_x_target, 0f);
         }
-        if (eye_target != tmp_e_current || eye_saccade_current != eye_saccade_target) {
+        if (eye_target != eye_current || eye_saccade_current != eye_saccade_target) {
             eye_saccade_current = Vector2.Lerp(eye_saccade_current, eye_saccade_target, Time.deltaTime * 15f);
-            tmp_e_current = Vector2.Lerp(tmp_e_current, eye_target, Time.deltaTime * 6f);
+            eye_current = Vector2.Lerp(eye_current, eye_target, Time.deltaTime * 6f);
             // Renderer.materials returns copies, so the array is written back; element 4 must be
             // the eye material.
             body_materials = GetComponentInChildren<Renderer>().materials;
-            body_materials[4].SetTextureOffset("_MainTex2", tmp_e_current + eye_saccade_current);
+            body_materials[4].SetTextureOffset("_MainTex2", eye_current + eye_saccade_current);
             GetComponentInChildren<Renderer>().materials = body_materials;
         }
         // Leaving the water volume while treading water ends swimming.

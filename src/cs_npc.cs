@@ -58,9 +58,9 @@ public class cs_npc : MonoBehaviour {
 	private GameObject obj_obstacle;
 	private int idle_state = 0;
 	private int idle_counter = 90;
-	private Vector2 tmp_e_current = new Vector2(0, 0);
-	private float tmp_e_target;
-	private float tmp_e_additional;
+	private Vector2 eye_current = new Vector2(0, 0);
+	private float eye_x_target;
+	private float look_yaw;
 	private Material[] body_materials;
 	private Vector2 eye_target = new Vector2(0, 0);
 	private Vector2 eye_saccade_target = new Vector2(0, 0);
@@ -1125,10 +1125,10 @@ public class cs_npc : MonoBehaviour {
 		}
 	}
 
-	public void f_idle_begin(string dir)
+	public void f_idle_begin(string kind)
 	{
 		idle_state = 1;
-		if (dir == "sleep")
+		if (kind == "sleep")
 		{
 			// Integer Range excludes the maximum, so sleep yaw is -2..1 and free idle uses -12..11
 			// pitch and -15..14 yaw. The chest follows two thirds of the yaw and the eyes follow
@@ -1797,7 +1797,7 @@ public class cs_npc : MonoBehaviour {
 				head_rot_target.y = head_rot_target.y + 360.0f;
 			}
 
-			tmp_e_additional = head_rot_target.y;
+			look_yaw = head_rot_target.y;
 
 			if (head_rot_target.x > 180.0f)
 			{
@@ -1824,7 +1824,7 @@ public class cs_npc : MonoBehaviour {
 			else
 			{
 				head_rot_target = Vector3.zero;
-				tmp_e_additional = 0;
+				look_yaw = 0;
 				look_target_lock = 0;
 			}
 
@@ -1849,7 +1849,7 @@ public class cs_npc : MonoBehaviour {
 			if (head_rot_target != Vector3.zero && idle_state == 0)
 			{
 				head_rot_target = Vector3.zero;
-				tmp_e_additional = 0;
+				look_yaw = 0;
 			}
 		}
 
@@ -1897,29 +1897,29 @@ public class cs_npc : MonoBehaviour {
 		else
 		{
 			//CHANGE EYES
-			if (tmp_e_additional < -20f || tmp_e_additional > 20f)
+			if (look_yaw < -20f || look_yaw > 20f)
 			{
 				// Eyes only shift for the part of the yaw beyond the ±20° the head can cover. For
 				// example, a yaw of 50 gives 30/120 = 0.25, clamped to 0.1 of texture offset.
-				if (tmp_e_additional < -20f) tmp_e_additional += 20f;
-				if (tmp_e_additional > 20f) tmp_e_additional -= 20f;
-				tmp_e_target = tmp_e_additional / 120f;
-				tmp_e_target = Mathf.Clamp(tmp_e_target, -0.1f, 0.1f);
+				if (look_yaw < -20f) look_yaw += 20f;
+				if (look_yaw > 20f) look_yaw -= 20f;
+				eye_x_target = look_yaw / 120f;
+				eye_x_target = Mathf.Clamp(eye_x_target, -0.1f, 0.1f);
 			}
-			else tmp_e_target = 0f;
+			else eye_x_target = 0f;
 
-			eye_target = new Vector2(tmp_e_target, 0f);
+			eye_target = new Vector2(eye_x_target, 0f);
 		}
 
 		//UPDATE EYES HERE
-		if (eye_target != tmp_e_current || eye_saccade_current != eye_saccade_target)
+		if (eye_target != eye_current || eye_saccade_current != eye_saccade_target)
 		{
 			eye_saccade_current = Vector2.Lerp(eye_saccade_current, eye_saccade_target, Time.deltaTime * 15f);
-			tmp_e_current = Vector2.Lerp(tmp_e_current, eye_target, Time.deltaTime * 6f);
+			eye_current = Vector2.Lerp(eye_current, eye_target, Time.deltaTime * 6f);
 			// Renderer.materials returns a copy of the array, so it is written back after the eye
 			// offset changes. Slot 4 is assumed to be the eye material.
 			body_materials = mesh_body.GetComponent<Renderer>().materials;
-			body_materials[4].SetTextureOffset("_MainTex2", tmp_e_current + eye_saccade_current);
+			body_materials[4].SetTextureOffset("_MainTex2", eye_current + eye_saccade_current);
 			mesh_body.GetComponent<Renderer>().materials = body_materials;
 		}
 	}

@@ -346,8 +346,8 @@ public class cs_hair : MonoBehaviour
        if (body_x > 180f) body_x -= 360f;
        if (hair_x > 180f) hair_x -= 360f;
 
-       // This negation and the one on 317 cancel, giving body_x + hair_x - tmp_velf, e.g. body 10,
-       // hair 5, speed 2 gives 13 before the 1.07 scale.
+       // This negation and the one after the delayed copies cancel, giving body_x + hair_x - tmp_velf,
+       // e.g. body 10, hair 5, speed 2 gives 13 before the 1.07 scale.
        this.angle_diff = -1 * (body_x + 195f + hair_x);
 
        // Delayed copies lag toward the live values; they are written back only after the bone

@@ -42,7 +42,7 @@ public class cs_tail : MonoBehaviour
         }
         else
         {
-            // Without a NavMeshAgent a Rigidbody on a parent is required; line 48 reads it in
+            // Without a NavMeshAgent a Rigidbody on a parent is required; the turn below reads it in
             // every case.
             tail_x_target = transform.InverseTransformDirection(parent_body.velocity).z;
         }

@@ -31,7 +31,7 @@ public class cs_tree : MonoBehaviour
                 // The step is the gap divided by the speed, scaled by deltaTime*50, which eases
                 // out. A 60-degree gap at speed 8 and 50 fps moves 7.5 degrees this frame.
                 float move_x = Mathf.Abs(rot_x - rot_x_target) / tree_move_speed;
-                // Snapping below 0.01 makes the exact equality on line 214 reachable, so step 1
+                // Snapping below 0.01 makes the exact equality below reachable, so step 1
                 // can end.
                 if(move_x < 0.01f)
                 {

@@ -398,9 +398,9 @@ public class cs_gui_inv : MonoBehaviour
             gui_shop.SetActive(true);
             posx = 288;
             posy = -208;
-            for (int i3 = 0; i3 < 10; i3++)
+            for (int i = 0; i < 10; i++)
             {
-                string cell_value = cs_main.interact_spot.GetComponent<cs_shop>().shop_array[i3];
+                string cell_value = cs_main.interact_spot.GetComponent<cs_shop>().shop_array[i];
                 if (cell_value != "0" && cell_value != string.Empty)
                 {
                     shop_cell = Instantiate(pf_shop_cell);
@@ -419,7 +419,7 @@ public class cs_gui_inv : MonoBehaviour
                 posx = posx + 384;
                 // Shop cells go two per row, 384 apart; after each odd index the row drops by 176
                 // and x resets, giving five rows for ten items.
-                if (i3 == 1 || i3 == 3 || i3 == 5 || i3 == 7 || i3 == 9)
+                if (i == 1 || i == 3 || i == 5 || i == 7 || i == 9)
                 {
                     posy = posy - 176;
                     posx = 288;
@@ -518,8 +518,8 @@ public class cs_gui_inv : MonoBehaviour
             gui_cooking.SetActive(false); gui_storage.SetActive(false); gui_racka.SetActive(false); gui_rackb.SetActive(false); gui_fridge.SetActive(false);
             // Equipment slots come from the player unless the girlfriend's inventory is open; the
             // array is the stored one, not a copy.
-            string[] player_equip = cs_main.player.equip;
-            if (inv_kind == "inv_chara") { player_equip = cs_main.girls[cs_main.player.gfref].equip; }
+            string[] equip = cs_main.player.equip;
+            if (inv_kind == "inv_chara") { equip = cs_main.girls[cs_main.player.gfref].equip; }
             posx = 192; posy = -208;
             // The bag is always 20 cells, four per row, 192 apart, dropping 176 after indexes 3,
             // 7, 11 and 15.
@@ -743,8 +743,8 @@ public class cs_gui_inv : MonoBehaviour
             else if (inv_kind == "rackb")
             {
                 // rackb and bed share a panel; only the bed shows the sleep button.
-                GameObject gBed = gui_rackb.transform.Find("btn_sleep").gameObject;
-                gBed.SetActive(false);
+                GameObject sleep_btn = gui_rackb.transform.Find("btn_sleep").gameObject;
+                sleep_btn.SetActive(false);
                 gui_inv_right.SetActive(true);
                 gui_rackb.SetActive(true);
                 title_right.GetComponent<Text>().text = (cs_message.f_gui_string("rack")).ToUpper();
@@ -777,8 +777,8 @@ public class cs_gui_inv : MonoBehaviour
             }
             else if (inv_kind == "bed")
             {
-                GameObject gBed = gui_rackb.transform.Find("btn_sleep").gameObject;
-                gBed.SetActive(true);
+                GameObject sleep_btn = gui_rackb.transform.Find("btn_sleep").gameObject;
+                sleep_btn.SetActive(true);
                 gui_inv_right.SetActive(true);
                 gui_rackb.SetActive(true);
                 title_right.GetComponent<Text>().text = (cs_message.f_gui_string("bed")).ToUpper();
@@ -822,7 +822,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "500", "510", "520", "910" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[7].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[7].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 7;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                 posx = 144; posy = -296;
@@ -831,7 +831,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "550", "551" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[9].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[9].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 9;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                 posx = 144; posy = -456;
@@ -840,7 +840,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "900", "902", "905", "906", "907", "909", "910", "300", "310", "321", "330" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[8].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[8].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 8;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                 // Slots 0 and 1 are not built on mobile; on desktop they are created with
@@ -853,7 +853,7 @@ public class cs_gui_inv : MonoBehaviour
                     inv_cell.transform.SetParent(parent_right.transform, false);
                     inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                     inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "110", "120" };
-                    inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[0].ToString();
+                    inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[0].ToString();
                     inv_cell.GetComponent<cs_inv_cell>().cell_ref = 0;
                     inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                     inv_cell.GetComponent<cs_inv_cell>().cell_lock = 2;
@@ -863,7 +863,7 @@ public class cs_gui_inv : MonoBehaviour
                     inv_cell.transform.SetParent(parent_right.transform, false);
                     inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                     inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "100" };
-                    inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[1].ToString();
+                    inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[1].ToString();
                     inv_cell.GetComponent<cs_inv_cell>().cell_ref = 1;
                     inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                     inv_cell.GetComponent<cs_inv_cell>().cell_lock = 2;
@@ -874,7 +874,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "700", "701", "710" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[2].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[2].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 2;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                 posx = 880; posy = -936;
@@ -883,7 +883,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "720", "721" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[3].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[3].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 3;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                 posx = 880; posy = -776;
@@ -892,7 +892,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "800", "801", "802" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[4].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[4].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 4;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                 // On mobile slots 4 and 5 get cell_lock 2 instead.
@@ -903,7 +903,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "600", "601", "610", "620" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[5].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[5].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 5;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                 if(cs_main.mobile) { inv_cell.GetComponent<cs_inv_cell>().cell_lock = 2; }
@@ -913,7 +913,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "810", "811" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[6].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[6].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 6;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                 posx = 880; posy = -296;
@@ -922,7 +922,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "551", "550" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[10].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[10].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 10;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
                 posx = 880; posy = -136;
@@ -931,7 +931,7 @@ public class cs_gui_inv : MonoBehaviour
                 inv_cell.transform.SetParent(parent_right.transform, false);
                 inv_cell.GetComponent<RectTransform>().anchoredPosition = new Vector2(posx, posy);
                 inv_cell.GetComponent<cs_inv_cell>().cell_slot = new string[] { "903", "904", "908", "520" };
-                inv_cell.GetComponent<cs_inv_cell>().cell_value = player_equip[11].ToString();
+                inv_cell.GetComponent<cs_inv_cell>().cell_value = equip[11].ToString();
                 inv_cell.GetComponent<cs_inv_cell>().cell_ref = 11;
                 inv_cell.GetComponent<cs_inv_cell>().info_pos = new Vector2(posx, posy);
             }

@@ -57,18 +57,18 @@ public class cs_behavior : MonoBehaviour
 		float y = base.transform.position.y;
 		// A failed SamplePosition leaves hit.position at infinity. The search widens from 1 to 2
 		// units around the companion, then tries the same radii around the player.
-		NavMesh.SamplePosition(base.transform.position, out hit, 1f, -1);
+		NavMesh.SamplePosition(base.transform.position, out hit, 1f, NavMesh.AllAreas);
 		if (hit.position.x == float.PositiveInfinity)
 		{
-			NavMesh.SamplePosition(base.transform.position, out hit, 2f, -1);
+			NavMesh.SamplePosition(base.transform.position, out hit, 2f, NavMesh.AllAreas);
 		}
 		if (hit.position.x == float.PositiveInfinity)
 		{
-			NavMesh.SamplePosition(obj_player.transform.position, out hit, 1f, -1);
+			NavMesh.SamplePosition(obj_player.transform.position, out hit, 1f, NavMesh.AllAreas);
 		}
 		if (hit.position.x == float.PositiveInfinity)
 		{
-			NavMesh.SamplePosition(obj_player.transform.position, out hit, 2f, -1);
+			NavMesh.SamplePosition(obj_player.transform.position, out hit, 2f, NavMesh.AllAreas);
 		}
 		if (hit.position.x != float.PositiveInfinity)
 		{
@@ -243,7 +243,7 @@ public class cs_behavior : MonoBehaviour
 					if (cs_chara.sit_state == 0)
 					{
 						f_navmesh_enable();
-						NavMesh.SamplePosition(obj_player.transform.position, out hit, 1f, -1);
+						NavMesh.SamplePosition(obj_player.transform.position, out hit, 1f, NavMesh.AllAreas);
 						navmesh_comp.destination = hit.position;
 						navmesh_comp.stoppingDistance = 2f;
 					}
@@ -439,7 +439,7 @@ public class cs_behavior : MonoBehaviour
 					{
 						// This snaps the target onto the NavMesh within 1 unit. If that fails, the
 						// target becomes infinite and the 0.2 sit check cannot pass.
-						NavMesh.SamplePosition(target, out hit, 1f, -1);
+						NavMesh.SamplePosition(target, out hit, 1f, NavMesh.AllAreas);
 						target = hit.position;
 					}
 					float target_dist = Vector3.Distance(target, base.transform.position);
@@ -500,7 +500,7 @@ public class cs_behavior : MonoBehaviour
 					// The probe point is 3 units toward world -Z and 1 unit up, sampled within 2
 					// units, to walk out of the water. The agent is enabled directly, without a
 					// warp.
-					NavMesh.SamplePosition(base.transform.position + -1f * Vector3.forward * 3f + base.transform.up * 1f, out hit, 2f, -1);
+					NavMesh.SamplePosition(base.transform.position + -1f * Vector3.forward * 3f + base.transform.up * 1f, out hit, 2f, NavMesh.AllAreas);
 					navmesh_comp.enabled = true;
 					navmesh_comp.stoppingDistance = 1f;
 					navmesh_comp.destination = hit.position;
